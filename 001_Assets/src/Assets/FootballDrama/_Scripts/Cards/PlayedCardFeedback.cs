@@ -1,0 +1,90 @@
+using DG.DeAudio;
+using DG.DeExtensions;
+using DG.DeInspektor.Attributes;
+using DG.Tweening;
+using OL;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FootballDrama
+{
+    public class PlayedCardFeedback : MonoBehaviour {
+
+        #region Scene references
+        [DeHeader("Feedback", "FFFFFFFF", "4C7353FF", FontStyle.Bold, 11)]
+        [SerializeField,DeEmptyAlert] 
+        CanvasGroup FeedbackPanel;
+        [SerializeField, DeEmptyAlert] 
+        CanvasGroup FeedbackIntro;
+        [SerializeField, DeEmptyAlert] 
+        RectTransform FeedbackEffectsRoot;
+
+        #endregion
+
+
+       
+        public void ShowFeedback( CardType currentCard) {
+
+            GlobalUISettings UI = FVManager.I().UISettings;
+           
+            FeedbackIntro.gameObject.SetActive(true);
+            FeedbackIntro.alpha = 1;
+
+            var delay = 1f;
+
+            FeedbackPanel.FadeInCallback( UI.FadeFast, () =>
+            {
+                DOVirtual.DelayedCall (UI.FadeFast, () => {
+                    FeedbackIntro.FadeOut (UI.FadeFast, () => {
+                        CheckPanel (delay, "DominanceBonusIfSucceeds", currentCard.DominanceBonusIfSucceeds);
+                        CheckPanel (delay, "PassingSkillDelta", currentCard.PassingSkillDelta);
+                        CheckPanel (delay, "AthleticConditionDelta", currentCard.AthleticConditionDelta);
+                        CheckPanel (delay, "KarmaLevelDelta", currentCard.KarmaLevelDelta);
+                        CheckPanel (delay, "ChaosLevelDelta", currentCard.ChaosLevelDelta);
+                        CheckPanel (delay, "TechnicalSkillDelta", currentCard.TechnicalSkillDelta);
+                        CheckPanel (delay, "TacticalSkillDelta", currentCard.TacticalSkillDelta);
+                        CheckPanel (delay, "StaminaDelta", currentCard.StaminaDelta);
+                        CheckPanel (delay, "AerialDelta", currentCard.AerialDelta);
+                        CheckPanel (delay, "AttackDelta", currentCard.AttackDelta);
+                        CheckPanel (delay, "MidfieldDelta", currentCard.MidfieldDelta);
+                        CheckPanel (delay, "DefenseDelta", currentCard.DefenseDelta);
+                        CheckPanel (delay, "GoalkeepingDelta", currentCard.GoalkeepingDelta);
+                        CheckPanel (delay, "FreeKickPenaltyDelta", currentCard.FreeKickPenaltyDelta);
+                        CheckPanel (delay, "TeamHarmonyDelta", currentCard.TeamHarmonyDelta);
+                        CheckPanel (delay, "RobustnessLikelihoodDelta", currentCard.RobustnessLikelihoodDelta) ;
+
+                    });
+                    DOVirtual.DelayedCall (8f, () => {
+                        FeedbackPanel.FadeOut (UI.FadeFast);
+                    }, true);
+                }, true);
+            });
+        }
+
+        void CheckPanel(float delay, string objectName, TT.RelativeFinNum change)
+        {
+            GlobalUISettings UI = FVManager.I().UISettings;
+
+            Transform c = FeedbackEffectsRoot.Search (objectName);
+            TextMeshProUGUI label = c.gameObject.FindGameObjectChildWithTag ("CardFeedback/Label").GetComponent<TextMeshProUGUI> ();
+            TextMeshProUGUI value = c.gameObject.FindGameObjectChildWithTag ("CardFeedback/Value").GetComponent<TextMeshProUGUI> ();
+
+            label.text = I18n.T("CARD_FEEDBACK_LABEL_" + objectName);
+
+            var rootCG = c.GetComponent<CanvasGroup> ();
+
+            if ((int)change != 0) {
+                rootCG.gameObject.SetActive (true);
+                delay++;
+                value.text = (int) change > 0 ? "" + '+' + (int)change : "" + (int)change;
+                DOVirtual.DelayedCall (delay, () => {
+                    rootCG.DOFade (1, UI.FadeFast).SetLoops(3, LoopType.Yoyo);
+                }, true);
+            } else
+            { 
+                rootCG.gameObject.SetActive (false);
+            }
+        }
+    }
+}

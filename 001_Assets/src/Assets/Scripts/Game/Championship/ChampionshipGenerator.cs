@@ -1,0 +1,337 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
+using DG.Debugging;
+using OL;
+
+namespace FootballDrama
+{
+    public static class ChampionshipGenerator
+    {
+        public static void AddToChampionshipWeek(int add)
+        {
+            var fvm = FVManager.I();
+            var num = fvm.AtChampionshipWeek + add;
+            fvm.PlayedMatches = GeneratePlayedMatches(num, fvm.AllFixtures);
+            fvm.AtChampionshipWeek = num;
+        }
+
+        public static List<List<ClubInstance.ClubName[]>> SetupRandom()
+        {
+            var listTeamConfig = System.Enum.GetValues(typeof(ClubInstance.ClubName)).Cast<ClubInstance.ClubName>().ToList();
+            TT.Shuffle(listTeamConfig);
+            var subTeamConfig = listTeamConfig.GetRange(0, 10);
+            if (!subTeamConfig.Contains(ClubInstance.ClubName.Calchester_Assembled))
+            {
+                subTeamConfig = listTeamConfig.GetRange(0, 9);
+                subTeamConfig.Add(ClubInstance.ClubName.Calchester_Assembled);
+            }
+            return GenerateFixtures(subTeamConfig);
+        }
+
+        public static List<List<ClubInstance.ClubName[]>> Setup10Teams()
+        {
+            FVManager.I().LeagueTeams = new List<ClubInstance.ClubName>();
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Calchester_Assembled);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Barcina_Carthaginiensis);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Chickens_from_the_Galaxy);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Pediludium_Senectutis);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.FC_Bollywood); 
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Paris_Ta_Gueule_PTG);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.London_Pensioners);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Blunted_Weapons);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Abu_Dhabi_Reserve);
+            FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Volscinone_FC);
+            TT.Shuffle(FVManager.I().LeagueTeams); 
+            
+            return GenerateFixtures(FVManager.I().LeagueTeams);
+        }
+
+        public static List<List<ClubInstance.ClubName[]>> GenerateFixtures(List<ClubInstance.ClubName> listTeamConfig)
+        {
+            var listTeamConfigShuffled = new List<ClubInstance.ClubName>(listTeamConfig);
+            TT.Shuffle(listTeamConfigShuffled);
+            listTeamConfigShuffled.Remove(ClubInstance.ClubName.Calchester_Assembled);
+            listTeamConfigShuffled.Insert(0, ClubInstance.ClubName.Calchester_Assembled);
+            var listGiornate = new List<List<ClubInstance.ClubName[]>>();
+            int totalOpponents = listTeamConfigShuffled.Count - 1;
+            int midPoint = listTeamConfigShuffled.Count / 2;
+            var listMest = new List<ClubInstance.ClubName>();
+            listMest.AddRange(listTeamConfigShuffled.Skip(midPoint).Take(midPoint));
+            listMest.AddRange(listTeamConfigShuffled.Skip(1).Take(midPoint - 1).ToArray().Reverse());
+            int mestSize = listMest.Count;
+            for (int round = 0; round < totalOpponents; round++)
+            {
+                var giornata = new List<ClubInstance.ClubName[]>();
+                int teamIdx = round % mestSize;
+                if (!TT.IsEven(round))
+                {
+                    giornata.Add(new []{listMest[teamIdx], listTeamConfigShuffled[0]});
+                }else
+                {
+                    giornata.Add(new[] { listTeamConfigShuffled[0], listMest[teamIdx] });
+                }
+                    for (int idx = 1; idx < midPoint; idx++)
+                {
+                    int firstTeamIdx = (round + idx) % mestSize;
+                    int secondTeamIdx = (round + mestSize - idx) % mestSize;
+                    if (TT.IsEven(round))
+                    {
+                        secondTeamIdx = (round + idx) % mestSize;
+                        firstTeamIdx = (round + mestSize - idx) % mestSize;
+                    }
+                    giornata.Add(new[] { listMest[firstTeamIdx], listMest[secondTeamIdx] });
+                }
+                TT.Shuffle(giornata);
+                listGiornate.Add(giornata);
+            }
+            //Inverse Fixtures
+            foreach (var arrArrTeamsRound in new List<List<ClubInstance.ClubName[]>>(listGiornate))
+            {
+                var arrTeamsRound = new List<ClubInstance.ClubName[]>();
+                foreach (var teams in arrArrTeamsRound)
+                {
+                    arrTeamsRound.Add(new[] { teams[1], teams[0] });
+                }
+                listGiornate.Add(arrTeamsRound);
+            }
+            return listGiornate;
+        }
+
+        public static Match[,] GeneratePlayedMatches(int upToWeek, List<List<ClubInstance.ClubName[]>> allFixtures)
+        {
+            var playedMatches = new Match[allFixtures.Count, allFixtures[0].Count];
+            int week = 0;
+            foreach (var round in allFixtures)
+            {
+                int matchInWeek = 0;
+                foreach (var match in round)
+                {
+                    var do_res = new Match();
+                    do_res.HomeID = match[0];
+                    do_res.VisitorsID = match[1];
+                    bool result_forced = false;
+                    var fvm = FVManager.I();
+                    if (do_res.HomeID == ClubInstance.ClubName.Calchester_Assembled)
+                    {
+                        if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
+                        {
+                            do_res.HomeScore = 2;
+                            do_res.VisitorsScore = 0;
+                            result_forced = true;
+                            fvm.Rocco.WalletFromNotLosses += 3;
+                        }
+                        else if(fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_LOSING)
+                        {
+                            do_res.HomeScore = 0;
+                            do_res.VisitorsScore = 2;
+                            result_forced = true;
+                        }
+                    }
+                    else if (do_res.VisitorsID == ClubInstance.ClubName.Calchester_Assembled)
+                    {
+                        if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
+                        {
+                            do_res.HomeScore = 0;
+                            do_res.VisitorsScore = 2; 
+                            result_forced = true;
+                            fvm.Rocco.WalletFromNotLosses += 3;
+                        }
+                        else if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_LOSING)
+                        {
+                            do_res.HomeScore = 2;
+                            do_res.VisitorsScore = 0;
+                            result_forced = true;
+                        }
+                    }
+					
+                    if (!result_forced)
+                    {	
+                        //Making all result possible in the same proportion
+                        do_res.HomeScore = UnityEngine.Random.Range(0, 4);
+                        do_res.VisitorsScore = UnityEngine.Random.Range(0, 4);
+                    }
+
+                    playedMatches[week, matchInWeek] = do_res;
+                    matchInWeek++;
+                }
+                week++;
+                if (week == upToWeek) break;
+            }
+            return playedMatches;
+        }
+
+
+        static int lastAtWeekSeen = -1;
+        public static void FillUpThisWeekMatches()
+        {
+            var weekIdx = FVManager.I().AtChampionshipWeek - 1;
+            
+            if(weekIdx == lastAtWeekSeen) return;
+
+            lastAtWeekSeen = weekIdx;
+            var round = FVManager.I().AllFixtures[weekIdx];
+            var calcMatch = FVManager.I().LatestCompletedCalcMatch;
+            int indMatchInWeek = 0;
+            foreach (var match in round)
+            {
+                if (calcMatch != null)
+                {
+                    if (match[0] == ClubInstance.ClubName.Calchester_Assembled || match[1] == ClubInstance.ClubName.Calchester_Assembled)
+                    {
+                        FVManager.I().PlayedMatches[weekIdx, indMatchInWeek] = calcMatch;
+                        indMatchInWeek++;
+                        continue;
+                    }
+                }
+                var do_res = new Match();
+                do_res.HomeID = match[0];
+                do_res.VisitorsID = match[1];
+                do_res.HomeScore = UnityEngine.Random.Range(0, 4);
+                do_res.VisitorsScore = UnityEngine.Random.Range(0, 4);
+                FVManager.I().PlayedMatches[weekIdx, indMatchInWeek] = do_res;
+                indMatchInWeek++;
+            }
+        }
+
+        public static List<Standing> CurrentStandings()
+        {
+            var result = new List<Standing>();
+            var matches = FVManager.I().PlayedMatches;
+            int uI = matches.GetUpperBound(0);
+            int uD = matches.GetUpperBound(1);
+            for (int xI = matches.GetLowerBound(0); xI <= uI; xI++)
+            {
+                for (int xD = matches.GetLowerBound(1); xD <= uD; xD++)
+                {
+                    Match match = matches[xI, xD];
+                    if(match == null) { Delogger.Log("STANDING", "not played"); continue; }
+                    Standing home = null;
+                    Standing visitors = null;
+                    foreach (var pair in result)
+                    {
+                        if (pair.Name == match.HomeID) home = pair;
+                        if (pair.Name == match.VisitorsID) visitors = pair;
+                    }
+                    if (home == null)
+                    {
+                        home = new Standing();
+                        home.Name = match.HomeID;
+                        result.Add(home);
+                    }
+                    if (visitors == null)
+                    {
+                        visitors = new Standing();
+                        visitors.Name = match.VisitorsID;
+                        result.Add(visitors);
+                    }
+                    home.GamesPlayed++;
+                    visitors.GamesPlayed++;
+                    home.GoalsScored += match.HomeScore;
+                    home.GoalsConceded += match.VisitorsScore;
+                    visitors.GoalsScored += match.VisitorsScore;
+                    visitors.GoalsConceded += match.HomeScore;
+                    if (match.HomeScore > match.VisitorsScore)
+                    {
+                        home.Won++;
+                        visitors.Lost++;
+                        home.Points += 3;
+                        if (home.GamesPlayed < 5)
+                        {
+                            home.PointsInLast4Games += 3;
+                        }
+                    }
+                    else if (match.HomeScore == match.VisitorsScore)
+                    {
+                        home.Draw++;
+                        visitors.Draw++;
+                        home.Points++;
+                        visitors.Points++;
+                        if (home.GamesPlayed < 5)
+                        {
+                            home.PointsInLast4Games++;
+                        }
+                        if (visitors.GamesPlayed < 5)
+                        {
+                            visitors.PointsInLast4Games++;
+                        }
+                    }
+                    else
+                    {
+                        home.Lost++;
+                        visitors.Won++;
+                        visitors.Points += 3;
+                        if (visitors.GamesPlayed < 5)
+                        {
+                            visitors.PointsInLast4Games += 3;
+                        }
+                    }
+                }
+            }
+            if (result.Count == 0)
+            {
+                foreach (var ID in FVManager.I().LeagueTeams)
+                {
+                    var cl = ClubInstance.ClubInstances[ID];
+                    var standing = new Standing();
+                    standing.Name = cl.ID;
+                    standing.Won = 0;
+                    standing.Lost = 0;
+                    standing.Draw = 0;
+                    standing.Points = 0;
+                    standing.GamesPlayed = 0;
+                    standing.PointsInLast4Games = 0;
+                    standing.GoalsScored = 0;
+                    standing.GoalsConceded = 0;
+                    result.Add(standing);
+                }
+                result.Sort(delegate(Standing pair1, Standing pair2)
+                {
+                    return pair1.Name.ToString().CompareTo(pair2.Name.ToString());
+                });
+            } 
+            else 
+            {
+                result.Sort(
+                    delegate (Standing pair1, Standing pair2)
+                    {
+                        if (pair1.Points != pair2.Points)
+                        {
+                            return pair2.Points.CompareTo(pair1.Points);
+                        }
+                        return (pair2.GoalsScored - pair2.GoalsConceded).CompareTo(pair1.GoalsScored - pair1.GoalsConceded);
+                    });
+            }
+            var posCounter = 1;
+            foreach (var standing in result)
+            {
+                standing.Position = posCounter;
+                posCounter++;
+            }
+            return result;
+        }
+
+        public static Standing CurrentStandingOf(ClubInstance.ClubName club)
+        {
+            foreach (var standing in CurrentStandings())
+            {
+                if (standing.Name == club) return standing;
+            }
+            return null;
+        }
+
+        public class Standing
+        {
+            public ClubInstance.ClubName Name;
+            public int Won;
+            public int Draw;
+            public int Lost;
+            public int Points;
+            public int GamesPlayed;
+            public int PointsInLast4Games;
+            public int GoalsScored;
+            public int GoalsConceded;
+            public int Position; // 1 based
+        }
+    }
+}

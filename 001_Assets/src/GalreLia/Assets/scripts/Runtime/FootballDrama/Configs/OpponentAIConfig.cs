@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace FootballDrama
+{
+    public class OpponentAIConfig : ScriptableObject
+    {
+    }
+}

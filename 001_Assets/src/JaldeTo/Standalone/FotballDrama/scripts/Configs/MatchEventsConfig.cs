@@ -1,0 +1,42 @@
+using UnityEngine;
+using DG.DeInspektor.Attributes;
+using System.Collections.Generic;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+using TMPro;
+using OL;
+
+namespace FootballDrama
+{
+    public class MatchEventsConfig : ScriptableObject
+    {
+        [DeHeader("Assets for events", "000000FF", "C8931DFF", FontStyle.Bold, 11)]
+        public List<IdImage> MatchEventAssets;
+
+        [DeHeader("Assets for training", "FFFFFFFF", "4C7353FF", FontStyle.Bold, 11)]
+        public List<IdImage> TrainingPreview;
+
+        public Sprite GetSpriteForEvent(string eventName)
+        {
+            foreach (IdImage mid in MatchEventAssets)
+            {
+                if (mid.Name == eventName)
+                    return mid.Image;
+            }
+
+            return null;
+        }
+
+        public Sprite GetSpriteForTrainingCard(string cardTypeType)
+        {
+            foreach (IdImage mid in TrainingPreview)
+            {
+                if (mid.Name == cardTypeType)
+                    return mid.Image;
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FootballDrama
+{
+    public class SelectableImpl : Selectable { /*No customisation done*/ }
+}

@@ -1,0 +1,264 @@
+using DG.DeExtensions;
+using DG.DeInspektor.Attributes;
+using DG.Debugging;
+using DG.Tweening;
+using OL;
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FootballDrama
+{
+	public class TeamInfoManager : MonoBehaviour
+	{
+		public static TeamInfoManager I = null;
+
+		[DeEmptyAlert]
+		[SerializeField] CanvasGroup TeamInfoPanel;
+
+		[DeEmptyAlert]
+		[SerializeField] TextMeshProUGUI Stadium;
+		[DeEmptyAlert]
+		[SerializeField] Image TeamLogo;
+		[DeEmptyAlert]
+		[SerializeField] TextMeshProUGUI Team;
+		[DeEmptyAlert]
+		[SerializeField] TextMeshProUGUI Manager;
+		[DeEmptyAlert]
+		[SerializeField] TextMeshProUGUI Info;
+
+		[Header("Info text for HD version")]
+		[SerializeField] TextMeshProUGUI InfoMiddle;
+		[SerializeField] TextMeshProUGUI InfoRight;
+		[SerializeField] TextMeshProUGUI HDCardsText;
+
+		public bool Disabled = false;
+		bool openingOrClosing = false;
+
+		void Awake()
+		{
+			if (I == null)
+			{
+				I = this;
+				Disabled = true;
+			}
+			else
+			{
+				Debug.Log("TeamInfoManager DUPLICATED!");
+				Destroy(gameObject);
+			}
+		}
+
+		public void OpenCalcInfo()
+		{
+			TheMatchRunningState R = TheMatch.I.RS;
+			OpenTeamInfo(R.IsCalcHome);
+		}
+
+		public void OpenOppInfo()
+		{
+			TheMatchRunningState R = TheMatch.I.RS;
+			OpenTeamInfo(!R.IsCalcHome);
+		}
+
+		public void OpenTeamInfo(bool isHome)
+		{
+			if (!MatchUIButtonsManager.I.Control.interactable)
+				return;
+
+			if (Disabled)
+				return;
+
+			if (openingOrClosing)
+				return;
+
+			openingOrClosing = true;
+
+			PlatformHapticManager.I.TriggerImpactMedium();
+			PlatformHapticManager.I.TriggerImpactLight();
+
+			FVManager.I().Audios.GetAudioByName("CLICK").Play();
+
+			SettingsManager.I.ThreeDObjectsInOuterSpace();
+
+			GlobalUISettings UIS = FVManager.I().UISettings;
+
+			TheMatchRunningState R = TheMatch.I.RS;
+
+			Stadium.text = R.CurrentMatch.Home().Stadium;
+
+			string m = "<color=#" + "E0D07D" + "FF" + ">";
+			string e = "</color>";
+			string spac = "  ";
+
+			ClubInstance opp = R.CurrentMatch.Opponent();
+			TeamMatchState st;
+			float tp;
+			float averageMalus;
+
+			string formString = I18n.T("FORMATION_TRAINING");
+			string pressure;
+			string focus;
+			string surprise;
+			if ((isHome && R.IsCalcHome) || (!isHome && !R.IsCalcHome))
+			{
+				opp = ClubInstance.Calc;
+				st = R.CalcLocalMatchState;
+				tp = R.LastComputedTotalPowerCalc;
+				averageMalus = R.CalcConfig.AverageMalus();
+				if (R.LastAdoptedFormationCalc != null)
+				{
+					formString = "<color=#" + FVManager.I().UISettings.PaleReddish.ToHex() + ">" + I18n.T(R.LastAdoptedFormationCalc.Type) + e;
+				}
+				pressure = ((int)(R.CalcConfig.Pressure.CurrentLevelPerc * 100f)).ToString();
+				focus = ((int)(R.CalcConfig.Focus.CurrentLevelPerc * 100f)).ToString();
+				surprise = ((int)(R.CalcConfig.Surprise.CurrentLevelPerc * 100f)).ToString();
+			}
+			else
+			{
+				st = R.OppLocalMatchState;
+				tp = R.LastComputedTotalPowerOpp;
+				averageMalus = R.OppConfig.AverageMalus();
+				if (R.LastAdoptedFormationOpp != null)
+				{
+					formString = "<color=#" + FVManager.I().UISettings.PaleBlueish.ToHex() + ">" + I18n.T(R.LastAdoptedFormationOpp.Type) + e;
+				}
+				pressure = ((int)(R.OppConfig.Pressure.CurrentLevelPerc * 100f)).ToString();
+				focus = ((int)(R.OppConfig.Focus.CurrentLevelPerc * 100f)).ToString();
+				surprise = ((int)(R.OppConfig.Surprise.CurrentLevelPerc * 100f)).ToString();
+			}
+			TeamLogo.overrideSprite = opp.GetConfig().Logo;
+
+			Team.text = opp.DisplayName + "\n" + "\"" + opp.Nickname + "\"";
+			Manager.text = (m + I18n.T("MANAGER") + e + "\n" + opp.Trainer) ?? "";
+
+
+			string txt = "";
+			txt += m + I18n.T("MATCH_POWER_EXT") + e + spac + tp + "\n";
+			float posessione = R.ComputePossession(isHome == R.IsCalcHome);
+			if (!float.IsNaN(posessione))
+			{
+				txt += m + I18n.T("MATCH_POSSESSION_EXT") + e + spac + (int)posessione + "%" + "\n";
+			}
+
+			int ap = (int)System.Math.Truncate(Mathf.Abs(averageMalus) * 100);
+			string stra = ap.ToString("0") + "%";
+
+			txt += m + I18n.T("MATCH_STRAIN_EXT") + e + spac + stra + "\n";
+
+			txt += m + I18n.T("MATCH_LAST_FORMATION") + e + spac + formString;
+
+			if (FVManager.I().IsHDVersion)
+			{
+				txt += "\n";
+
+				OL.TT.RevealCharactersConfig rcc = new OL.TT.RevealCharactersConfig(Info, txt, UIS.TextCharWriteSpeedFast);
+				rcc.AdditionalDelayOnCompletionCallback = 0f;
+
+				//central column
+				string txtM = "";
+				txtM += "\n" + m + I18n.T("KARMA") + e + spac + st.Karma + "\n";
+				TeamMatchState calcMatchStatePersistent = ClubInstance.Calc.MatchStatePersistent;
+				Delogger.Log("calcMatchStatePersistent ", calcMatchStatePersistent.Karma);
+				txtM += m + I18n.T("CHAOS") + e + spac + st.Chaos;
+
+				OL.TT.RevealCharactersConfig rccMiddle = new OL.TT.RevealCharactersConfig(InfoMiddle, txtM, UIS.TextCharWriteSpeedFast);
+				rccMiddle.AdditionalDelayOnCompletionCallback = 0f;
+
+				//right column
+				string txtR = "";
+				txtR += "\n" + m + I18n.T("MATCH_PRESSURE_EXT") + e + spac + pressure + "%\n";
+				txtR += m + I18n.T("MATCH_FOCUS_EXT") + e + spac + focus + "%\n";
+				txtR += m + I18n.T("MATCH_SURPRISE_EXT") + e + spac + surprise + "%";
+
+				OL.TT.RevealCharactersConfig rccRight = new OL.TT.RevealCharactersConfig(InfoRight, txtR, UIS.TextCharWriteSpeedFast);
+				rccRight.AdditionalDelayOnCompletionCallback = 0f;
+
+				Info.text = "";
+				InfoMiddle.text = "";
+				InfoRight.text = "";
+
+				string txtCards = "";
+
+				//YELLOW CARDS
+				if (st.YellowCarded > 0)
+					txtCards += m + I18n.T("YELLOW_CARDS") + e + spac + st.YellowCarded + "\n";
+
+				//RED CARDS
+				if (st.RedCarded > 0)
+					txtCards += m + I18n.T("RED_CARDS") + e + spac + st.RedCarded;
+
+				HDCardsText.text = txtCards;
+				
+				OL.TT.FadeInCallback(TeamInfoPanel, 0.2f, () =>
+				{
+					TweenSettingsExtensions.SetId(DOVirtual.DelayedCall(0.5f, () =>
+					{
+						openingOrClosing = false;
+					}), "TeamInfoPanelText");
+
+					OL.TT.RevealCharacters(rcc);
+					OL.TT.RevealCharacters(rccMiddle);
+					OL.TT.RevealCharacters(rccRight);
+				});
+			}
+			else
+			{
+				txt += "\n" + m + I18n.T("KARMA") + e + spac + st.Karma + "\n";
+				TeamMatchState calcMatchStatePersistent = ClubInstance.Calc.MatchStatePersistent;
+				Delogger.Log("calcMatchStatePersistent ", calcMatchStatePersistent.Karma);
+				txt += m + I18n.T("CHAOS") + e + spac + st.Chaos + "\n";
+
+				txt += "\n" + m + I18n.T("MATCH_PRESSURE_EXT") + e + spac + pressure + "%\n";
+				txt += m + I18n.T("MATCH_FOCUS_EXT") + e + spac + focus + "%\n";
+				txt += m + I18n.T("MATCH_SURPRISE_EXT") + e + spac + surprise + "%";
+
+				//YELLOW CARDS
+				if (st.YellowCarded > 0)
+					txt += "\n\n" + m + I18n.T("YELLOW_CARDS") + e + spac + st.YellowCarded + "\n";
+
+				//RED CARDS
+				if (st.RedCarded > 0)
+					txt += "\n\n" + m + I18n.T("RED_CARDS") + e + spac + st.RedCarded + "\n";
+
+				OL.TT.RevealCharactersConfig rcc = new OL.TT.RevealCharactersConfig(Info, txt, UIS.TextCharWriteSpeedFast);
+				rcc.AdditionalDelayOnCompletionCallback = 0f;
+
+				Info.text = "";
+				OL.TT.FadeInCallback(TeamInfoPanel, 0.2f, () =>
+				{
+					TweenSettingsExtensions.SetId(DOVirtual.DelayedCall(0.5f, () =>
+					{
+						openingOrClosing = false;
+					}), "TeamInfoPanelText");
+
+					OL.TT.RevealCharacters(rcc);
+				});
+			}
+		}
+
+		
+
+		public void CloseTeamInfo()
+		{
+			if (openingOrClosing)
+				return;
+			openingOrClosing = true;
+
+			DOTween.Kill("TeamInfoPanelText", false);
+			PlatformHapticManager.I.TriggerImpactMedium();
+
+			GlobalUISettings UIS = FVManager.I().UISettings;
+
+			OL.TT.FadeOut(TeamInfoPanel, UIS.FadeFast, () =>
+			{
+				openingOrClosing = false;
+			});
+
+			SettingsManager.I.ThreeDObjectsInInnerSpace();
+		}
+
+		
+	}
+}

@@ -1,0 +1,6 @@
+internal enum HidStateKind
+{
+	Centered,
+	Increasing,
+	Decreasing
+}

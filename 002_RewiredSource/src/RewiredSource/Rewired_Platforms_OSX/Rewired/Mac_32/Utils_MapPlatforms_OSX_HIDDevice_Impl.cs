@@ -1,0 +1,38 @@
+using System;
+
+using OSXIOHIDElementRef = System.IntPtr;
+using OSXIOHIDValueRef = System.IntPtr;
+
+internal struct NativeHidValue {
+    private OSXIOHIDValueRef _hidValuePtr;
+    private uint _hidValueLength;
+
+    public void Capture(OSXIOHIDValueRef val) {
+        _hidValuePtr = val;
+        _hidValueLength = 0;
+        if (_hidValuePtr == System.IntPtr.Zero) return;
+        OSXIOHIDElementRef element = Element;
+        if (element != System.IntPtr.Zero) {
+            try {
+                _hidValueLength = (uint)HidNativeApi.pvJMqcZYVIObTcXzImXKDtJMrLQ(element);
+            } catch { }
+        }
+    }
+    public void Release() {
+        if (_hidValuePtr != System.IntPtr.Zero) {
+            try { CoreFoundationNative2.CFRelease(_hidValuePtr); } catch { }
+            _hidValuePtr = System.IntPtr.Zero;
+        }
+    }
+
+    public uint Length { get { return _hidValueLength; } }
+
+    public int IntegerValue { get { try { return (int)HidNativeApi.IOHIDValueGetIntegerValue(_hidValuePtr); } catch { return default(int); } } }
+    public OSXIOHIDElementRef Element {
+        get {
+            OSXIOHIDElementRef element;
+            try { element = HidNativeApi.IOHIDValueGetElement(_hidValuePtr); } catch { element = System.IntPtr.Zero; }
+            return element;
+        }
+    }
+}

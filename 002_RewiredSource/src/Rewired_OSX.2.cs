@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+internal static class CoreFoundationBridge {
+	public static void AddStringEntry(Dictionary<string, object> dictionary, IntPtr preferences, string key, CFString domain, bool throwOnItemNotFound = false) {
+		if(dictionary == null) throw new ArgumentNullException();
+		if(key == null || key == string.Empty || preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero) throw new ArgumentNullException();
+		
+		// not safe to throw if the dictionary doesn't contain the key ever
+		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+			if(throwOnItemNotFound) dictionary.Add(key, string.Empty);
+			return;
+		}
+		dictionary.Add(key, GetStringValue(preferences, domain, true));
+	}
+	
+	public static void AddInt64Entry(Dictionary<string, object> dictionary, IntPtr preferences, string key, CFString domain, bool throwOnItemNotFound = false) {
+		if(dictionary == null) throw new ArgumentNullException();
+		if(preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero || key == null || key == string.Empty) throw new ArgumentNullException();
+		
+		// not safe to throw if the dictionary doesn't contain the key ever
+		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+			if(throwOnItemNotFound) dictionary.Add(key, 0L);
+			return;
+		}
+		
+		dictionary.Add(key, GetInt64Value(preferences, domain, true));
+	}
+	
+	public static void AddUInt32Entry(Dictionary<string, object> dictionary, IntPtr preferences, string key, CFString domain, bool throwOnItemNotFound = false) {
+		if(dictionary == null) throw new ArgumentNullException();
+		if(preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero || key == null || key == string.Empty) throw new ArgumentNullException();
+		
+		// not safe to throw if the dictionary doesn't contain the key ever
+		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+			if(throwOnItemNotFound) dictionary.Add(key, 0u);
+			return;
+		}
+		
+		dictionary.Add(key, GetUInt32Value(preferences, domain, true));
+	}
+	
+	public static void AddIntPtrEntry(Dictionary<string, object> dictionary, IntPtr preferences, string key, CFString domain, bool throwOnItemNotFound = false) {
+		if(dictionary == null) throw new ArgumentNullException();
+		if(preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero || key == null || key == string.Empty) throw new ArgumentNullException();
+		
+		// not safe to throw if the dictionary doesn't contain the key ever
+		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+			if(throwOnItemNotFound) dictionary.Add(key, IntPtr.Zero);
+			return;
+		}
+		
+		dictionary.Add(key, GetIntPtrValue(preferences, domain, true));
+	}
+	
+	public static void AddBooleanEntry(Dictionary<string, object> dictionary, IntPtr preferences, string key, CFString domain, bool throwOnItemNotFound = false) {
+		if(dictionary == null) throw new ArgumentNullException();
+		if(key == null || key == string.Empty || preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero) throw new ArgumentNullException();
+		
+		// not safe to throw if the dictionary doesn't contain the key ever
+		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+			if(throwOnItemNotFound) dictionary.Add(key, false);
+			return;
+		}
+		
+		dictionary.Add(key, GetBooleanValue(preferences, domain, true));
+	}
+	
+	#region General
+
+	public static uint GetUInt32IfNumber(IntPtr cfNumber) {
+		if(cfNumber == IntPtr.Zero) return 0;
+		if(CoreFoundationNative2.CFGetTypeID(cfNumber) != CoreFoundationNative2.CFNumberGetTypeID()) return 0;
+		
+		uint value = CoreFoundationNative2.CFNumberGetUInt32Value(cfNumber);
+		return value;
+	}
+
+	public static long GetInt64IfNumber(IntPtr cfNumber) {
+		if(cfNumber == IntPtr.Zero) return 0;
+		if(CoreFoundationNative2.CFGetTypeID(cfNumber) != CoreFoundationNative2.CFNumberGetTypeID()) return 0;
+		
+		long value = CoreFoundationNative2.CFNumberGetLongValue(cfNumber);
+		return value;
+	}
+
+	public static bool GetBooleanIfBoolean(IntPtr cfBoolean) {
+		if(cfBoolean == IntPtr.Zero) return false;
+		if(CoreFoundationNative2.CFGetTypeID(cfBoolean) != CoreFoundationNative2.CFBooleanGetTypeID()) return false;
+		return Marshal.ReadByte(cfBoolean) != 0x00;
+	}
+
+	public static string GetStringIfString(IntPtr cfString) {
+		if(cfString == IntPtr.Zero) return string.Empty;
+		if((int)CoreFoundationNative2.CFGetTypeID(cfString) != CFString.CFStringGetTypeID()) return string.Empty;
+		
+		string value = CFString.GetStringFromCFString(cfString);
+		return value;
+	}
+	
+	public static IntPtr[] ToIntPtrArray(IntPtr cfArray) {
+		if(cfArray == IntPtr.Zero) return null;
+		
+		IntPtr[] array = new IntPtr[(int)CoreFoundationNative2.CFArrayGetCount(cfArray)];
+		for(int i = 0; i < array.Length; i++) array[i] = CoreFoundationNative2.CFArrayGetValueAtIndex(cfArray, (CFIndex)i);
+		return array;
+	}
+	
+
+	public static uint GetUInt32Value(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
+		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
+		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		if(cfValue == IntPtr.Zero) {
+			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
+		}
+		
+		uint value = CoreFoundationNative2.CFNumberGetUInt32Value(cfValue);
+		return value;
+	}
+	
+	public static long GetInt64Value(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
+		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
+		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		if(cfValue == IntPtr.Zero) {
+			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
+		}
+		
+		long size = (long)CoreFoundationNative2.CFNumberGetByteSize(cfValue);
+		if(size == 8) return CoreFoundationNative2.CFNumberGetLongValue(cfValue);
+		if(size == 4) {
+			return (long)CoreFoundationNative2.CFNumberGetIntValue(cfValue);
+		}
+		throw new Exception("Unexpected number of bytes in CFNumber: " + size);
+	}
+	
+	public static bool GetBooleanValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
+		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
+		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		if(cfValue == IntPtr.Zero) {
+			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
+		}
+		
+		bool value = Marshal.ReadByte(cfValue) != 0;
+		return value;
+	}
+	
+	public static string GetStringValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
+		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
+		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		if(cfValue == IntPtr.Zero) {
+			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
+		}
+		
+		string value = CFString.GetStringFromCFString(cfValue);
+		return value;
+	}
+	
+	public static IntPtr GetIntPtrValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
+		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
+		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		if(cfValue == IntPtr.Zero) {
+			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
+		}
+
+		return cfValue;
+	}
+
+	#endregion
+}
