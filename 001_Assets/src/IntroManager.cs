@@ -6,6 +6,7 @@ using DG.Outspoken.Core;
 using DG.Outspoken;
 using TMPro;
 using OL;
+using DG.Debugging;
 using Rewired;
 using InputManager;
 using Rewired.UI;

@@ -5,8 +5,16 @@ using DG.Tweening;
 
 namespace FootballDrama
 {
+    public enum SoundType { REPLAY }
+
     public static class FVAudioManager
     {
+        public const DeAudioGroupId GROUP_AMBIENCE = DeAudioGroupId.Ambient;
+
+        public static void Play(SoundType sound) => Play(sound.ToString());
+
+        public static void Stop(SoundType sound) => Stop(sound.ToString());
+
         public static void Play(string name, bool loop = false)
         {
             var audio = FVManager.I().Audios.GetAudioByGroup(name);

@@ -189,6 +189,7 @@ namespace FootballDrama
                 Legio.Setup();
                 Press.Setup();
                 Ted.Setup();
+                News.Setup();
                 OtherCoach.Setup();
                 Pasolini.Setup();
 

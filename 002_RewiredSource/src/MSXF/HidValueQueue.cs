@@ -56,7 +56,7 @@ internal sealed class HidValueQueue : IDisposable {
             }
             queueRef = HidNativeApi.IOHIDQueueCreate(CoreFoundationNative2.kCFAllocatorDefault, hidDeviceRef, (CFIndex)(int)size, 0);
             if(queueRef != IntPtr.Zero) {
-                HidNativeApi.IOHIDDeviceRegisterRemovalCallback(hidDeviceRef, queueRef);
+                HidNativeApi.IOHIDDeviceRegisterRemovalCallback(hidDeviceRef, IntPtr.Zero, queueRef);
             }
         } catch { // catch any native errors
             Logger.LogWarning("Error creating HID queue!");

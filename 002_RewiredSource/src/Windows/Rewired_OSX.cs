@@ -2,7 +2,7 @@ using System;
 using Rewired;
 using Rewired.HID;
 using Rewired.HID.Drivers;
-using Rewired.Controller;
+using static Rewired.Controller;
 
 internal interface IInputDevice {
     uint InstanceId {
@@ -32,7 +32,7 @@ internal interface IInputDevice {
     HIDDeviceDriver HidDriver {
         get;
     }
-    Extension ControllerExtension {
+    Extension Extension {
         get;
     }
     string ManufacturerName {

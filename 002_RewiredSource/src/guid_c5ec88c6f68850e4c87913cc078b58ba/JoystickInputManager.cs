@@ -585,7 +585,7 @@ class JoystickInputManager : PlatformInputManager {
             if(joystick.inputManagerId >= 0) continue;
 
             var match = FindUnassignedRecord(joystick, joysticks, matchMode);
-            if(match == null) return;
+            if(match == null) continue;
 
             int inputManagerId = match.inputManagerId;
             if(inputManagerId < 0) continue;

@@ -5,6 +5,7 @@ using DG.Tweening;
 using DG.DeAudio;
 using OL;
 using DG.DeExtensions;
+using DG.DeInspektor.Attributes;
 
 namespace FootballDrama
 {
@@ -213,7 +214,7 @@ namespace FootballDrama
 
 	    public void OpenSettings()
 	    {
-            DeAudioManager.GetMixerGroup(DeAudio.DeAudioGroupId.Music).audioMixer.FindSnapshot("musicCutoffSnapshot").TransitionTo(0.5f);
+            DeAudioManager.GetMixerGroup(DeAudioGroupId.Music).audioMixer.FindSnapshot("musicCutoffSnapshot").TransitionTo(0.5f);
 	        GlobalUISettings uiS = FVManager.I().UISettings;
 	        if(justClicked)
 	        {
@@ -279,7 +280,7 @@ namespace FootballDrama
 	        {
 	            IconConsoleRight.GetComponent<CanvasGroup>().alpha = 0;
 	        }
-	        DeAudioManager.GetMixerGroup(DeAudio.DeAudioGroupId.Music).audioMixer.FindSnapshot("startingSnapshot").TransitionTo(0.5f);
+	        DeAudioManager.GetMixerGroup(DeAudioGroupId.Music).audioMixer.FindSnapshot("startingSnapshot").TransitionTo(0.5f);
 	        ThreeDObjectsInInnerSpace();
 	        GlobalUISettings uiS = FVManager.I().UISettings;
 	        OutlineBorder.GetComponent<CanvasGroup>().DOFade(0, 0.4f);

@@ -295,7 +295,7 @@ namespace FootballDrama
             {
                 if(FVI.AtChampionshipWeek > 7 || FVI.DialogueJumpIntros)
                 {
-                    if(FVI.Splatter.FixMatchDealResult == FifaPresident.FixedMatchResult.NONE)
+                    if(FVI.Splatter.FixedMatchOutcome == FifaPresident.FixedMatchResult.NONE)
                         return StoryStepConfig.StepName.SPLATTER_CALL;
                 }
             }
@@ -329,7 +329,7 @@ namespace FootballDrama
                 else
                 {
                     Match.ResultType matchPositionResult = FVI.LatestCompletedCalcMatch.CalcResult();
-                    if(matchPositionResult == Match.ResultType.LOSE)
+                    if(matchPositionResult == Match.ResultType.LOSS)
                     {
                         FVI.Splatter.FixedMatchOutcome = FifaPresident.FixedMatchResult.LOST_SPLATTER_GAINED;
                     }

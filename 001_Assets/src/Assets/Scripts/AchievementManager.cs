@@ -121,6 +121,7 @@ namespace FootballDrama {
 			yield return new WaitForSeconds(0.01f);
 			try {
 				SteamUserStats.SetAchievement(achievementId);
+				SteamUserStats.StoreStats();
 				OuterCanvasesManager.LatestAchievementURL = BuildAndDrawAchievement();
 			}
 			catch (System.Exception exception) {

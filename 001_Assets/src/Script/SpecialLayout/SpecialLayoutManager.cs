@@ -11,7 +11,7 @@ using DG.DeAudio;
 using DG.DeExtensions;
 using DG.DeInspektor.Attributes;
 using DG.Tweening;
-using FootballDrama.InputManager;
+using InputManager;
 using OL;
 using static OL.TT;
 

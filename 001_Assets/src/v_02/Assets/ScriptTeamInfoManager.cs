@@ -136,7 +136,7 @@ namespace FootballDrama
 
 			string txt = "";
 			txt += m + I18n.T("MATCH_POWER_EXT") + e + spac + tp + "\n";
-			float posessione = R.ComputePossession(isHome == R.IsCalcHome);
+			float posessione = R.ComputePossession(isHome);
 			if (!float.IsNaN(posessione))
 			{
 				txt += m + I18n.T("MATCH_POSSESSION_EXT") + e + spac + (int)posessione + "%" + "\n";

@@ -51,11 +51,12 @@ internal class ForceFeedbackDevice : ForceFeedbackDeviceBase, IForceFeedbackDevi
 
             effect.size = (uint)Marshal.SizeOf(effect);
             effect.gain = uint.MaxValue;
+            delta.magnitude = Rewired.Utils.MathTools.Clamp((int)(axisMagnitudes[0] * 10000), 0, 10000);
             GCHandle handle = GCHandle.Alloc(delta, GCHandleType.Pinned);
 
             effect.axesData = handle.AddrOfPinnedObject();
 
-            delta.magnitude = Rewired.Utils.MathTools.Clamp((int)(axisMagnitudes[0] * 10000), 0, 10000);
+            effect.typeSpecificParamsSize = (uint)Marshal.SizeOf(delta);
 
             try
             {

@@ -1,3 +1,4 @@
+using OL;
 using TMPro;
 using UnityEngine;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using DG.Debugging;
 using DG.Outspoken;
 using OL;
-using OL.TT;
+using static OL.TT;
 using UnityEngine;
 
 namespace FootballDrama
@@ -284,10 +284,10 @@ namespace FootballDrama
 		IEnumerator DoSaveState()
 		{
 			FVManager dl = FVManager.I();
-			yield return new WaitForSeconds(0.2f);
 
 			if (Application.platform != RuntimePlatform.Switch && !EmulateSwitch)
 			{
+				if (OnSaveGame != null) OnSaveGame();
 
 				if (workOnFiles)
 				{
@@ -328,6 +328,7 @@ namespace FootballDrama
                 Delogger.Log("Saving in Application.persistentDataPath", Application.persistentDataPath);
                 SaveDataOnline();
 			}
+			yield return new WaitForSeconds(0.2f);
 		}
         
 

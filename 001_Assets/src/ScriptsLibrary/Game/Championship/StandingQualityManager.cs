@@ -74,7 +74,7 @@ namespace FootballDrama
 
 			if(position == 9)
 			{	
-				if(week == 3)return StandingQualityConst.NOT_OK;
+				if(week < 4)return StandingQualityConst.NOT_OK;
 				return StandingQualityConst.BAD;
 			}
 			if(position == 10)

@@ -50,11 +50,11 @@ namespace FootballDrama
                 OutVar.PressLadyQuestions = 1;
             }
             else if( OutVar.PressSilvioQuestions == 0 &&
-                FVManager.I().Silvio.Corruption != PoliceChief.PoliceChiefCorruption.NONE && BoolRND() )
+                FVManager.I().Silvio.Corruption != Dealer.PoliceChiefCorruption.NONE && BoolRND() )
             {
                 OutVar.PressSilvioQuestions = 1;
             }
-            else if( OutVar.PressSplatterQuestions == 0 && FVManager.I().Splatter.FixMatchDealResult != FifaPresident.FixedMatchResult.NONE )
+            else if( OutVar.PressSplatterQuestions == 0 && FVManager.I().Splatter.FixedMatchOutcome != FifaPresident.FixedMatchResult.NONE )
             {
                 OutVar.PressSplatterQuestions = 1;
             }

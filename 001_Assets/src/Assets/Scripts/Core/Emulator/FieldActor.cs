@@ -2,7 +2,7 @@ using DG.DeExtensions;
 using DG.DeInspektor.Attributes;
 using DG.Tweening;
 using DG.Tweening.Core;
-using OL.TT;
+using static OL.TT;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -31,6 +31,7 @@ namespace FootballDrama
 
         public static List<List<ClubInstance.ClubName[]>> Setup10Teams()
         {
+            lastAtWeekSeen = -1;
             FVManager.I().LeagueTeams = new List<ClubInstance.ClubName>();
             FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Calchester_Assembled);
             FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Barcina_Carthaginiensis);

@@ -244,7 +244,7 @@ namespace FootballDrama
             #endregion
             #region Emulator Animation
 
-            if (me.EmulatorAnimation != EmulatorAnimType.None)
+            if (me.EmulatorAnimation != EmulatorConfiguration.ActionGroup.None)
             {
                 DOVirtual.DelayedCall(TheMatch.I.Config.EmulatorDescriptionPostPause, () =>
                 {

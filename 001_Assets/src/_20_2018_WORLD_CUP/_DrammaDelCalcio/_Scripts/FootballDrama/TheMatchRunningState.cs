@@ -295,7 +295,7 @@ namespace FootballDrama
 				enterFieldEvent.EmulatorHasTunnel = true;
 				enterFieldEvent.EmulatorAnimationCloseByHand = true;
 
-				if (FVState.ShowTutorials == FVState.TutorialState.SHOWING /* first match with card suggestion */ && !FVManager.I().MatchJumpToMatch)
+				if (FVState.ShowTutorials == FVState.TutorialState.TO_BE_SHOWN /* first match with card suggestion */ && !FVManager.I().MatchJumpToMatch)
 					enterFieldEvent.CallbackOnDisplay = () => TutorialController.I.NextOrClose();
 				else
 				{

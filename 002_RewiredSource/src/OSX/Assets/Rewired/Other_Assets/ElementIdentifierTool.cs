@@ -90,7 +90,7 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 				for(int j = 0; j < stick.axisCount; j++)
 					AddToGui(stickAxisPrefix + "Other " + j, stick.axisValues[j] );
 
-				var stickHatPrefix = stickIdentifier + "Hat ";
+				var stickHatPrefix = stickIdentifier + " Hat ";
 				for(int j = 0; j < stick.buttonCount; j++)
 					AddToGui(stickHatPrefix + j, stick.buttonValues[j] );
 			}

@@ -336,7 +336,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
             for (int m = 0; m < match.ElementCount; m++)
             {
                 HidElement element = match.Elements[m];
-                if (element.Usage.UsagePage != page || element.Usage.UsageId != usage) continue;
+                if (element.Usage.UsagePage != page || element.Usage.Usage != usage) continue;
 
                 HidDevice2 logicalDevice = HidDevice2.Create(ptr, m);
                 if (logicalDevice == null) continue;

@@ -143,7 +143,7 @@ namespace FootballDrama {
 			else {
 				ChangeColors(SouthStand, OppColorForArea, OppColorForStand, SouthStandChoir);
 				ChangeColors(NorthStand, CalcColorForArea, CalcColorForStand, NorthStandChoir);
-				if (FVManager.I().IsHDVersion && RS.CurrentPeriod == TheMatchRunningState.Period.FIRSTHALF) {
+				if (FVManager.I().IsHDVersion && RS.CurrentPeriod == TheMatchRunningState.Period.FIRST_HALF) {
 					var position1 = LeftSide.position;
 					position1.x *= -TheMatch.I.Config.TeamSwitchColumnX();
 					LeftSide.position = position1;

@@ -104,7 +104,7 @@ namespace FootballDrama
 
             if (FVManager.I().IsHDVersion)
             {
-                if (TheMatch.I.RS.CurrentMatch.Home().ID == ClubInstance.ClubName.Calcester)
+                if (TheMatch.I.RS.CurrentMatch.Home().ID == ClubInstance.ClubName.Calchester_Assembled)
                 {
                     TopCodeCalc.text = TheMatch.I.RS.CurrentMatch.Home().Code ?? "";
                     TopScoreCalc.text = "<color=\"white\">" + "0" + "</color>";
@@ -210,7 +210,7 @@ namespace FootballDrama
             IntroVisitors.overrideSprite = rs.CurrentMatch.Visitors().GetConfig().Logo;
             IntroHome.overrideSprite = rs.CurrentMatch.Home().GetConfig().Logo;
 
-            if (rs.CurrentMatch.Home().ID == ClubInstance.ClubName.Calcester)
+            if (rs.CurrentMatch.Home().ID == ClubInstance.ClubName.Calchester_Assembled)
             {
                 IntroHomePin.color = ui.PaleReddish;
                 IntroVisitorsPin.color = ui.Blueish;
@@ -296,7 +296,7 @@ namespace FootballDrama
         {
             if (FVManager.I().IsHDVersion)
             {
-                if (TheMatch.I.RS.CurrentMatch.Home().ID == ClubInstance.ClubName.Calcester)
+                if (TheMatch.I.RS.CurrentMatch.Home().ID == ClubInstance.ClubName.Calchester_Assembled)
                 {
                     TopCodeCalc.text = TheMatch.I.RS.CurrentMatch.Home().Code ?? "";
                     TopScoreCalc.text = $"<color=\"white\">{me.HomeScore}</color>";
@@ -547,7 +547,7 @@ namespace FootballDrama
 
         public void CloseMatchMessage()
         {
-            this.MatchMessageWriter.CloseMatchMessage();
+            MatchMessageWriter.I.CloseMatchMessage();
             SettingsManager.I.ThreeDObjectsInInnerSpace();
         }
 

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace FootballDrama
+{
+    public static partial class Scenes
+    {
+        public static void PostMatch()
+        {
+            Transform canvas = Canvas("PostMatchCanvas");
+            Component<FVSceneManager>(canvas, "FVSceneManager");
+            PostMatchSceneManager postMatch = Component<PostMatchSceneManager>(canvas, "PostMatchSceneManager");
+            postMatch.Title = Text(canvas, "Title");
+            postMatch.ScoreText = Text(canvas, "Score");
+            AddResultsAndStandings(canvas, null);
+            postMatch.ContinueButton = Button(canvas, "Continue", "", postMatch.Continue);
+            postMatch.ContinueText = Label(postMatch.ContinueButton);
+            GoLive();
+        }
+    }
+}

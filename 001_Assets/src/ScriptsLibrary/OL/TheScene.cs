@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace OL
+{
+    public abstract class TheScene : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using FootballDrama;
+using InputManager;
+using MacFrameworks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The start: the engine's part of the host. Runs the game from its project root on the simulated clock, reads one
+/// command a line (a key, a virtual-gamepad control, wait) and prints what the player sees change.
+/// </summary>
+static class Program
+{
+    const float Frame = 1f / 30f;
+    const float AfterCommand = 0.5f;
+
+    static string scene;
+    static string focus;
+    static List<string> texts = new List<string>();
+    static uint pad;
+
+    static int Main(string[] args)
+    {
+        string root = ProjectRoot();
+        Directory.SetCurrentDirectory(root);
+        Engine.ProjectRoot = root;
+        Application.persistentDataPath = args.Length > 1 && args[0] == "--save"
+            ? Path.GetFullPath(args[1])
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FootballDrama");
+        Directory.CreateDirectory(Application.persistentDataPath);
+        MacFrameworksLibrary.MapFrameworkPaths(Assembly.Load("Rewired_OSX"));
+        Debug.unityLogger.logEnabled = Environment.GetEnvironmentVariable("FOOTBALL_DRAMA_LOG") == "1";
+
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("Intro");
+        Engine.Run(1f, Frame);
+        PrintChanges();
+
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                continue;
+            Console.WriteLine("> " + line);
+            try
+            {
+                Command(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            {
+                Console.WriteLine("? " + e.Message);
+            }
+            PrintChanges();
+        }
+        if (Engine.QuitRequested)
+            Console.WriteLine("The game quit.");
+        return 0;
+    }
+
+    static void Command(string[] words)
+    {
+        switch (words[0])
+        {
+            case "wait":
+                Engine.Run(Number(words[1]), Frame);
+                return;
+            case "pad":
+                Pad(words);
+                Engine.Run(AfterCommand, Frame);
+                return;
+            default:
+                Input.SetKey(words[0], true);
+                Engine.Frame(Frame);
+                Engine.Frame(Frame);
+                Input.SetKey(words[0], false);
+                Engine.Run(AfterCommand, Frame);
+                return;
+        }
+    }
+
+    /// <summary>pad plug | unplug | button N [0|1] | axis N VALUE | hat DIRECTION (0 up .. 7, -1 centred); without a value, a tap</summary>
+    static void Pad(string[] words)
+    {
+        switch (words[1])
+        {
+            case "plug":
+                pad = VirtualGamepad.PlugIn();
+                return;
+            case "unplug":
+                VirtualGamepad.Unplug(pad);
+                pad = 0;
+                return;
+        }
+        if (pad == 0)
+            pad = VirtualGamepad.PlugIn();
+        int index = (int)Number(words[2]);
+        switch (words[1])
+        {
+            case "button":
+                if (words.Length > 3)
+                    VirtualGamepad.SetButton(pad, index, Number(words[3]) != 0);
+                else
+                    Tap(() => VirtualGamepad.SetButton(pad, index, true), () => VirtualGamepad.SetButton(pad, index, false));
+                return;
+            case "axis":
+                float value = Number(words[3]);
+                Tap(() => VirtualGamepad.SetAxis(pad, index, value), () => VirtualGamepad.SetAxis(pad, index, 0));
+                return;
+            case "hat":
+                Tap(() => VirtualGamepad.SetHat(pad, index), () => VirtualGamepad.SetHat(pad, -1));
+                return;
+        }
+        throw new ArgumentException("pad plug|unplug|button N [0|1]|axis N VALUE|hat DIRECTION");
+    }
+
+    static void Tap(Func<bool> down, Func<bool> up)
+    {
+        down();
+        Engine.Frame(Frame);
+        Engine.Frame(Frame);
+        Engine.Frame(Frame);
+        up();
+    }
+
+    static float Number(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    static void PrintChanges()
+    {
+        string nowScene = SceneManager.GetActiveScene().name;
+        if (nowScene != scene)
+        {
+            scene = nowScene;
+            Console.WriteLine("== " + scene);
+        }
+        List<string> now = VisibleTexts();
+        foreach (string text in texts)
+        {
+            if (!now.Contains(text))
+                Console.WriteLine("  - " + text);
+        }
+        foreach (string text in now)
+        {
+            if (!texts.Contains(text))
+                Console.WriteLine("  + " + text);
+        }
+        texts = now;
+        Transform focused = InputCollectRemapRaise.I != null ? InputCollectRemapRaise.I.GetFocused() : null;
+        string nowFocus = focused != null ? focused.name : null;
+        if (nowFocus != focus)
+        {
+            focus = nowFocus;
+            if (focus != null)
+                Console.WriteLine("  [" + focus + "]");
+        }
+    }
+
+    /// <summary>The texts a player sees: active, not empty, not under a transparent canvas group</summary>
+    static List<string> VisibleTexts()
+    {
+        List<string> visible = new List<string>();
+        foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+        {
+            if (!text.isActiveAndEnabled || string.IsNullOrWhiteSpace(text.text))
+                continue;
+            bool hidden = false;
+            for (Transform t = text.transform; t != null && !hidden; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                hidden = group != null && group.alpha <= 0.001f;
+            }
+            if (!hidden)
+                visible.Add(text.text.Replace("\n", " / "));
+        }
+        return visible;
+    }
+
+    static string ProjectRoot()
+    {
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+        {
+            for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+            {
+                string candidate = Path.Combine(dir.FullName, "001_Assets", "src");
+                if (Directory.Exists(Path.Combine(candidate, "Assets", "Resources")))
+                    return candidate;
+            }
+        }
+        throw new DirectoryNotFoundException("001_Assets/src (the game's project root) not found above " + Directory.GetCurrentDirectory());
+    }
+}
