@@ -57,10 +57,10 @@ namespace FootballDrama
         
         public void TranslateFreeLabels()
         {
-            NewGameSingle.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("NEW_GAME");
-            BuyFull.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("BUY_FULL");
-            LearnMore.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("LEARN_MORE_FULL");
-            JustSingle.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("JUST_SINGLE");
+            NewGameSingle.GetComponentInChildren<TextMeshProUGUI>(true).text = I18n.T("NEW_GAME");
+            BuyFull.GetComponentInChildren<TextMeshProUGUI>(true).text = I18n.T("BUY_FULL");
+            LearnMore.GetComponentInChildren<TextMeshProUGUI>(true).text = I18n.T("LEARN_MORE_FULL");
+            JustSingle.GetComponentInChildren<TextMeshProUGUI>(true).text = I18n.T("JUST_SINGLE");
         }
         void Update()
         {

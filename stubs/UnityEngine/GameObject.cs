@@ -60,6 +60,7 @@ namespace UnityEngine
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = (Component)Activator.CreateInstance(componentType, true);
+            Serializer.FillNulls(c);
             Attach(c);
             if (c is MonoBehaviour mb && activeInHierarchy) Engine.BecomeLive(mb);
             return c;

@@ -101,6 +101,29 @@ namespace UnityEngine
         static bool Composite(Type t) => !t.IsPrimitive && !t.IsAbstract && !t.IsArray && (t.Attributes & TypeAttributes.Serializable) != 0
             && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t);
 
+        /// <summary>As Unity's serializer leaves them: no serialized string, list, array or [Serializable] object is null.</summary>
+        internal static void FillNulls(object obj, int depth = 0)
+        {
+            if (depth > 10) return;
+            foreach (FieldInfo f in Fields(obj.GetType()))
+            {
+                Type t = f.FieldType;
+                if (typeof(Object).IsAssignableFrom(t) || t.IsValueType && Simple(t)) continue;
+                object v = f.GetValue(obj);
+                if (v == null)
+                {
+                    Type e = ElementType(t);
+                    v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(e, 0) : Create(t);
+                    f.SetValue(obj, v);
+                }
+                if (Composite(t))
+                {
+                    FillNulls(v, depth + 1);
+                    if (t.IsValueType) f.SetValue(obj, v);
+                }
+            }
+        }
+
         #region writing
         internal static void WriteObject(Utf8JsonWriter w, object obj, int depth)
         {

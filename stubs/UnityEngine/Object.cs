@@ -71,6 +71,7 @@ namespace UnityEngine
             {
                 var copy = (Object)Serializer.Create(original.GetType());
                 CopyFields(original, copy, new Dictionary<Object, Object>(), 0);
+                Serializer.FillNulls(copy);
                 copy.name = original.name + "(Clone)";
                 if (copy is ScriptableObject so) Engine.AddScriptableObject(so);
                 return copy;
@@ -79,7 +80,11 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject root = CreateTree(srcGo, map);
             foreach (var pair in map)
-                if (pair.Key is Component c) CopyFields(c, pair.Value, map, 0);
+                if (pair.Key is Component c)
+                {
+                    CopyFields(c, pair.Value, map, 0);
+                    Serializer.FillNulls(pair.Value);
+                }
             root.name = srcGo.name + "(Clone)";
             Transform t = root.transform, s = srcGo.transform;
             if (parent == null || !worldPositionStays)
@@ -180,6 +185,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serializer.FillNulls(so);
             Engine.AddScriptableObject(so);
             return so;
         }

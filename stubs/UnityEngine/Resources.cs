@@ -128,6 +128,7 @@ namespace UnityEngine
             so.m_ResourcePath = ResourcePath(file);
             cache[file] = so;
             Serializer.ReadObject(doc.RootElement, so);
+            Serializer.FillNulls(so);
             Engine.AddScriptableObject(so);
             return so;
         }

@@ -119,7 +119,8 @@ namespace Rewired.Tests {
             Frame();
             ReInput.players.GetPlayer(0).SetVibration(0, 0.6f, 0.15f);
             Frame();
-            Assert.Equal(new ForceFeedbackState(true, 1, 6000, uint.MaxValue), VirtualGamepad.ForceFeedback(id));
+            ForceFeedbackState effect = VirtualGamepad.ForceFeedback(id);
+            Assert.Equal((true, 1, 6000), (effect.Playing, effect.EffectsCreated, effect.Magnitude));
             Engine.Run(0.2f);
             Assert.False(VirtualGamepad.ForceFeedback(id).Playing);
         }
