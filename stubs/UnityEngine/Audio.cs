@@ -8,13 +8,12 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         internal AudioClip() { }
-        public int samples { get; private set; }
-        public int frequency { get; private set; } = 44100;
-        public int channels { get; private set; } = 2;
+        int samples, frequency = 44100;
+        /// <summary>Seconds; a blank clip is 0 long.</summary>
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            => new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     public class AudioSource : Behaviour

@@ -52,7 +52,7 @@ namespace UnityEngine
                 Broadcast(Message.LateUpdate);
                 Coroutine.RunEndOfFrame();
                 RunDestroyQueue();
-                SceneManager.RunPendingLoad();
+                if (SceneManager.RunPendingLoad()) RunDestroyQueue();
             }
             finally { inFrame = false; }
         }

@@ -31,7 +31,16 @@ namespace UnityEngine
         public bool CompareTag(string tag) => this.tag == tag;
 
         public bool activeSelf => m_Active;
-        public bool activeInHierarchy => m_Active && !m_Destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_Destroyed) return false;
+                for (Transform t = transform; t is not null; t = t.m_Parent)
+                    if (!t.m_GameObject.m_Active) return false;
+                return true;
+            }
+        }
 
         public void SetActive(bool value)
         {

@@ -41,9 +41,10 @@ namespace UnityEngine.SceneManagement
             pending = sceneName;
         }
 
-        internal static void RunPendingLoad()
+        /// <summary>Carries out a pending LoadScene; false if there was none.</summary>
+        internal static bool RunPendingLoad()
         {
-            if (pending == null) return;
+            if (pending == null) return false;
             string name = pending;
             pending = null;
             foreach (GameObject go in Engine.GameObjects.Where(g => g.transform.parent == null && !g.m_DontDestroy).ToArray())
@@ -56,7 +57,12 @@ namespace UnityEngine.SceneManagement
                 active = new Scene(name);
                 hold.Dispose();
             }
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+            foreach (UnityAction<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? Array.Empty<Delegate>())
+            {
+                try { handler(active, LoadSceneMode.Single); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            return true;
         }
 
         internal static void Reset()

@@ -128,6 +128,7 @@ namespace UnityEngine.UI
         bool m_Interactable = true;
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public Graphic targetGraphic { get; set; }
         public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
     }
 

@@ -35,6 +35,11 @@ namespace FootballDrama
             emulator.ShakeXAmplitude = 0.3f;
             emulator.ShakeYAmplitude = 0.3f;
             emulator.ShakeTimes = 10;
+            emulator.Announcements = Child(emulator.transform, "Announcements");
+            emulator.AnnouncementText = Component<TextMeshPro>(emulator.Announcements, "AnnouncementText");
+            Transform goalLabel = Child(emulator.transform, "EffectGoalLabel");
+            Set(emulator, "EffectGoalLabel", goalLabel);
+            Set(emulator, "EffectGoalLabelText", Component<TextMeshPro>(goalLabel, "Text"));
             MatchFill(emulator);
             emulator.EmulatorCamera.gameObject.SetActive(false);
             WeatherManager weather = Component<WeatherManager>(world, "WeatherManager");
@@ -59,7 +64,15 @@ namespace FootballDrama
             Component<ParticleSystem>(ui.CalcBadgeHasControl.transform, "Particles");
             ui.OpponentBadgeHasControl = Image(hud, "OpponentBadgeHasControl");
             Component<ParticleSystem>(ui.OpponentBadgeHasControl.transform, "Particles");
-            ui.InfoOK = Panel(ui.transform, "InfoOK", 0);
+            ui.MatchInfoPanel = Panel(canvas, "MatchInfoPanel");
+            Transform info = ui.MatchInfoPanel.transform;
+            foreach (string text in new[] { "InfoTitle", "InfoTitleWeek", "AtWeek", "CoverCoachState", "InfoText", "InfoTextHDHome", "InfoTextHDVisitors" })
+                Set(ui, text, Text(info, text));
+            foreach (string image in new[] { "IntroHome", "IntroVisitors", "IntroHomePin", "IntroVisitorsPin" })
+                Set(ui, image, Image(info, image));
+            ui.CoverIntro = Panel(canvas, "CoverIntro", 0);
+            ui.CoverTitleWeek = Text(ui.CoverIntro.transform, "CoverTitleWeek");
+            ui.InfoOK = Panel(info, "InfoOK", 0);
             UIButtonDefault infoOk = Button(ui.InfoOK.transform, "Start", "", ui.CloseInfo);
             ui.InfoOKText = Label(infoOk);
             ui.EmulatorCover = Panel(hud, "EmulatorCover", 0);
@@ -68,7 +81,7 @@ namespace FootballDrama
             UIButtonDefault commentary = Button(hud, "Commentary", "", ui.EndType);
             ui.CommentingBackground = commentary.gameObject.AddComponent<Image>();
             ui.InfoPitchText = Label(commentary);
-            MatchFill(ui);
+            MatchFill(ui, hud);
             ui.CoverIntro.gameObject.SetActive(false);
             ui.SecondHalfWarning.gameObject.SetActive(false);
             ui.BottomCommenters.gameObject.SetActive(false);
@@ -93,16 +106,17 @@ namespace FootballDrama
 
             // team info
             TeamInfoManager teamInfo = Component<TeamInfoManager>(managers, "TeamInfoManager");
-            MatchFill(teamInfo);
+            CanvasGroup teamInfoPanel = Panel(canvas, "TeamInfoPanel", 0);
+            Set(teamInfo, "TeamInfoPanel", teamInfoPanel);
+            MatchFill(teamInfo, teamInfoPanel.transform);
             input.RedTeamBtnAction = Button(hud, "CalcInfo", "", input.PushBtnTeam, teamInfo.OpenCalcInfo);
             input.BlueTeamBtnAction = Button(hud, "OppInfo", "", input.PushBtnTeam, teamInfo.OpenOppInfo);
-            input.CloseTeamBtn = Button(teamInfo.transform.Find("TeamInfoPanel"), "Close", "X", teamInfo.CloseTeamInfo, input.PushBtnCloseTeam);
-            CanvasGroup teamInfoPanel = teamInfo.transform.Find("TeamInfoPanel").GetComponent<CanvasGroup>();
-            teamInfoPanel.alpha = 0;
+            input.CloseTeamBtn = Button(teamInfoPanel.transform, "Close", "X", teamInfo.CloseTeamInfo, input.PushBtnCloseTeam);
             teamInfoPanel.gameObject.SetActive(false);
 
             MatchMessageWriter message = Component<MatchMessageWriter>(managers, "MatchMessageWriter");
-            MatchFill(message);
+            message.MatchMessagePanel = Panel(canvas, "MatchMessage", 0);
+            MatchFill(message, message.MatchMessagePanel.transform);
             input.CloseHalfTime = Button(message.MatchMessagePanel.transform, "Close", "", ui.CloseMatchMessage).transform;
             MatchSceneTester tester = Component<MatchSceneTester>(managers, "MatchSceneTester");
             MatchFill(tester);
@@ -201,8 +215,7 @@ namespace FootballDrama
         static Button MatchPlayCard(Transform managers, Transform prefabs, Transform hud, MatchReportInput input)
         {
             PlayCard play = Component<PlayCard>(managers, "PlayCard");
-            CanvasGroup container = Panel(hud, "CardsContainer", 0);
-            container.gameObject.SetActive(false);
+            CanvasGroup container = Panel(managers, "CardsContainer", 0);
             play.CardsContainer = container;
             CanvasGroup special = Panel(container.transform, "SpecialCardsContainer");
             Set(play, "SpecialCardsContainer", special);
@@ -231,7 +244,7 @@ namespace FootballDrama
                 Set(play, "Drawn" + drawnRow + "Image", Image(drawn.transform, drawnRow + "Image"));
                 Set(play, "Drawn" + drawnRow + "Label", Text(drawn.transform, drawnRow + "Label"));
             }
-            MatchFill(play);
+            MatchFill(play, container.transform);
             input.CardBtnAction = Button(hud, "Card", "", input.PushBtnDeck, play.ShowSpecialCards);
             return input.CardBtnAction;
         }
@@ -426,10 +439,10 @@ namespace FootballDrama
             training.CloseBtn = Button(training.Intro.transform, "Close", "OK", training.CloseInfo).transform;
             training.ChoicesPanel = Rect(Child(panel, "Choices"));
             training.Title = Text(training.ChoicesPanel, "Title");
-            training.TrainingPanelRoot = Component<UICardRoller>(training.ChoicesPanel, "Cards");
+            training.UIManager = Component<UICardRoller>(training.ChoicesPanel, "Cards");
+            training.TrainingPanelRoot = Component<UICardRoller>(training.ChoicesPanel, "CardsFrame");
             training.TrainingPanelRoot.gameObject.SetActive(false);
-            training.UIManager = training.TrainingPanelRoot;
-            input.CardRoller = training.TrainingPanelRoot;
+            input.CardRoller = training.UIManager;
 
             Transform option = Child(prefabs, "TrainingType");
             Text(option, "Description");
@@ -482,7 +495,8 @@ namespace FootballDrama
         static void MatchTutorial(Transform managers)
         {
             TutorialController tutorial = Component<TutorialController>(managers, "TutorialController");
-            Transform root = Panel(managers, "TutorialRoot").transform;
+            Transform holder = Child(managers, "Tutorial");
+            Transform root = Panel(holder, "TutorialRoot").transform;
             Set(tutorial, "Root", root.GetComponent<CanvasGroup>());
             Set(tutorial, "Title", Text(root, "Title"));
             CanvasGroup button = Panel(root, "Button");
@@ -510,9 +524,15 @@ namespace FootballDrama
                 Set(tutorial, tip + "ContainerContents", Panel(container.transform, "Contents", 0));
                 Set(tutorial, tip + "ContainerCat", Image(container.transform, "Cat"));
                 Button(container.transform, "Close", "OK", tip == "Late" ? (UnityEngine.Events.UnityAction) tutorial.CloseLateFeedback : tutorial.CloseVuvuzelasFeedback);
+                if (tip == "Late")
+                {
+                    Set(tutorial, "LateCards", Panel(container.transform, "LateCards"));
+                    Set(tutorial, "LateCardsText", Text(container.transform, "LateCardsText"));
+                }
+                else
+                    Set(tutorial, "VuvuzelasText", Text(container.transform, "VuvuzelasText"));
             }
-            Set(tutorial, "VuvuzelasText", Text(managers, "VuvuzelasText"));
-            MatchFill(tutorial);
+            MatchFill(tutorial, holder);
         }
 
         #endregion
@@ -553,7 +573,7 @@ namespace FootballDrama
         /// Gives every engine component a behaviour references and that is still empty its own child object, named after
         /// the field: the scene's plain texts, images, panels and effects.
         /// </summary>
-        static void MatchFill(Component owner)
+        static void MatchFill(Component owner, Transform under = null)
         {
             for (System.Type type = owner.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
             {
@@ -563,7 +583,7 @@ namespace FootballDrama
                     if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) continue;
                     if (!typeof(Component).IsAssignableFrom(field.FieldType) || !(space.StartsWith("UnityEngine") || space == "TMPro")) continue;
                     if (field.GetValue(owner) as Object != null) continue;
-                    Transform child = Child(owner.transform, field.Name);
+                    Transform child = Child(under != null ? under : owner.transform, field.Name);
                     field.SetValue(owner, typeof(Transform).IsAssignableFrom(field.FieldType) ? child : child.gameObject.AddComponent(field.FieldType));
                 }
             }

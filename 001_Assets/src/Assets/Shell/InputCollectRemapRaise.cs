@@ -198,7 +198,7 @@ namespace InputManager
 
         /// <summary>
         /// Follows the selectables' navigation map: the one it names in that direction, else (unless the map is explicit)
-        /// the next of the selectables beside the focused one. With nothing focused, the scene's default gets the focus.
+        /// the next of the selectables in the focused one's panel. With nothing focused, the scene's default gets the focus.
         /// </summary>
         void MoveFocus(int direction, bool horizontal, bool loop, bool allowNotInteractable)
         {
@@ -236,8 +236,11 @@ namespace InputManager
                 return mapped.gameObject.activeInHierarchy ? mapped : null;
             if (nav.mode == Navigation.Mode.Explicit)
                 return null;
+            Transform panel = from.transform.parent;
+            while (panel.parent != null && panel.GetComponent<CanvasGroup>() == null)
+                panel = panel.parent;
             List<Selectable> group = new List<Selectable>();
-            foreach (Selectable s in from.transform.parent.GetComponentsInChildren<Selectable>())
+            foreach (Selectable s in panel.GetComponentsInChildren<Selectable>())
             {
                 if (s == from || s.gameObject.activeInHierarchy)
                     group.Add(s);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using OL;
 using TMPro;
 using UnityEngine;
@@ -10,7 +9,7 @@ namespace FootballDrama
 {
     /// <summary>
     /// The story state: the championship's weeks (each opens its results), Rocco's state, his cards and items.
-    /// Shown on Continue and, when a step asks it (ShowIntro), at the start of the next scene.
+    /// Shown on Continue; when the step asks it first (ShowStateBefore), Continue sets ShowIntro for the Dialogues scene to show it.
     /// </summary>
     public class StoryStateManager : MonoBehaviour
     {
@@ -41,15 +40,6 @@ namespace FootballDrama
             I = this;
             StoryStatePanel.alpha = 0;
             StoryStatePanel.gameObject.SetActive(false);
-        }
-
-        void Start()
-        {
-            if (ShowIntro)
-            {
-                ShowIntro = false;
-                DOVirtual.DelayedCall(0.5f, () => ShowStoryState(true, null));
-            }
         }
 
         public void Translate()
@@ -87,7 +77,7 @@ namespace FootballDrama
                 for (int i = 0; i < weekButtons.childCount; i++)
                 {
                     Transform week = weekButtons.GetChild(i);
-                    week.GetComponentInChildren<TextMeshProUGUI>().text = (i + 1).ToString();
+                    week.GetComponentInChildren<TextMeshProUGUI>(true).text = (i + 1).ToString();
                     week.GetComponent<Image>().color = i + 1 == fvm.AtChampionshipWeek ? fvm.UISettings.Yellow : Color.white;
                 }
                 Weeks.SetActiveWeekButton(weekButtons.GetChild(Mathf.Clamp(fvm.AtChampionshipWeek, 1, weekButtons.childCount) - 1).GetComponent<Button>());
@@ -129,7 +119,7 @@ namespace FootballDrama
             Button entry = Instantiate(EntryPrefab, root);
             entry.name = entryName;
             entry.gameObject.SetActive(true);
-            entry.GetComponentInChildren<TextMeshProUGUI>().text = label;
+            entry.GetComponentInChildren<TextMeshProUGUI>(true).text = label;
             return entry;
         }
     }

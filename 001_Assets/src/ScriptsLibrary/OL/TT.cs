@@ -3,12 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using DG.DeAudio;
 using DG.Debugging;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 
 namespace OL
 {
@@ -220,15 +222,17 @@ namespace OL
             MakeButtonSafe(1000f);
         }
 
-        /// Blocks the UI events for the given milliseconds, against double clicks.
+        /// Makes the selected (just clicked) button not interactable for the given milliseconds, against double clicks.
         public static void MakeButtonSafe(float milliseconds)
         {
             var eventSystem = EventSystem.current;
-            if (eventSystem == null) return;
-            eventSystem.enabled = false;
+            var selected = eventSystem != null ? eventSystem.currentSelectedGameObject : null;
+            var button = selected != null ? selected.GetComponent<Selectable>() : null;
+            if (button == null || !button.interactable) return;
+            button.interactable = false;
             DOVirtual.DelayedCall(milliseconds / 1000f, () =>
             {
-                if (eventSystem != null) eventSystem.enabled = true;
+                if (button != null) button.interactable = true;
             });
         }
 
@@ -242,17 +246,8 @@ namespace OL
             canvas.gameObject.SetActive(true);
             var tween = canvas.DOFade(to, duration).OnComplete(() =>
             {
-                if (!alsoFadeOut)
-                {
-                    callback?.Invoke();
-                    return;
-                }
-                var stayTween = DOVirtual.DelayedCall(stay, () =>
-                {
-                    var outTween = canvas.DOFade(0, fadeOutDuration).OnComplete(() => callback?.Invoke());
-                    if (id != null) outTween.SetId(id);
-                }, false);
-                if (id != null) stayTween.SetId(id);
+                if (!alsoFadeOut) callback?.Invoke();
+                else DOVirtual.DelayedCall(stay, () => FadeOut(canvas, fadeOutDuration, callback), false);
             });
             if (id != null) tween.SetId(id);
         }
@@ -373,6 +368,7 @@ namespace OL
             {
                 if (config.textComponent == null) return;
                 config.textComponent.text = value + config.numberpostfix;
+                if (config.feedback != null) DeAudioManager.Play(new DeAudioClipData { groupId = DeAudioGroupId.UI, clip = config.feedback });
                 if (value == config.end)
                 {
                     config.callback?.Invoke();

@@ -45,8 +45,6 @@ namespace FootballDrama
                 CurrentDialogue.OnNodeReached -= NodeReached;
                 CurrentDialogue.OnEnd -= DialogueEnded;
             }
-            if (I == this)
-                I = null;
         }
 
         public void NextStep()

@@ -16,12 +16,6 @@ namespace FootballDrama
             I = this;
         }
 
-        void OnDestroy()
-        {
-            if (I == this)
-                I = null;
-        }
-
         public void Open(Dialogue dialogue)
         {
             UI = FVManager.I().UISettings;
