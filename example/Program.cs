@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using FootballDrama;
 using InputManager;
 using MacFrameworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// The start: the engine's part of the host. Runs the game from its project root on the simulated clock, reads one
@@ -16,7 +18,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 static class Program
 {
-    const float Frame = 1f / 30f;
+    const float FrameTime = 1f / 30f;
     const float AfterCommand = 0.5f;
 
     static string scene;
@@ -38,7 +40,7 @@ static class Program
 
         Scenes.RegisterAll();
         SceneManager.LoadScene("Intro");
-        Engine.Run(1f, Frame);
+        Run(1f);
         PrintChanges();
 
         string line;
@@ -68,18 +70,18 @@ static class Program
         switch (words[0])
         {
             case "wait":
-                Engine.Run(Number(words[1]), Frame);
+                Run(Number(words[1]));
                 return;
             case "pad":
                 Pad(words);
-                Engine.Run(AfterCommand, Frame);
+                Run(AfterCommand);
                 return;
             default:
                 Input.SetKey(words[0], true);
-                Engine.Frame(Frame);
-                Engine.Frame(Frame);
+                Frame();
+                Frame();
                 Input.SetKey(words[0], false);
-                Engine.Run(AfterCommand, Frame);
+                Run(AfterCommand);
                 return;
         }
     }
@@ -122,10 +124,24 @@ static class Program
     static void Tap(Func<bool> down, Func<bool> up)
     {
         down();
-        Engine.Frame(Frame);
-        Engine.Frame(Frame);
-        Engine.Frame(Frame);
+        Frame();
+        Frame();
+        Frame();
         up();
+    }
+
+    /// <summary>One frame; first the run loop is pumped, as a macOS player's main thread does (the gamepad's callbacks)</summary>
+    static void Frame()
+    {
+        VirtualGamepad.Pump();
+        Engine.Frame(FrameTime);
+    }
+
+    static void Run(float seconds)
+    {
+        float until = Time.unscaledTime + seconds - 1e-4f;
+        while (!Engine.QuitRequested && Time.unscaledTime < until)
+            Frame();
     }
 
     static float Number(string word)
@@ -163,13 +179,14 @@ static class Program
         }
     }
 
-    /// <summary>The texts a player sees: active, not empty, not under a transparent canvas group</summary>
+    /// <summary>The texts a player sees: active, not empty, not under a transparent canvas group; rich-text tags are not shown</summary>
     static List<string> VisibleTexts()
     {
         List<string> visible = new List<string>();
-        foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+        foreach (MaskableGraphic text in UnityEngine.Object.FindObjectsOfType<MaskableGraphic>())
         {
-            if (!text.isActiveAndEnabled || string.IsNullOrWhiteSpace(text.text))
+            string content = text is TMP_Text tmp ? tmp.text : text is Text legacy ? legacy.text : null;
+            if (content == null || !text.isActiveAndEnabled)
                 continue;
             bool hidden = false;
             for (Transform t = text.transform; t != null && !hidden; t = t.parent)
@@ -177,8 +194,9 @@ static class Program
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
                 hidden = group != null && group.alpha <= 0.001f;
             }
-            if (!hidden)
-                visible.Add(text.text.Replace("\n", " / "));
+            string shown = Regex.Replace(content, "<[^>]+>", "").Replace("\n", " / ");
+            if (!hidden && shown.Trim().Length > 0)
+                visible.Add(shown);
         }
         return visible;
     }

@@ -1,4 +1,8 @@
 // Stand-in for Demigiant's Outspoken (DG.Outspoken): a dialogue of statement and choice nodes, run node by node.
+// A dialogue is a Resources .asset: {"m_Script": "Dialogue", "title", "projectPath", "localVars": {"ids", "values"}, "nodes": [...]};
+// a node: {"id" (1..; the first listed starts), "type": "Statement"|"Choice", "actor" (name), "text": [one per project language],
+// "set": actions run when reached, "branches": [{"cond", "next"}] (first true wins), "next" (0 = end),
+// "options": [{"text", "cond" (shown if true), "set" (run when picked), "next"}]}. Texts show "{Var}" as the variable's value.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

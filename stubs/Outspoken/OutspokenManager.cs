@@ -1,4 +1,6 @@
 // Stand-in for Demigiant's Outspoken (DG.Outspoken): the project (actors, global variables, languages), its variables and their save data.
+// The project is a JSON TextAsset: {"languages": ["English", ...], "actors": [{"name", "color", "secondaryColor", "portraitSprite",
+// "portraits": [{"mood", "sprite"}]}], "globalVars": [{"id", "value"}]}; values are kept as text and read typed.
 using System;
 using System.Collections;
 using System.Collections.Generic;

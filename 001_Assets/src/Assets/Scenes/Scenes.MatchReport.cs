@@ -129,7 +129,6 @@ namespace FootballDrama
             MatchTutorial(managers);
 
             // the pad's map over the scene's buttons
-            input.CloseInfoPanel = infoOk.transform;
             input.ControlBtnAction = buttons.Control;
             input.RiskBtnAction = buttons.Risk;
             input.DetailBtnAction = buttons.Detail;
@@ -408,9 +407,10 @@ namespace FootballDrama
             deck.PickedPanel = Panel(deckPanel, "Picked", 0);
             deck.Title = Text(deck.PickedPanel.transform, "Title");
             deck.CardRows = new RectTransform[5];
+            Transform pickedRows = Child(deckPanel, "PickedRows");
             for (int i = 0; i < 5; i++)
             {
-                Transform row = Child(deck.PickedPanel.transform, "Row" + i);
+                Transform row = Child(pickedRows, "Row" + i);
                 CanvasGroup line = Panel(row, "Line", 0);
                 line.gameObject.tag = "CardLayoutLine";
                 Text(line.transform, "Name");
@@ -437,6 +437,7 @@ namespace FootballDrama
             training.IntroText = Text(training.Intro.transform, "IntroText");
             training.IntroAthleticCondition = Text(training.Intro.transform, "AthleticCondition");
             training.CloseBtn = Button(training.Intro.transform, "Close", "OK", training.CloseInfo).transform;
+            input.CloseInfoPanel = training.CloseBtn;
             training.ChoicesPanel = Rect(Child(panel, "Choices"));
             training.Title = Text(training.ChoicesPanel, "Title");
             training.UIManager = Component<UICardRoller>(training.ChoicesPanel, "Cards");
@@ -461,7 +462,7 @@ namespace FootballDrama
             training.TrainingDescription = Text(feedback, "Description");
             training.Balloon = Panel(feedback, "Balloon", 0);
             training.CoachThought = Text(training.Balloon.transform, "CoachThought");
-            Button(feedback, "Close", "OK", training.EndTraining);
+            feedback.gameObject.AddComponent<UIButtonDefault>().onClick.AddListener(training.EndTraining);
         }
 
         static void MatchSingleIntro(Transform managers, Transform deckPanel, MatchReportInput input)
@@ -497,6 +498,7 @@ namespace FootballDrama
             TutorialController tutorial = Component<TutorialController>(managers, "TutorialController");
             Transform holder = Child(managers, "Tutorial");
             Transform root = Panel(holder, "TutorialRoot").transform;
+            root.gameObject.AddComponent<UIButtonDefault>().onClick.AddListener(tutorial.NextOrClose);
             Set(tutorial, "Root", root.GetComponent<CanvasGroup>());
             Set(tutorial, "Title", Text(root, "Title"));
             CanvasGroup button = Panel(root, "Button");
@@ -523,7 +525,7 @@ namespace FootballDrama
                 Set(tutorial, tip + "Container", container);
                 Set(tutorial, tip + "ContainerContents", Panel(container.transform, "Contents", 0));
                 Set(tutorial, tip + "ContainerCat", Image(container.transform, "Cat"));
-                Button(container.transform, "Close", "OK", tip == "Late" ? (UnityEngine.Events.UnityAction) tutorial.CloseLateFeedback : tutorial.CloseVuvuzelasFeedback);
+                container.gameObject.AddComponent<UIButtonDefault>().onClick.AddListener(tip == "Late" ? (UnityEngine.Events.UnityAction) tutorial.CloseLateFeedback : tutorial.CloseVuvuzelasFeedback);
                 if (tip == "Late")
                 {
                     Set(tutorial, "LateCards", Panel(container.transform, "LateCards"));
@@ -551,7 +553,7 @@ namespace FootballDrama
             Transform panel = Child(canvas, "DebugPanel");
             panel.gameObject.SetActive(false);
             tester.DebugPanel = Rect(panel);
-            tester.ConfigButtonPanel = Rect(Child(panel, "Configs"));
+            tester.ConfigButtonPanel = Rect(Child(canvas, "Configs"));
             tester.ConfigButtonPrefab = Button(Child(canvas, "Prefabs"), "ConfigButton", "");
             tester.SuccessButtonText = Label(Button(panel, "Success", "", tester.SetSuccess));
             tester.KeepButtonText = Label(Button(panel, "Keep", "", tester.SetPossession));

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace FootballDrama
 {
@@ -14,6 +15,13 @@ namespace FootballDrama
             AddResultsAndStandings(canvas, null);
             postMatch.ContinueButton = Button(canvas, "Continue", "", postMatch.Continue);
             postMatch.ContinueText = Label(postMatch.ContinueButton);
+            foreach (string toOtherPanel in new[] { "ResultsPanel/GoToStandings", "StandingsPanel/GoToResults" })
+            {
+                Selectable button = canvas.Find("ResultsAndStandings/" + toOtherPanel).GetComponent<Selectable>();
+                Navigation down = button.navigation;
+                down.selectOnDown = postMatch.ContinueButton;
+                button.navigation = down;
+            }
             GoLive();
         }
     }

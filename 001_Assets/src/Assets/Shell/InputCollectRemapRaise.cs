@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using Rewired;
 using UnityEngine;
@@ -207,9 +208,7 @@ namespace InputManager
             Selectable current = HasFocus() ? focused.GetComponent<Selectable>() : null;
             if (current == null)
             {
-                InputScene scene = FindObjectOfType<InputScene>();
-                if (scene != null && scene.GetDefaultSelected() != null)
-                    ForceFocus(scene.GetDefaultSelected());
+                FocusDefault();
                 return;
             }
             Selectable next = current;
@@ -226,21 +225,43 @@ namespace InputManager
             }
         }
 
+        /// <summary>The scene's default selection, or when that one is hidden the first shown in its panel</summary>
+        void FocusDefault()
+        {
+            InputScene scene = FindObjectOfType<InputScene>();
+            Transform target = scene != null ? scene.GetDefaultSelected() : null;
+            if (target == null)
+                return;
+            if (!target.gameObject.activeInHierarchy)
+            {
+                Selectable first = PanelOf(target).GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.interactable);
+                if (first == null)
+                    return;
+                target = first.transform;
+            }
+            ForceFocus(target);
+        }
+
+        static Transform PanelOf(Transform element)
+        {
+            Transform panel = element.parent;
+            while (panel.parent != null && panel.GetComponent<CanvasGroup>() == null)
+                panel = panel.parent;
+            return panel;
+        }
+
         static Selectable Neighbour(Selectable from, int direction, bool horizontal, bool loop)
         {
             Navigation nav = from.navigation;
             Selectable mapped = horizontal ? (direction > 0 ? nav.selectOnRight : nav.selectOnLeft) : (direction > 0 ? nav.selectOnDown : nav.selectOnUp);
             if (mapped == null && !horizontal)
                 mapped = direction > 0 ? nav.selectOnRight : nav.selectOnLeft;
-            if (mapped != null)
-                return mapped.gameObject.activeInHierarchy ? mapped : null;
+            if (mapped != null && mapped.gameObject.activeInHierarchy)
+                return mapped;
             if (nav.mode == Navigation.Mode.Explicit)
                 return null;
-            Transform panel = from.transform.parent;
-            while (panel.parent != null && panel.GetComponent<CanvasGroup>() == null)
-                panel = panel.parent;
             List<Selectable> group = new List<Selectable>();
-            foreach (Selectable s in panel.GetComponentsInChildren<Selectable>())
+            foreach (Selectable s in PanelOf(from.transform).GetComponentsInChildren<Selectable>())
             {
                 if (s == from || s.gameObject.activeInHierarchy)
                     group.Add(s);

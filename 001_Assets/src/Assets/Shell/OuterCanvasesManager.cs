@@ -3,6 +3,7 @@ using DG.Tweening;
 using OL;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace FootballDrama
@@ -40,11 +41,23 @@ namespace FootballDrama
                 I = this;
                 DontDestroyOnLoad(gameObject);
                 InDepthContainer.gameObject.SetActive(false);
+                SceneManager.sceneLoaded += ClearMatchLogs;
             }
             else
             {
                 Destroy(gameObject);
             }
+        }
+
+        void OnDestroy()
+        {
+            if (I == this)
+                SceneManager.sceneLoaded -= ClearMatchLogs;
+        }
+
+        void ClearMatchLogs(Scene scene, LoadSceneMode mode)
+        {
+            MatchLogsText.text = "";
         }
 
         void Update()
@@ -68,7 +81,6 @@ namespace FootballDrama
         {
             ThinnerThanHd = (float)Screen.width / Screen.height < HD_UPPER;
             InDepthLabel.text = I18n.T("ACHIEVEMENT_UNLOCKED");
-            MatchLogsText.text = "";
         }
 
         public static void OutlinePanelBorderActivate(GameObject border)
@@ -96,7 +108,8 @@ namespace FootballDrama
                 if (log.printed)
                     continue;
                 log.printed = true;
-                MatchLogsText.text = log.MinuteOfPlay + "' " + log.Content + "\n" + MatchLogsText.text;
+                string shown = MatchLogsText.text;
+                MatchLogsText.text = log.MinuteOfPlay + "' " + log.Content + (shown.Length > 0 ? "\n" + shown : "");
             }
         }
     }

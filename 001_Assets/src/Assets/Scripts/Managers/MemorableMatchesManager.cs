@@ -23,6 +23,8 @@ namespace FootballDrama
             classifiedMatch.OppPower = RS.Opposition.MatchStatePersistent.TotalScore();
             classifiedMatch.CalcWoods = RS.CalcLocalMatchState.NumberOfWoods;
             classifiedMatch.OppWoods = RS.OppLocalMatchState.NumberOfWoods;
+            classifiedMatch.SuccessfullCards = RS.CurrentMatch.NumberOfCalcCardsPlayedSuccess;
+            classifiedMatch.FailedCards = RS.CurrentMatch.NumberOfCalcCardsPlayedFailure;
             
             ClassifiedMatches.Add(classifiedMatch);
         }

@@ -27,7 +27,6 @@ namespace FootballDrama
         public int HappenedAtMinute;
         public bool OnPitch;
         public MatchEventType Type;
-        public HowExcitingKind Excitement;
 
         public EmulatorConfiguration.ActionGroup EmulatorAnimation = EmulatorConfiguration.ActionGroup.None;
         public string EmulatorAnnouncement = "";
@@ -52,7 +51,6 @@ namespace FootballDrama
             HomeScore = homeScore;
             VisitorsScore = visitorsScore;
             OnPitch = onPitch;
-            Excitement = excitement;
             BallOwnerStandState = excitement == HowExcitingKind.EXCITING ? SupportersState.APPLAUSE : SupportersState.QUIET;
             BallNotOwnerStandState = SupportersState.QUIET;
         }

@@ -7,37 +7,37 @@ namespace FootballDrama
     public class UICardRoller : MonoBehaviour
     {
         public float CardWidth = 600f;
-        public int At;
 
         int count;
+        int at;
 
         public void Setup(int cards, bool fromMiddle = true)
         {
             count = cards;
-            At = fromMiddle ? cards / 2 : 0;
+            at = fromMiddle ? cards / 2 : 0;
             Roll();
         }
 
         public void MoveLeft()
         {
-            if (At <= 0) return;
-            At--;
+            if (at <= 0) return;
+            at--;
             Roll();
         }
 
         public void MoveRight()
         {
-            if (At >= count - 1) return;
-            At++;
+            if (at >= count - 1) return;
+            at++;
             Roll();
         }
 
         void Roll()
         {
             var p = transform.localPosition;
-            transform.DOLocalMove(new Vector3(-At * CardWidth, p.y, p.z), 0.3f);
+            transform.DOLocalMove(new Vector3(-at * CardWidth, p.y, p.z), 0.3f);
             if (FVManager.I().IsHDVersion)
-                FindObjectOfType<MatchReportInput>().ChangeCardFocus(At);
+                FindObjectOfType<MatchReportInput>().ChangeCardFocus(at);
         }
     }
 }

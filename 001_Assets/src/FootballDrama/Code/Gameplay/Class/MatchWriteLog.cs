@@ -261,7 +261,6 @@ namespace FootballDrama
 
             DOVirtual.DelayedCall(TheMatch.I.Config.EmulatorDescriptionPostPause, () =>
             {
-                OuterCanvasesManager.I.UpdateMatchLogs();
                 // descrizione giornalistico
                 MatchLog.AddMatchLog(true, me.HappenedAtMinute, me.ConcerningCalc, me.GetContent());
                 // descrizione colorata
@@ -269,6 +268,7 @@ namespace FootballDrama
                 {
                     MatchLog.AddMatchLog(false, me.HappenedAtMinute, me.ConcerningCalc, me.GetColourContent());
                 }
+                OuterCanvasesManager.I.UpdateMatchLogs();
             });
 
             #endregion

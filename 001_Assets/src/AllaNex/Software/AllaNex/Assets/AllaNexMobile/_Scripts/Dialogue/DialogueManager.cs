@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DG.Debugging;
 using DG.Outspoken;
+using DG.Tweening;
 using OL;
 using UnityEngine;
 
@@ -33,6 +34,20 @@ namespace FootballDrama
             CurrentLayout = TriggerType.NONE;
             Delogger.Log("DialogueManager", "step " + step.Step + ", dialogue " + CurrentDialogue.name);
 
+            // a continued game first shows the story state, then the step
+            if (StoryStateManager.ShowIntro)
+            {
+                StoryStateManager.ShowIntro = false;
+                DOVirtual.DelayedCall(0.5f, () => StoryStateManager.I.ShowStoryState(true, Begin));
+            }
+            else
+            {
+                Begin();
+            }
+        }
+
+        private void Begin()
+        {
             DialogueUIManager.I.Open(CurrentDialogue);
             foreach (var npc in StepNPCs())
                 npc.DialogueSetupCall();
