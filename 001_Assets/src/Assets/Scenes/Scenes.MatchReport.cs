@@ -17,6 +17,7 @@ namespace FootballDrama
             Transform world = Root("MatchWorld");
             Transform canvas = Canvas("MatchCanvas");
             Transform prefabs = Child(canvas, "Prefabs");
+            prefabs.gameObject.SetActive(false);
             Transform managers = Child(canvas, "Managers");
             Component<FVSceneManager>(canvas, "FVSceneManager");
 
@@ -26,7 +27,7 @@ namespace FootballDrama
             match.EventsConfig = Asset<MatchEventsConfig>("Configs/MatchEventsConfig");
 
             // the pitch and the emulator
-            PitchManager pitch = MatchPitch(world);
+            MatchPitch(world);
             EmulatorManagerForWorld emulator = Child(world, "EmulatorManager").gameObject.AddComponent<EmulatorManagerForWorld>();
             emulator.Config = Asset<EmulatorConfiguration>(EmulatorConfigurationPath);
             emulator.EmulatorWorld = MatchEmulatorWorld(world);
@@ -118,8 +119,7 @@ namespace FootballDrama
             message.MatchMessagePanel = Panel(canvas, "MatchMessage", 0);
             MatchFill(message, message.MatchMessagePanel.transform);
             input.CloseHalfTime = Button(message.MatchMessagePanel.transform, "Close", "", ui.CloseMatchMessage).transform;
-            MatchSceneTester tester = Component<MatchSceneTester>(managers, "MatchSceneTester");
-            MatchFill(tester);
+            MatchFill(Component<MatchSceneTester>(managers, "MatchSceneTester"));
 
             buttons.Special = MatchPlayCard(managers, prefabs, hud, input);
             MatchCardEffect(managers, input);
@@ -143,20 +143,26 @@ namespace FootballDrama
             input.CloseWonCard = Child(prefabs, "CloseWonCard");
             Set(input, "defaultSelected", buttons.Control.transform);
 
-            AddSettings(canvas, input.ReturnToMatchContext);
+            AddSettings(canvas, input.ReturnToMatchContext, true);
             GoLive();
         }
 
         const string EmulatorConfigurationPath = "Emulator/EmulatorConfiguration";
 
-        static PitchManager MatchPitch(Transform world)
+        static void MatchPitch(Transform world)
         {
             PitchManager pitch = Component<PitchManager>(world, "PitchManager");
             pitch.ActionFocus = Child(pitch.transform, "ActionFocus");
             Component<ParticleSystem>(pitch.ActionFocus, "FX_SamePlaceSamePossession");
             Component<ParticleSystem>(pitch.ActionFocus, "FX_SamePlaceChangePossession");
             pitch.HomePowerBadge = MatchPowerBadge(pitch.transform, "HomePowerBadge");
+            pitch.HomePowerText = Component<TextMeshPro>(pitch.HomePowerBadge, "Text");
+            pitch.HomePowerScore = Component<TextMeshPro>(pitch.HomePowerBadge, "Score");
+            pitch.HomePowerBadgeParticles = Component<ParticleSystem>(pitch.HomePowerBadge, "Particles");
             pitch.VisitorsPowerBadge = MatchPowerBadge(pitch.transform, "VisitorsPowerBadge");
+            pitch.VisitorsPowerText = Component<TextMeshPro>(pitch.VisitorsPowerBadge, "Text");
+            pitch.VisitorsPowerScore = Component<TextMeshPro>(pitch.VisitorsPowerBadge, "Score");
+            pitch.VisitorsPowerBadgeParticles = Component<ParticleSystem>(pitch.VisitorsPowerBadge, "Particles");
             pitch.SouthStand = Component<Animator>(pitch.transform, "SouthStand");
             pitch.NorthStand = Component<Animator>(pitch.transform, "NorthStand");
             Transform zones = Child(pitch.transform, "Zones");
@@ -179,7 +185,6 @@ namespace FootballDrama
             pitch.CalcPossessionColorForBallCircle = pitch.CalcColorForArea = pitch.CalcColorForStand = pitch.CalcPossessionColorForControl = new Color(0.8f, 0.2f, 0.2f);
             pitch.OpponentPossessionColorForBallCircle = pitch.OppColorForArea = pitch.OppColorForStand = pitch.OpponentPossessionColorForControl = new Color(0.2f, 0.3f, 0.8f);
             MatchFill(pitch);
-            return pitch;
         }
 
         static Transform MatchPowerBadge(Transform parent, string name)
@@ -554,7 +559,9 @@ namespace FootballDrama
             panel.gameObject.SetActive(false);
             tester.DebugPanel = Rect(panel);
             tester.ConfigButtonPanel = Rect(Child(canvas, "Configs"));
-            tester.ConfigButtonPrefab = Button(Child(canvas, "Prefabs"), "ConfigButton", "");
+            Transform prefabs = Child(canvas, "Prefabs");
+            prefabs.gameObject.SetActive(false);
+            tester.ConfigButtonPrefab = Button(prefabs, "ConfigButton", "");
             tester.SuccessButtonText = Label(Button(panel, "Success", "", tester.SetSuccess));
             tester.KeepButtonText = Label(Button(panel, "Keep", "", tester.SetPossession));
             Button(panel, "Test", "TEST", tester.TestCurrent);
