@@ -36,14 +36,15 @@ public class MatchTests
             throw new TimeoutException(what + "; texts: " + string.Join(" | ", GameHost.VisibleTexts()) + "; errors: " + string.Join("\n", GameHost.Errors.Take(3)));
     }
 
-    /// <summary>Boots, gives Rocco six more cards and opens the MatchReport scene at the match info</summary>
-    static void OpenMatch(bool single, int seed = 1)
+    /// <summary>Boots, gives Rocco the cards named first then others up to six, and opens the MatchReport scene at the match info</summary>
+    static void OpenMatch(bool single, int seed = 1, params string[] cards)
     {
         GameHost.Boot();
         UnityEngine.Random.InitState(seed);
         FVManager fv = FVManager.I();
         fv.SingleMatch = single;
-        foreach (CardType card in CardType.CardTypes.Values.Where(c => c.Category != CardType.CardCategory.TRAINING).Take(6))
+        fv.Rocco.CardInventory.Clear();
+        foreach (CardType card in cards.Select(c => CardType.CardTypes[c]).Concat(CardType.CardTypes.Values.Where(c => c.Category != CardType.CardCategory.TRAINING)).Distinct().Take(6))
             fv.Rocco.AddCardToInventory(card);
         SceneManager.LoadScene("MatchReport");
         Until(() => TheMatch.I != null && MatchUIManager.I.InfoOK.alpha >= 1f && MatchUIManager.I.InfoOK.gameObject.activeInHierarchy, 20, "the match info");
@@ -138,9 +139,9 @@ public class MatchTests
     }
 
     /// <summary>A single match at its first choice, the tutorial already seen</summary>
-    static void SingleMatchAtFirstChoice(int seed = 1)
+    static void SingleMatchAtFirstChoice(int seed = 1, params string[] cards)
     {
-        OpenMatch(true, seed);
+        OpenMatch(true, seed, cards);
         FVState.ShowTutorials = FVState.TutorialState.SHOWN_BEFORE;
         Until(() => (Field(SingleMatchIntro.I, "Buttons") as CanvasGroup).alpha >= 1f, 10, "single match cards");
         Click(FindObjectOfType<MatchReportInput>().CloseSingleMatch.GetComponent<Button>());
@@ -150,14 +151,19 @@ public class MatchTests
     /// <summary>Opens the hand, plays the card, reads the drawn feedback and waits for the next choice</summary>
     static Transform PlayACard(CardType card)
     {
+        Until(() => MatchUIButtonsManager.I.Special.interactable, 30, "a choice");
         Click(MatchUIButtonsManager.I.Special);
         Assert.True(TheMatch.I.Paused);
         Transform played = GameObject.Find("DECK_CARD_" + card.Type).transform;
+        bool first = !(bool) Field(PlayCard.I, "shownDrawnFeedback");
         Click(Named(played, "Bottom/Play/Button"));
-        Transform confirm = FindObjectOfType<MatchReportInput>().ClosePlayedCard;
-        Until(() => PlayCard.I.CardsContainer.alpha >= 1f && confirm.gameObject.activeInHierarchy, 5, "drawn feedback");
-        GameHost.Run(2f);
-        Click(confirm.GetComponent<Button>());
+        if (first)
+        {
+            Transform confirm = FindObjectOfType<MatchReportInput>().ClosePlayedCard;
+            Until(() => PlayCard.I.CardsContainer.alpha >= 1f && confirm.gameObject.activeInHierarchy, 5, "drawn feedback");
+            GameHost.Run(2f);
+            Click(confirm.GetComponent<Button>());
+        }
         Assert.False(TheMatch.I.Paused);
         Until(() => MatchUIButtonsManager.I.Control.interactable, 30, "the coach's move told");
         return played;
@@ -284,40 +290,44 @@ public class MatchTests
     [Fact]
     public void PlayedCardTakesEffectOnTheTeamWhenDue()
     {
-        SingleMatchAtFirstChoice(3);
-        CardType card = RS.CalcesterGameDeck.First(c => c.Category == CardType.CardCategory.KARMISH_BEHAVIOUR || c.Category == CardType.CardCategory.TECHNICAL);
+        SingleMatchAtFirstChoice(7, "KARMA_CHEER_FANS", "KARMA_PRAY", "KARMA_FAIR_PLAY");
         RS.CalcLocalMatchState.Karma = 10;
         RS.CalcLocalMatchState.TeamHarmony = TT.FinNum.Three;
-        int inInventory = FVManager.I().Rocco.CardInventory[card.Type];
         FVState.ShowTutorials = FVState.TutorialState.SHOWN_NOW;
-
-        Transform played = PlayACard(card);
-        Assert.Equal(inInventory - 1, FVManager.I().Rocco.CardInventory[card.Type]);
-        Assert.Single(RS.CoachPendingMoves);
-        Assert.Equal(FVState.TutorialState.SHOWN_ALSO_CARD_PLAY, FVState.ShowTutorials);
-
-        TeamMatchState before = RS.CalcLocalMatchState.Clone();
-        Play(() => false, () => RS.CoachPendingMoves.Count > 0);
-        Assert.Contains(card, RS.CardsPlayedInThisSession);
-        bool success = played.Find("Stamp1").gameObject.activeSelf;
-        Assert.NotEqual(success, played.Find("Stamp2").gameObject.activeSelf);
-        if (success)
+        bool success = false;
+        // each karmish card succeeds 9 times in 10 here: play them until one does
+        foreach (CardType card in RS.CalcesterGameDeck.Where(c => c.Category == CardType.CardCategory.KARMISH_BEHAVIOUR).ToList())
         {
+            int inInventory = FVManager.I().Rocco.CardInventory[card.Type];
+            Transform played = PlayACard(card);
+            Assert.Equal(inInventory - 1, FVManager.I().Rocco.CardInventory.GetValueOrDefault(card.Type));
+            Assert.Single(RS.CoachPendingMoves);
+            Assert.Equal(FVState.TutorialState.SHOWN_ALSO_CARD_PLAY, FVState.ShowTutorials);
+
+            TeamMatchState before = RS.CalcLocalMatchState.Clone();
+            Play(() => false, () => RS.CoachPendingMoves.Count > 0);
+            Assert.Contains(card, RS.CardsPlayedInThisSession);
+            success = played.Find("Stamp1").gameObject.activeSelf;
+            Assert.NotEqual(success, played.Find("Stamp2").gameObject.activeSelf);
+            if (!success)
+                continue;
             Until(() => (bool) Field(PlayCardEffect.I, "closeCardEnabled"), 20, "the card's effect");
             foreach (KeyValuePair<string, TT.RelativeFinNum> delta in card.GetAlteredDimensions())
                 Assert.True(GameHost.Sees(I18n.T("CARD_FEEDBACK_LABEL_" + delta.Key)), delta.Key);
             Assert.Equal(before.Karma + (int) card.KarmaLevelDelta, RS.CalcLocalMatchState.Karma);
             Assert.Equal(TT.AddToFinNum(before.Attack, card.AttackDelta), RS.CalcLocalMatchState.Attack);
             CloseCardEffect();
+            break;
         }
+        Assert.True(success);
 
         // the vuvuzelas' tip, two minutes into the second half after the first card
         Play(() => false, () => RS.IsFirstHalf() || RS.PlayMinute() <= 2);
         Until(() => FVState.ShowTutorials == FVState.TutorialState.SHOWN_ALSO_VUVUZELAS_TIP, 30, "the vuvuzelas' tip");
         Assert.True(GameHost.Sees(I18n.T("TUT_VUVUZELAS")));
-        Assert.True(success, "seeded: the card succeeds");
         Assert.Empty(GameHost.Errors);
     }
+
 
     [Fact]
     public void EmulatorReplaysShotsAndTheirOutcomes()
@@ -365,7 +375,6 @@ public class MatchTests
         {
             GameHost.Boot();
             Directory.SetCurrentDirectory(GameHost.ProjectRoot);
-            SceneManager.RegisterScene("EmulatorTester", Scenes.EmulatorTester);
             SceneManager.LoadScene("EmulatorTester");
             GameHost.Run(0.5f);
             EmulatorManagerWithTester tester = EmulatorManagerWithTester.I;
@@ -474,7 +483,7 @@ public class MatchTests
     [Fact]
     public void Rules()
     {
-        SingleMatchAtFirstChoice();
+        SingleMatchAtFirstChoice(1, "CHAOS_HARD_TACKLES");
         FVManager.I().AtChampionshipWeek = 1;
 
         // dominance: home +2, the win state for Calc and against the opponent, no AI bonus in week 1
@@ -548,17 +557,16 @@ public class MatchTests
         state.TeamHarmony = TT.FinNum.Zero;
         Assert.Equal(0.35f, TheMatch.CardSuccessChance(CardType.CardTypes["TECH_PRESSING"], state), 3);
 
-        CardType pressing = CardType.CardTypes["TECH_PRESSING"];
-        state.TeamHarmony = TT.FinNum.Three;
+        CardType tackles = CardType.CardTypes["CHAOS_HARD_TACKLES"];
+        state.Chaos = 20;
         state.Stamina = TT.FinNum.Zero;
         state.Defense = TT.FinNum.Three;
-        int dominance = state.DominanceBonus;
         for (int i = 0; i < 3; i++)
-            RS.CoachPendingMoves.Add(new TriggerableCoachMove { Card = pressing, GaveOrderAtMinute = RS.PlayMinute() - 5, IsHome = RS.IsCalcHome });
+            RS.CoachPendingMoves.Add(new TriggerableCoachMove { Card = tackles, GaveOrderAtMinute = RS.PlayMinute() - 5, IsHome = RS.IsCalcHome });
         Click(MatchUIButtonsManager.I.Control);
         Assert.Empty(RS.CoachPendingMoves);
         Assert.Equal(3, RS.CardsPlayedInThisSession.Count);
-        Assert.True(state.DominanceBonus > dominance);
+        Assert.True(state.Chaos > 20);
         Assert.Equal(TT.FinNum.Zero, state.Stamina);
         Assert.Equal(TT.FinNum.Three, state.Defense);
         Assert.True(new TriggerableCoachMove { GaveOrderAtMinute = RS.PlayMinute() }.IsDue(RS) == false);

@@ -238,12 +238,12 @@ namespace FootballDrama
                 Move(PitchState.GetNextZoneForward(from, north), MatchEventTypeId.ADVANCE);
         }
 
-        /// <summary>The team with the ball: dominance, the dimension its choice rests on, a die, and the choice's bonus.</summary>
+        /// <summary>The team with the ball: half its dominance, the dimension its choice rests on, a die, and the choice's bonus.</summary>
         int AttackPower(TheMatchRunningState.PossState state, bool risk)
         {
             var calc = RS.CalcHasPossession;
             var dimensions = calc ? RS.CalcConfig : RS.OppConfig;
-            var power = (calc ? RS.LastComputedDominanceCalc : RS.LastComputedDominanceOpp) + Random.Range(0, 6);
+            var power = (calc ? RS.LastComputedDominanceCalc : RS.LastComputedDominanceOpp) / 2 + Random.Range(0, 6);
             if (risk)
                 return power + Random.Range(Config.ActiveOpeningMin, Config.ActiveOpeningMax + 1) + (int) (3 * dimensions.Surprise.CurrentLevelPerc);
             power += (int) (3 * dimensions.Focus.CurrentLevelPerc);
@@ -257,7 +257,7 @@ namespace FootballDrama
         {
             var calc = !RS.CalcHasPossession;
             var dimensions = calc ? RS.CalcConfig : RS.OppConfig;
-            var power = (calc ? RS.LastComputedDominanceCalc : RS.LastComputedDominanceOpp) + Random.Range(0, 6);
+            var power = (calc ? RS.LastComputedDominanceCalc : RS.LastComputedDominanceOpp) / 2 + Random.Range(0, 6);
             if (tackle)
                 return power + Random.Range(Config.ActiveOpeningMin, Config.ActiveOpeningMax + 1) + (int) (3 * dimensions.Pressure.CurrentLevelPerc);
             return power + (int) (3 * dimensions.Focus.CurrentLevelPerc);
@@ -314,7 +314,8 @@ namespace FootballDrama
             RS.LastMinuteWithGoalAttempts = RS.PlayMinute();
             var attacker = RS.CalcHasPossession ? RS.CalcLocalMatchState : RS.OppLocalMatchState;
             var defender = RS.CalcHasPossession ? RS.OppLocalMatchState : RS.CalcLocalMatchState;
-            var chance = Mathf.Clamp(baseChance + 0.05f * (attacker.ScoringPower() - defender.DefensivePower()), 0.05f, 0.95f);
+            // the attack's average scoring level (3 skills) against the defence's (5)
+            var chance = Mathf.Clamp(baseChance + 0.15f * (attacker.ScoringPower() / 3f - defender.DefensivePower() / 5f), 0.05f, 0.95f);
             var success = Random.Range(0f, 1f) < chance;
             if (success && group != EmulatorConfiguration.ActionGroup.PENALTY && group != EmulatorConfiguration.ActionGroup.FREE_KICK
                 && Random.Range(0f, 1f) < Likelyhoods.ChanceOfAttackFailingBecauseOffside())
