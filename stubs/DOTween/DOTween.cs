@@ -86,7 +86,7 @@ namespace DG.Tweening
             for (int i = 0; i < tweens.Count; i++)
             {
                 var t = tweens[i];
-                if (t.active && t.playing && t.bornFrame < frame)
+                if (t.active && t.bornFrame < frame)
                     t.Step((t.ignoreTimeScale ? unscaledDeltaTime : deltaTime) * timeScale);
             }
             tweens.RemoveAll(t => !t.active);

@@ -18,9 +18,9 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal int loops = 1, completedLoops, bornFrame;
         internal LoopType loopType;
-        internal bool ignoreTimeScale, active = true, playing = true, started, complete;
+        internal bool ignoreTimeScale, active = true, started, complete;
         internal double position;
-        internal TweenCallback onComplete, onUpdate, onStart, onKill, onStepComplete;
+        internal TweenCallback onComplete, onStepComplete;
         internal Action startup;
         internal Action<float> apply;
 
@@ -59,7 +59,6 @@ namespace DG.Tweening
             float t = duration <= 0 ? 0 : (float)(position / duration);
             bool back = loopType == LoopType.Yoyo && completedLoops % 2 == 1;
             Apply(EaseFunctions.Evaluate(ease, back ? 1 - t : t));
-            Call(onUpdate);
         }
 
         internal void Complete()
@@ -70,7 +69,6 @@ namespace DG.Tweening
             int last = loops < 0 ? completedLoops : Math.Max(loops, 1) - 1;
             completedLoops = last + 1;
             Apply(loopType == LoopType.Yoyo && last % 2 == 1 ? 0 : 1);
-            Call(onUpdate);
             Call(onStepComplete);
             Call(onComplete);
             Kill();
@@ -81,8 +79,6 @@ namespace DG.Tweening
             if (!active)
                 return;
             active = false;
-            playing = false;
-            Call(onKill);
         }
 
         internal void Restart(bool includeDelay, float changeDelayTo)
@@ -95,7 +91,6 @@ namespace DG.Tweening
             position = 0;
             completedLoops = 0;
             complete = false;
-            playing = true;
             if (started)
                 Apply(0);
         }
@@ -111,10 +106,9 @@ namespace DG.Tweening
             }
             catch (Exception)
             {
-                active = playing = false;
+                active = false;
                 return false;
             }
-            Call(onStart);
             return active;
         }
 
@@ -129,14 +123,14 @@ namespace DG.Tweening
             }
             catch (Exception)
             {
-                active = playing = false;
+                active = false;
             }
         }
 
         bool TargetGone()
         {
             if (target is UnityEngine.Object o && o == null)
-                active = playing = false;
+                active = false;
             return !active;
         }
 
@@ -163,20 +157,10 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
         public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.ignoreTimeScale = isIndependentUpdate; return t; }
-
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (!t.started)
-                t.delayLeft = t.delay = delay;
-            return t;
-        }
 
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
@@ -193,12 +177,8 @@ namespace DG.Tweening
             t.Kill();
         }
 
-        public static void Complete(this Tween t) => t?.Complete();
         public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1) => t?.Restart(includeDelay, changeDelayTo);
-        public static T Pause<T>(this T t) where T : Tween { if (t != null) t.playing = false; return t; }
-        public static T Play<T>(this T t) where T : Tween { if (t != null && t.active) t.playing = true; return t; }
         public static bool IsActive(this Tween t) => t != null && t.active;
         public static bool IsComplete(this Tween t) => t != null && t.complete;
-        public static bool IsPlaying(this Tween t) => t != null && t.active && t.playing && !t.complete;
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine.Audio;
 
 namespace DG.DeAudio
 {
-    public enum DeAudioGroupId { Music, FX, Ambient, UI, Custom0, Custom1, Custom2, Custom3, Custom4 }
+    public enum DeAudioGroupId { Music, FX, Ambient, UI, Custom0, Custom3 = 7, Custom4 }
 
     public enum FadeBehaviour { Stop }
 

@@ -11,12 +11,6 @@ namespace DG.Debugging
                 Debug.Log(Format(sender, message));
         }
 
-        public static void LogWarning(object sender, object message, Object context = null)
-        {
-            if (Debug.unityLogger.logEnabled)
-                Debug.LogWarning(Format(sender, message));
-        }
-
         public static void LogError(object sender, object message, Object context = null)
         {
             if (Debug.unityLogger.logEnabled)

@@ -55,17 +55,6 @@ public static class ES3
             WriteRoot(settings, root);
     }
 
-    public static void DeleteFile(ES3Settings settings)
-    {
-        if (settings.location == Location.PlayerPrefs)
-        {
-            PlayerPrefs.DeleteKey(settings.path);
-            PlayerPrefs.Save();
-        }
-        else if (File.Exists(FullPath(settings)))
-            File.Delete(FullPath(settings));
-    }
-
     static JsonObject Entry(string key, ES3Settings settings)
     {
         if (ReadRoot(settings)[key] is JsonObject entry)

@@ -58,18 +58,12 @@ namespace MacFrameworks
             return bytes;
         }
 
-        /// <summary>How many IOHIDDevice references to the pad are open.</summary>
-        public static int OpenCount(uint id) => vhid_is_open(id);
-
         public static ForceFeedbackState ForceFeedback(uint id)
         {
             int playing = vhid_ff_state(id, out int created, out int magnitude, out uint gain);
             return new ForceFeedbackState(playing > 0, created, magnitude, gain);
         }
 
-        /// <summary>Power assertions held (with that name, or all).</summary>
-        public static int PowerAssertionsHeld(string name = null) => vhid_pm_held(name);
-        public static int PowerAssertionsCreated => vhid_pm_created();
         public static int SystemActivityCount => vhid_activity_count();
 
         #region native
@@ -83,10 +77,7 @@ namespace MacFrameworks
         [DllImport(Lib)] private static extern int vhid_send_input_report(uint id, uint reportId, byte[] bytes, long len);
         [DllImport(Lib)] private static extern int vhid_pump();
         [DllImport(Lib)] private static extern long vhid_output_report(uint id, out uint reportId, byte[] buf, long size);
-        [DllImport(Lib)] private static extern int vhid_is_open(uint id);
         [DllImport(Lib)] private static extern int vhid_ff_state(uint id, out int created, out int magnitude, out uint gain);
-        [DllImport(Lib)] private static extern int vhid_pm_held([MarshalAs(UnmanagedType.LPUTF8Str)] string name);
-        [DllImport(Lib)] private static extern int vhid_pm_created();
         [DllImport(Lib)] private static extern int vhid_activity_count();
         #endregion
     }

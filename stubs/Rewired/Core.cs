@@ -6,14 +6,14 @@ namespace Rewired {
     #region Enums
 
     public enum InputSource { Unknown = 0, Native = 3 }
-    public enum InputPlatform { Unknown = 0, OSX = 7, InternalDriver = 34 }
+    public enum InputPlatform { OSX = 7, InternalDriver = 34 }
     public enum Platform { Unknown, OSX }
     [Flags] public enum UpdateLoopType { Update = 1, FixedUpdate = 2, OnGUI = 4 }
-    public enum ControllerType { Keyboard, Mouse, Joystick }
+    public enum ControllerType { Joystick = 2 }
     public enum ControlDeviceType { Unknown = 0, Joystick = 2 }
     public enum DeviceConnectionType { Unknown, Wired, Bluetooth }
     public enum Pole { Positive, Negative }
-    public enum AxisRange { Full, Positive, Negative }
+    public enum AxisRange { Full, Positive }
     public enum AxisDirection { Vertical = 0, Horizontal = 1 }
     public enum HatDirection { Up, UpRight, Right, DownRight, Down, DownLeft, Left, UpLeft }
     public enum HatType { Tolerant = 0, Exact = 1 }

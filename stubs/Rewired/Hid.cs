@@ -89,7 +89,6 @@ namespace Rewired.HID.Drivers {
             return new DualShock4Driver(args);
         }
 
-        public abstract string name { get; }
         public abstract int axisCount { get; }
         public abstract int buttonCount { get; }
         public abstract int hatCount { get; }
@@ -124,7 +123,6 @@ namespace Rewired.HID.Drivers {
             input[5] = 8;
         }
 
-        public override string name { get { return "Sony DualShock 4"; } }
         public override int axisCount { get { return 6; } }
         public override int buttonCount { get { return buttonBits.Length; } }
         public override int hatCount { get { return 1; } }

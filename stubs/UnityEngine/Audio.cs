@@ -1,5 +1,4 @@
-// Stands in for Unity's audio (AudioClip, AudioSource, AudioMixer): what plays and the mixer state are recorded, nothing sounds.
-using System;
+// Stands in for Unity's audio (AudioClip, AudioMixer): the mixer state is recorded, nothing sounds.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,41 +7,8 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         internal AudioClip() { }
-        int samples, frequency = 44100;
         /// <summary>Seconds; a blank clip is 0 long.</summary>
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
-    }
-
-    public class AudioSource : Behaviour
-    {
-        double startedAt;
-        bool playing;
-
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-
-        public bool isPlaying
-        {
-            get
-            {
-                if (!playing || clip == null) return false;
-                if (loop || Time.unscaledTimeD - startedAt < clip.length) return true;
-                playing = false;
-                return false;
-            }
-        }
-
-        public void Play()
-        {
-            if (clip == null) return;
-            playing = true;
-            startedAt = Time.unscaledTimeD;
-        }
-        public void Stop() => playing = false;
+        public float length => 0f;
     }
 }
 
@@ -58,7 +24,6 @@ namespace UnityEngine.Audio
         public AudioMixerSnapshot currentSnapshot { get; internal set; }
 
         public bool SetFloat(string name, float value) { floats[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => floats.TryGetValue(name, out value);
         public bool ClearFloat(string name) => floats.Remove(name);
 
         /// <summary>The groups whose name contains <paramref name="subPath"/>, the one of that very name (made on first request) first.</summary>

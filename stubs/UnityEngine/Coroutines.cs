@@ -15,56 +15,14 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    /// <summary>Run like a nested enumerator: the coroutine waits while keepWaiting is true.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.unscaledTimeD + waitTime;
-                if (Time.unscaledTimeD < until - 1e-9) return true;
-                Reset();
-                return false;
-            }
-        }
-        public override void Reset() => until = -1;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
         bool done;
-        Action<AsyncOperation> onCompleted;
 
         internal AsyncOperation() { pending.Add(this); }
 
-        /// <summary>True once the work has finished; raises completed the first time it is seen so.</summary>
+        /// <summary>True once the work has finished.</summary>
         public bool isDone
         {
             get
@@ -73,18 +31,9 @@ namespace UnityEngine
                 {
                     done = true;
                     pending.Remove(this);
-                    onCompleted?.Invoke(this);
                 }
                 return done;
             }
-        }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else onCompleted += value; }
-            remove => onCompleted -= value;
         }
 
         internal virtual bool Poll() => true;
@@ -101,7 +50,6 @@ namespace UnityEngine
         static readonly List<Coroutine> running = new List<Coroutine>();
         static bool inEndOfFrame;
 
-        internal readonly IEnumerator m_Routine;
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object wait;
@@ -113,7 +61,6 @@ namespace UnityEngine
         Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            m_Routine = routine;
             stack.Push(routine);
         }
 

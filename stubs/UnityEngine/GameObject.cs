@@ -13,7 +13,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_Active = true;
         [NonSerialized] internal bool m_DontDestroy;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
@@ -66,8 +65,7 @@ namespace UnityEngine
                 return componentType.IsInstanceOfType(transform) ? transform : null;
             }
             foreach (RequireComponent rc in componentType.GetCustomAttributes<RequireComponent>(true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(componentType, true);
             Serializer.FillNulls(c);
             Attach(c);
@@ -77,12 +75,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(type.IsInstanceOfType);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => InChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InChildren<T>(includeInactive).ToArray();
-        public T GetComponentInParent<T>(bool includeInactive = false) => InParents<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => InParents<T>(includeInactive).ToArray();
 
         IEnumerable<T> InChildren<T>(bool includeInactive)
         {
@@ -90,13 +84,6 @@ namespace UnityEngine
             foreach (T c in m_Components.OfType<T>()) yield return c;
             foreach (Transform child in transform.m_Children.ToArray())
                 foreach (T c in child.gameObject.InChildren<T>(includeInactive)) yield return c;
-        }
-
-        IEnumerable<T> InParents<T>(bool includeInactive)
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                    foreach (T c in t.gameObject.m_Components.OfType<T>()) yield return c;
         }
 
         public static GameObject Find(string name)
@@ -115,7 +102,6 @@ namespace UnityEngine
             }
             return Engine.GameObjects.FirstOrDefault(go => go.activeInHierarchy && go.name == name);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.GameObjects.Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
     }
@@ -127,17 +113,11 @@ namespace UnityEngine
 
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -171,8 +151,6 @@ namespace UnityEngine
             }
             return Coroutine.Start(this, routine);
         }
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-        public void StopCoroutine(IEnumerator routine) => m_Coroutines.FirstOrDefault(c => c.m_Routine == routine)?.Stop();
         public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop(); }
     }
 }

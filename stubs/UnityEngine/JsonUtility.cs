@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Encodings.Web;
 using System.Text.Json;
-using UnityEngine.Serialization;
 
 #pragma warning disable SYSLIB0050 // Unity's own serialization markers are read here
 
@@ -178,12 +177,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Fields(target.GetType()))
             {
-                if (!json.TryGetProperty(f.Name, out JsonElement value))
-                {
-                    string old = f.GetCustomAttributes<FormerlySerializedAsAttribute>().Select(a => a.oldName).FirstOrDefault(n => json.TryGetProperty(n, out _));
-                    if (old == null) continue;
-                    value = json.GetProperty(old);
-                }
+                if (!json.TryGetProperty(f.Name, out JsonElement value)) continue;
                 f.SetValue(target, ReadValue(value, f.FieldType, f.GetValue(target)));
             }
         }

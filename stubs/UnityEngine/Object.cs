@@ -44,7 +44,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !Same(o, null);
 
         public static void Destroy(Object obj, float t = 0f) => Engine.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -54,7 +53,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object => Engine.FindObjects(typeof(T), includeInactive).OfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => Engine.FindObjects(typeof(T), includeInactive).OfType<T>().ToArray();
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
             => (T)Cloner.Clone(original, parent, worldPositionStays);
@@ -196,11 +194,8 @@ namespace UnityEngine
     {
         [NonSerialized] byte[] m_Bytes;
         [NonSerialized] string m_Text;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Text = text ?? ""; }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public string text => m_Text ??= DecodeText(m_Bytes);
-        public byte[] bytes => m_Bytes ?? Encoding.UTF8.GetBytes(m_Text);
         public override string ToString() => text;
 
         static string DecodeText(byte[] b)

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
         public static float unscaledTime => (float)unscaledTimeD;
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => (float)unscaledTimeD;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float timeScale
@@ -148,11 +147,8 @@ namespace UnityEngine
         public static ILogger unityLogger { get; } = new Logger();
 
         public static void Log(object message) => Write(LogType.Log, message, null);
-        public static void Log(object message, Object context) => Write(LogType.Log, message, null);
         public static void LogWarning(object message) => Write(LogType.Warning, message, null);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, null);
         public static void LogError(object message) => Write(LogType.Error, message, null);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message, null);
         public static void LogException(Exception exception) => LogException(exception, null);
         public static void LogException(Exception exception, Object context)
             => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);

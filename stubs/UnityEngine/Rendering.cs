@@ -36,17 +36,10 @@ namespace UnityEngine
     {
         Dictionary<int, float> floats = new Dictionary<int, float>();
         internal Material() { }
-        public Material(Material source) { foreach (var kv in source.floats) floats[kv.Key] = kv.Value; name = source.name; }
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float v) ? v : 0f;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Renderer : Component { }
 
     public class SpriteRenderer : Renderer
     {
@@ -94,8 +87,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         int maxParticles = 1000;
-        MinMaxGradient startColor = new MinMaxGradient(Color.white), lifetimeColor = new MinMaxGradient(Color.white);
-        bool lifetimeEnabled;
+        MinMaxGradient lifetimeColor = new MinMaxGradient(Color.white);
 
         public bool isPlaying { get; private set; }
         public void Play(bool withChildren = true) => SetPlaying(true, withChildren);
@@ -114,14 +106,12 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
-            public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value; }
         }
 
         public struct ColorOverLifetimeModule
         {
             readonly ParticleSystem ps;
             internal ColorOverLifetimeModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get => ps.lifetimeEnabled; set => ps.lifetimeEnabled = value; }
             public MinMaxGradient color { get => ps.lifetimeColor; set => ps.lifetimeColor = value; }
         }
 
@@ -130,7 +120,6 @@ namespace UnityEngine
         {
             public Color color;
             public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
 }

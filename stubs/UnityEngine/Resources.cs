@@ -49,8 +49,6 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
             => Index.TryGetValue(Key(path), out var files) ? Pick(files, path, systemTypeInstance) : null;
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
         /// <summary>Every asset of that type at the path or anywhere below the folder it names.</summary>
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
@@ -202,14 +200,7 @@ namespace UnityEngine
         static void Set(string key, object value) { Values[key] = value; Save(); }
         static T Get<T>(string key, T defaultValue) => Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue;
 
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 }

@@ -6,15 +6,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         readonly string m_Name;
         internal Scene(string name) { m_Name = name; }
         public string name => m_Name ?? "";
-        public bool isLoaded => m_Name != null;
-        public bool IsValid() => m_Name != null;
     }
 
     public static class SceneManager

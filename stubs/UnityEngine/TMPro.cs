@@ -4,11 +4,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        TopLeft, Top, TopRight, TopJustified, Left, Center, Right, Justified, BottomLeft, Bottom, BottomRight,
-        BottomJustified, Midline, Baseline, Capline,
-    }
+    public enum TextAlignmentOptions { TopLeft, Left = 4 }
 
     public class TMP_Text : MaskableGraphic
     {
@@ -21,7 +17,6 @@ namespace TMPro
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public float outlineWidth { get; set; }
         public bool enableWordWrapping { get; set; } = true;
-        public int maxVisibleCharacters { get; set; } = 99999;
 
         /// <summary>This text's own material instance, made on first use.</summary>
         public virtual Material fontMaterial

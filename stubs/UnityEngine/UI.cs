@@ -22,7 +22,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public override void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
     }
@@ -32,7 +31,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public override void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
     }
@@ -42,10 +40,7 @@ namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour { }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
+    public class BaseEventData { }
 
     /// <summary>current is the first enabled EventSystem; selection is recorded, no events are sent.</summary>
     public class EventSystem : UIBehaviour
@@ -60,11 +55,7 @@ namespace UnityEngine.EventSystems
         void OnDisable() => systems.Remove(this);
     }
 
-    public enum EventTriggerType
-    {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select,
-        Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel,
-    }
+    public enum EventTriggerType { PointerClick = 4 }
 
     public class EventTrigger : MonoBehaviour
     {
@@ -113,7 +104,7 @@ namespace UnityEngine.UI
 
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3, Explicit = 4 }
         public Mode mode { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
@@ -128,8 +119,6 @@ namespace UnityEngine.UI
         bool m_Interactable = true;
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public Graphic targetGraphic { get; set; }
-        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
     }
 
     public class Button : Selectable
@@ -166,7 +155,7 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, TopToBottom = 3 }
         float m_Value;
         public Direction direction { get; set; }
         public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }

@@ -4,7 +4,6 @@
 #include <stdlib.h>
 #include <string.h>
 #include <pthread.h>
-#include <time.h>
 
 #define API __attribute__((visibility("default")))
 typedef long CFIndex;
@@ -13,7 +12,6 @@ typedef int IOReturn;
 typedef int HRESULT;
 typedef unsigned char Boolean;
 typedef unsigned int io_object_t;
-typedef uint32_t CFStringEncoding;
 typedef const void *CFTypeRef;
 typedef struct { CFIndex location, length; } CFRange;
 typedef struct { uint8_t b[16]; } CFUUIDBytes;
@@ -22,8 +20,6 @@ enum { T_STRING = 1, T_NUMBER, T_BOOLEAN, T_ARRAY, T_DICT, T_UUID, T_RUNLOOP, T_
 enum { kIOReturnError = (int)0xE00002BC, kIOReturnNoDevice = (int)0xE00002C0, kIOReturnBadArgument = (int)0xE00002C2,
        kIOReturnNotOpen = (int)0xE00002CD, kIOReturnNotFound = (int)0xE00002F0 };
 enum { FF_OK = 0, FFERR_INVALIDPARAM = (int)0x80000003, FFERR_NOINTERFACE = (int)0x80000004, FFERR_GENERIC = (int)0x80000008 };
-#define kCFStringEncodingUTF8 0x08000100u
-#define kCFStringEncodingISOLatin1 0x0201u
 #define MAGIC 0xCF0B1EC7u
 #define MAGIC_FFD 0xFFDE0001u
 #define MAGIC_FFE 0xFFEF0001u
@@ -45,9 +41,8 @@ static void vfree(Vec *a) { free(a->v); a->v = NULL; a->n = a->cap = 0; }
 
 /* ---- CF objects ---- */
 typedef struct { uint32_t magic, type; long rc; } Obj; /* rc < 0: never freed */
-typedef struct { Obj h; uint16_t *c; CFIndex len; char *u8; } Str;
+typedef struct { Obj h; uint16_t *c; CFIndex len; } Str;
 typedef struct { Obj h; int type, isf; int64_t i; double d; } Num;
-typedef struct { Obj h; Boolean v; } Bool;
 typedef struct { CFIndex version; const void *(*retain)(const void *, const void *); void (*release)(const void *, const void *);
                  const void *(*desc)(const void *); Boolean (*equal)(const void *, const void *); } ArrCB;
 typedef struct { CFIndex version; const void *(*retain)(const void *, const void *); void (*release)(const void *, const void *);
@@ -55,7 +50,7 @@ typedef struct { CFIndex version; const void *(*retain)(const void *, const void
 typedef struct { Obj h; Vec v; ArrCB cb; } Arr;
 typedef struct { Obj h; Vec k, v; KeyCB kcb; ArrCB vcb; } Dict;
 typedef struct { Obj h; CFUUIDBytes b; } Uuid;
-typedef struct { Obj h; int sources; } RunLoop;
+typedef struct { Obj h; } RunLoop;
 typedef struct { Obj h; RunLoop *rl; } Src; /* common head of what a run loop serves */
 
 static void obj_free(Obj *o);
@@ -82,8 +77,6 @@ API CFTypeID CFStringGetTypeID(void) { return T_STRING; }
 API CFTypeID CFNumberGetTypeID(void) { return T_NUMBER; }
 API CFTypeID CFBooleanGetTypeID(void) { return T_BOOLEAN; }
 API CFTypeID CFArrayGetTypeID(void) { return T_ARRAY; }
-API CFTypeID CFDictionaryGetTypeID(void) { return T_DICT; }
-API CFTypeID CFUUIDGetTypeID(void) { return T_UUID; }
 
 /* ---- CFString ---- */
 static Str *str_new(const uint16_t *c, CFIndex len) {
@@ -115,29 +108,6 @@ static Str *str_utf8(const char *p, long n) {
     return s;
 }
 static Str *cstr(const char *p) { return str_utf8(p, (long)strlen(p)); }
-/* the string in the encoding, NUL-terminated (malloc'd), or NULL if a character does not fit */
-static char *str_encode(const Str *s, CFStringEncoding enc, long *outLen) {
-    char *o = malloc(s->len * 3 + 1);
-    long k = 0;
-    for (CFIndex i = 0; i < s->len; i++) {
-        uint32_t c = s->c[i];
-        if (enc != kCFStringEncodingUTF8) {
-            if (c >= (enc == kCFStringEncodingISOLatin1 ? 0x100u : 0x80u)) { free(o); return NULL; }
-            o[k++] = (char)c;
-            continue;
-        }
-        if (c >= 0xD800 && c < 0xDC00 && i + 1 < s->len && s->c[i + 1] >= 0xDC00 && s->c[i + 1] < 0xE000)
-            c = 0x10000 + ((c - 0xD800) << 10) + (s->c[++i] - 0xDC00);
-        else if (c >= 0xD800 && c < 0xE000) c = 0xFFFD;
-        if (c < 0x80) o[k++] = (char)c;
-        else if (c < 0x800) { o[k++] = (char)(0xC0 | c >> 6); o[k++] = (char)(0x80 | (c & 0x3F)); }
-        else if (c < 0x10000) { o[k++] = (char)(0xE0 | c >> 12); o[k++] = (char)(0x80 | (c >> 6 & 0x3F)); o[k++] = (char)(0x80 | (c & 0x3F)); }
-        else { o[k++] = (char)(0xF0 | c >> 18); o[k++] = (char)(0x80 | (c >> 12 & 0x3F)); o[k++] = (char)(0x80 | (c >> 6 & 0x3F)); o[k++] = (char)(0x80 | (c & 0x3F)); }
-    }
-    o[k] = 0;
-    if (outLen) *outLen = k;
-    return o;
-}
 static int str_is(const void *p, const char *ascii) {
     if (!is_type(p, T_STRING)) return 0;
     const Str *s = p;
@@ -147,16 +117,6 @@ static int str_is(const void *p, const char *ascii) {
     return 1;
 }
 
-API CFTypeRef CFStringCreateWithCString(const void *alloc, const char *p, CFStringEncoding enc) {
-    if (!p) return NULL;
-    if (enc == kCFStringEncodingUTF8) return str_utf8(p, (long)strlen(p));
-    long n = (long)strlen(p);
-    uint16_t *c = malloc((n + 1) * 2);
-    for (long i = 0; i < n; i++) c[i] = (uint8_t)p[i];
-    Str *s = str_new(c, n);
-    free(c);
-    return s;
-}
 API CFTypeRef CFStringCreateWithCharacters(const void *alloc, const uint16_t *chars, CFIndex n) {
     return (n < 0 || (n && !chars)) ? NULL : str_new(chars, n);
 }
@@ -165,27 +125,6 @@ API void CFStringGetCharacters(CFTypeRef p, CFRange r, uint16_t *buf) {
     const Str *s = p;
     if (!is_type(p, T_STRING) || !buf || r.location < 0 || r.length < 0 || r.location + r.length > s->len) return;
     memcpy(buf, s->c + r.location, r.length * 2);
-}
-API Boolean CFStringGetCString(CFTypeRef p, char *buf, CFIndex size, CFStringEncoding enc) {
-    long n;
-    char *e = is_type(p, T_STRING) && buf ? str_encode(p, enc, &n) : NULL;
-    if (!e) return 0;
-    Boolean ok = n + 1 <= size;
-    if (ok) memcpy(buf, e, n + 1);
-    free(e);
-    return ok;
-}
-API const char *CFStringGetCStringPtr(CFTypeRef p, CFStringEncoding enc) {
-    Str *s = (Str *)p;
-    if (!is_type(p, T_STRING)) return NULL;
-    if (enc != kCFStringEncodingUTF8) for (CFIndex i = 0; i < s->len; i++) if (s->c[i] >= 0x80) return NULL;
-    L();
-    if (!s->u8) s->u8 = str_encode(s, kCFStringEncodingUTF8, NULL);
-    U();
-    return s->u8;
-}
-API CFIndex CFStringGetMaximumSizeForEncoding(CFIndex length, CFStringEncoding enc) {
-    return enc == kCFStringEncodingUTF8 ? length * 3 : length;
 }
 
 /* ---- CFNumber / CFBoolean ---- */
@@ -218,7 +157,6 @@ static Num *num_new(int type, const void *v) {
 }
 static Num *num_i32(int32_t v) { return num_new(3, &v); }
 API CFTypeRef CFNumberCreate(const void *alloc, int type, const void *v) { return num_new(type, v); }
-API int CFNumberGetType(CFTypeRef p) { return is_type(p, T_NUMBER) ? ((const Num *)p)->type : 0; }
 API CFIndex CFNumberGetByteSize(CFTypeRef p) {
     static const CFIndex sizes[] = { 0, 1, 2, 4, 8, 4, 8 };
     return is_type(p, T_NUMBER) ? sizes[((const Num *)p)->type] : 0;
@@ -238,10 +176,6 @@ API Boolean CFNumberGetValue(CFTypeRef p, int type, void *out) {
     default: *(double *)out = n->d; return 1;
     }
 }
-static Bool s_true = { { MAGIC, T_BOOLEAN, -1 }, 1 }, s_false = { { MAGIC, T_BOOLEAN, -1 }, 0 };
-API const void *kCFBooleanTrue = &s_true;
-API const void *kCFBooleanFalse = &s_false;
-API Boolean CFBooleanGetValue(CFTypeRef p) { return is_type(p, T_BOOLEAN) && ((const Bool *)p)->v; }
 
 static Boolean cf_equal(const void *a, const void *b) {
     if (a == b) return 1;
@@ -334,7 +268,6 @@ API const void *CFDictionaryGetValue(CFTypeRef p, const void *key) {
     return i >= 0 ? ((const Dict *)p)->v.v[i] : NULL;
 }
 API Boolean CFDictionaryContainsKey(CFTypeRef p, const void *key) { return is_type(p, T_DICT) && dict_index(p, key) >= 0; }
-API CFIndex CFDictionaryGetCount(CFTypeRef p) { return is_type(p, T_DICT) ? ((const Dict *)p)->k.n : 0; }
 static void dict_set_c(Dict *d, const char *key, const void *value) {
     Str *k = cstr(key);
     CFDictionarySetValue(d, k, value);
@@ -354,14 +287,10 @@ API CFTypeRef CFUUIDGetConstantUUIDWithBytes(const void *alloc, uint8_t b0, uint
     U();
     return u;
 }
-API CFUUIDBytes CFUUIDGetUUIDBytes(CFTypeRef p) {
-    CFUUIDBytes z = { { 0 } };
-    return is_type(p, T_UUID) ? ((const Uuid *)p)->b : z;
-}
 
 /* ---- run loop and the callbacks it delivers ---- */
 static uint16_t s_mode_chars[] = u"kCFRunLoopDefaultMode";
-static Str s_mode = { { MAGIC, T_STRING, -1 }, s_mode_chars, 21, NULL };
+static Str s_mode = { { MAGIC, T_STRING, -1 }, s_mode_chars, 21 };
 API const void *kCFRunLoopDefaultMode = &s_mode;
 static __thread RunLoop *tl_loop;
 API CFTypeRef CFRunLoopGetCurrent(void) {
@@ -372,16 +301,13 @@ static void src_schedule(void *p, uint32_t type, const void *rl) {
     Src *s = p;
     if (!is_type(p, type) || !is_type(rl, T_RUNLOOP) || s->rl == rl) return;
     L();
-    if (s->rl) s->rl->sources--;
     s->rl = (RunLoop *)rl;
-    s->rl->sources++;
     U();
 }
 static void src_unschedule(void *p, uint32_t type, const void *rl) {
     Src *s = p;
     if (!is_type(p, type) || s->rl != rl || !rl) return;
     L();
-    s->rl->sources--;
     s->rl = NULL;
     U();
 }
@@ -416,7 +342,7 @@ typedef struct { uint32_t handle; int kind; long rc; } IoObj; /* kind 1 service,
 typedef struct El El;
 typedef struct {
     IoObj io;
-    int plugged, open_count, ff_created, ff_playing, ff_mag;
+    int plugged, ff_created, ff_playing, ff_mag;
     uint32_t ff_gain, out_rid;
     Dict *props;
     Vec elems; /* every El, retained */
@@ -426,7 +352,6 @@ typedef struct {
 typedef struct { IoObj io; Vec items; long pos; } Iter;
 static Vec io_objs, plugged;
 static uint32_t io_next = 0x2000;
-API const unsigned int kIOMasterPortDefault = 0;
 
 static IoObj *io_find(uint32_t h, int kind) {
     for (long i = 0; i < io_objs.n; i++) { IoObj *o = io_objs.v[i]; if (o->handle == h && o->kind == kind) return o; }
@@ -455,7 +380,6 @@ static void io_release(IoObj *o) {
     }
     free(o);
 }
-API int IOMasterPort(unsigned int bootstrap, unsigned int *port) { if (port) *port = 0; return 0; }
 API int IOObjectRetain(io_object_t h) {
     L(); IoObj *o = io_find_any(h); if (o) o->rc++; U();
     return o ? 0 : kIOReturnBadArgument;
@@ -523,20 +447,15 @@ API io_object_t IOIteratorNext(io_object_t h) {
 /* ---- IOHIDDevice / IOHIDElement / IOHIDValue ---- */
 typedef struct { Src s; VDev *vd; int open; void *rmcb, *rmctx, *rcb, *rctx; uint8_t *rbuf; long rlen; } DevRef;
 struct El { Obj h; El *parent; Arr *kids; uint32_t type, page, usage, cookie, size; long min, max; Boolean null_state; struct Val *cur; int64_t value; };
-typedef struct Val { Obj h; El *el; int weak; int64_t v; uint64_t ts; } Val;
+typedef struct Val { Obj h; El *el; int weak; int64_t v; } Val;
 typedef struct { Src s; DevRef *dev; long depth; Vec els, vals; int started, pending; void *cb, *ctx; } Queue;
 typedef struct { Src s; Arr *match; int open; void *mcb, *mctx, *rcb, *rctx; Vec known; } Mgr;
 static Vec devrefs, queues, managers;
 
-static uint64_t now_ns(void) {
-    struct timespec t;
-    clock_gettime(CLOCK_MONOTONIC, &t);
-    return (uint64_t)t.tv_sec * 1000000000u + (uint64_t)t.tv_nsec;
-}
 static Val *val_new(El *el, int64_t v, int weak) {
     Val *x = obj_new(T_VALUE, sizeof(Val));
     x->el = weak ? el : (El *)CFRetain(el);
-    x->weak = weak; x->v = v; x->ts = now_ns();
+    x->weak = weak; x->v = v;
     return x;
 }
 static DevRef *devref_new(VDev *vd) {
@@ -553,7 +472,7 @@ static void queue_drop_values(Queue *q) {
 static void obj_free(Obj *o) {
     o->magic = 0;
     switch (o->type) {
-    case T_STRING: free(((Str *)o)->c); free(((Str *)o)->u8); break;
+    case T_STRING: free(((Str *)o)->c); break;
     case T_ARRAY: {
         Arr *a = (Arr *)o;
         if (a->cb.release) for (long i = 0; i < a->v.n; i++) a->cb.release(NULL, a->v.v[i]);
@@ -578,8 +497,6 @@ static void obj_free(Obj *o) {
     case T_VALUE: if (!((Val *)o)->weak) CFRelease(((Val *)o)->el); break;
     case T_DEVICE: {
         DevRef *d = (DevRef *)o;
-        if (d->open) d->vd->open_count--;
-        if (d->s.rl) d->s.rl->sources--;
         vremove(&devrefs, d);
         ev_purge(d);
         io_release(&d->vd->io);
@@ -587,7 +504,6 @@ static void obj_free(Obj *o) {
     }
     case T_QUEUE: {
         Queue *q = (Queue *)o;
-        if (q->s.rl) q->s.rl->sources--;
         vremove(&queues, q);
         ev_purge(q);
         queue_drop_values(q);
@@ -598,7 +514,6 @@ static void obj_free(Obj *o) {
     }
     case T_MANAGER: {
         Mgr *m = (Mgr *)o;
-        if (m->s.rl) m->s.rl->sources--;
         vremove(&managers, m);
         ev_purge(m);
         for (long i = 0; i < m->known.n; i++) CFRelease(m->known.v[i]);
@@ -651,7 +566,7 @@ API IOReturn IOHIDDeviceOpen(CFTypeRef dev, uint32_t options) {
     if (!is_type(dev, T_DEVICE)) return kIOReturnBadArgument;
     if (!d->vd->plugged) return kIOReturnNoDevice;
     L();
-    if (!d->open) { d->open = 1; d->vd->open_count++; }
+    d->open = 1;
     U();
     return 0;
 }
@@ -660,7 +575,7 @@ API IOReturn IOHIDDeviceClose(CFTypeRef dev, uint32_t options) {
     if (!is_type(dev, T_DEVICE)) return kIOReturnBadArgument;
     if (!d->open) return kIOReturnNotOpen;
     L();
-    d->open = 0; d->vd->open_count--;
+    d->open = 0;
     U();
     return 0;
 }
@@ -729,7 +644,6 @@ ELEM_GET(CFTypeRef, IOHIDElementGetName, NULL, NULL)
 
 API CFTypeRef IOHIDValueGetElement(CFTypeRef v) { return is_type(v, T_VALUE) ? ((const Val *)v)->el : NULL; }
 API CFIndex IOHIDValueGetIntegerValue(CFTypeRef v) { return is_type(v, T_VALUE) ? (CFIndex)((const Val *)v)->v : 0; }
-API uint64_t IOHIDValueGetTimeStamp(CFTypeRef v) { return is_type(v, T_VALUE) ? ((const Val *)v)->ts : 0; }
 
 /* ---- IOHIDQueue ---- */
 API CFTypeRef IOHIDQueueCreate(const void *alloc, CFTypeRef dev, CFIndex depth, uint32_t options) {
@@ -765,7 +679,6 @@ API CFTypeRef IOHIDQueueCopyNextValueWithTimeout(CFTypeRef p, double timeout) {
     U();
     return v;
 }
-API CFTypeRef IOHIDQueueCopyNextValue(CFTypeRef q) { return IOHIDQueueCopyNextValueWithTimeout(q, 0); }
 
 /* ---- IOHIDManager ---- */
 static void manager_sync(Mgr *m) {
@@ -820,17 +733,17 @@ API IOReturn IOHIDManagerClose(CFTypeRef p, uint32_t options) {
     return 0;
 }
 
-/* delivers the callbacks queued before the call whose source is scheduled (on rl, if given) */
+/* delivers the callbacks queued before the call whose source is scheduled on a run loop */
 typedef void (*DeviceCB)(void *, IOReturn, void *, void *);
 typedef void (*PlainCB)(void *, IOReturn, void *);
 typedef void (*ReportCB)(void *, IOReturn, void *, int, uint32_t, uint8_t *, CFIndex);
-static int deliver(const RunLoop *rl, int justOne) {
+static int deliver(void) {
     int n = 0;
     L();
     long last = ev_seq;
     for (;;) {
         Ev *e = ev_head, *prev = NULL;
-        while (e && e->seq <= last && !(e->target->rl && (!rl || e->target->rl == rl))) { prev = e; e = e->next; }
+        while (e && e->seq <= last && !e->target->rl) { prev = e; e = e->next; }
         if (!e || e->seq > last) break;
         if (prev) prev->next = e->next; else ev_head = e->next;
         if (ev_tail == e) ev_tail = prev;
@@ -868,32 +781,23 @@ static int deliver(const RunLoop *rl, int justOne) {
         }
         }
         ev_free(e);
-        if (justOne && n) break;
     }
     U();
     return n;
 }
-API int CFRunLoopRunInMode(CFTypeRef mode, double seconds, Boolean returnAfterSourceHandled) {
-    RunLoop *rl = (RunLoop *)CFRunLoopGetCurrent();
-    if (!rl->sources) return 1; /* kCFRunLoopRunFinished */
-    int n = deliver(rl, returnAfterSourceHandled);
-    return returnAfterSourceHandled && n ? 4 : 3; /* HandledSource : TimedOut */
-}
 
 /* ---- IOKit power management, OSServices ---- */
-typedef struct { uint32_t id; char *name; } Assertion;
+typedef struct { uint32_t id; } Assertion;
 static Vec assertions;
 static uint32_t assertion_next;
-static int assertions_created, activity_count;
+static int activity_count;
 API IOReturn IOPMAssertionCreateWithDescription(CFTypeRef type, CFTypeRef name, CFTypeRef details, CFTypeRef reason,
     CFTypeRef bundle, double timeout, CFTypeRef timeoutAction, uint32_t *id) {
     if (!is_type(type, T_STRING) || !is_type(name, T_STRING) || !id) return kIOReturnBadArgument;
     Assertion *a = malloc(sizeof(Assertion));
-    a->name = str_encode(name, kCFStringEncodingUTF8, NULL);
     L();
     a->id = *id = ++assertion_next;
     vpush(&assertions, a);
-    assertions_created++;
     U();
     return 0;
 }
@@ -904,7 +808,7 @@ API IOReturn IOPMAssertionRelease(uint32_t id) {
         Assertion *a = assertions.v[i];
         if (a->id != id) continue;
         vdel(&assertions, i);
-        free(a->name); free(a);
+        free(a);
         r = 0;
     }
     U();
@@ -932,18 +836,14 @@ typedef struct {
 } FFEFFECT;
 typedef struct { uint32_t magic; VDev *vd; Vec effects; } FFDev;
 typedef struct { uint32_t magic; FFDev *dev; const void *type; int downloaded, started, mag; uint32_t gain; } FFEff;
-#define FFEP_GAIN 0x4u
-#define FFEP_TYPESPECIFICPARAMS 0x100u
-#define FFEP_START 0x20000000u
 
 static FFDev *ffdev(void *p) { return p && ((FFDev *)p)->magic == MAGIC_FFD ? p : NULL; }
 static FFEff *ffeff(void *p) { return p && ((FFEff *)p)->magic == MAGIC_FFE ? p : NULL; }
-static int ff_read(FFEff *e, const FFEFFECT *def, uint32_t flags) {
+static int ff_read(FFEff *e, const FFEFFECT *def) {
     if (!def || def->dwSize < sizeof(FFEFFECT)) return FFERR_INVALIDPARAM;
-    if (flags & FFEP_GAIN) e->gain = def->dwGain;
-    if ((flags & FFEP_TYPESPECIFICPARAMS) && def->lpvTypeSpecificParams && def->cbTypeSpecificParams >= 4)
+    e->gain = def->dwGain;
+    if (def->lpvTypeSpecificParams && def->cbTypeSpecificParams >= 4)
         e->mag = *(const int32_t *)def->lpvTypeSpecificParams;
-    if (e->started) { e->dev->vd->ff_mag = e->mag; e->dev->vd->ff_gain = e->gain; }
     return FF_OK;
 }
 static void ff_start(FFEff *e) {
@@ -997,7 +897,7 @@ API HRESULT FFDeviceCreateEffect(void *dev, CFTypeRef uuid, const FFEFFECT *def,
     if (!d->vd->plugged) return FFERR_GENERIC;
     FFEff *e = calloc(1, sizeof(FFEff));
     e->magic = MAGIC_FFE; e->dev = d; e->type = uuid;
-    if (ff_read(e, def, FFEP_GAIN | FFEP_TYPESPECIFICPARAMS)) { free(e); return FFERR_INVALIDPARAM; }
+    if (ff_read(e, def)) { free(e); return FFERR_INVALIDPARAM; }
     L();
     vpush(&d->effects, e);
     d->vd->ff_created++;
@@ -1030,15 +930,6 @@ API HRESULT FFEffectUnload(void *eff) {
     if (!e) return FFERR_INVALIDPARAM;
     L(); ff_stop(e); e->downloaded = 0; U();
     return FF_OK;
-}
-API HRESULT FFEffectSetParameters(void *eff, const FFEFFECT *def, uint32_t flags) {
-    FFEff *e = ffeff(eff);
-    if (!e) return FFERR_INVALIDPARAM;
-    L();
-    HRESULT r = ff_read(e, def, flags);
-    if (!r && (flags & FFEP_START)) ff_start(e);
-    U();
-    return r;
 }
 API HRESULT FFDeviceSendForceFeedbackCommand(void *dev, uint32_t command) {
     FFDev *d = ffdev(dev);
@@ -1146,9 +1037,9 @@ API void vhid_reset(void) {
     ev_purge(NULL);
     while (plugged.n) unplug(plugged.v[0], 0);
     for (long i = 0; i < queues.n; i++) { ((Queue *)queues.v[i])->pending = 0; queue_drop_values(queues.v[i]); }
-    for (long i = 0; i < assertions.n; i++) { free(((Assertion *)assertions.v[i])->name); free(assertions.v[i]); }
+    for (long i = 0; i < assertions.n; i++) free(assertions.v[i]);
     assertions.n = 0;
-    assertions_created = activity_count = 0;
+    activity_count = 0;
     U();
 }
 API int vhid_set_value(io_object_t id, uint32_t page, uint32_t usage, long value) {
@@ -1161,7 +1052,7 @@ API int vhid_set_value(io_object_t id, uint32_t page, uint32_t usage, long value
     }
     if (e && e->value != value) {
         e->value = value;
-        if (e->cur) { e->cur->v = value; e->cur->ts = now_ns(); }
+        if (e->cur) e->cur->v = value;
         for (long i = 0; i < queues.n; i++) {
             Queue *q = queues.v[i];
             if (!q->started || q->dev->vd != vd || vfind(&q->els, e) < 0 || q->vals.n >= q->depth) continue;
@@ -1189,7 +1080,7 @@ API int vhid_send_input_report(io_object_t id, uint32_t reportId, const uint8_t 
     U();
     return n;
 }
-API int vhid_pump(void) { return deliver(NULL, 0); }
+API int vhid_pump(void) { return deliver(); }
 API long vhid_output_report(io_object_t id, uint32_t *reportId, uint8_t *buf, long size) {
     long n = -1;
     L();
@@ -1200,10 +1091,6 @@ API long vhid_output_report(io_object_t id, uint32_t *reportId, uint8_t *buf, lo
         if (buf) memcpy(buf, vd->out, n < size ? n : size);
     }
     U();
-    return n;
-}
-API int vhid_is_open(io_object_t id) {
-    L(); VDev *vd = (VDev *)io_find(id, 1); int n = vd ? vd->open_count : 0; U();
     return n;
 }
 API int vhid_ff_state(io_object_t id, int *created, int *magnitude, uint32_t *gain) {
@@ -1219,12 +1106,4 @@ API int vhid_ff_state(io_object_t id, int *created, int *magnitude, uint32_t *ga
     U();
     return playing;
 }
-API int vhid_pm_held(const char *name) {
-    int n = 0;
-    L();
-    for (long i = 0; i < assertions.n; i++) n += !name || !strcmp(name, ((Assertion *)assertions.v[i])->name);
-    U();
-    return n;
-}
-API int vhid_pm_created(void) { return assertions_created; }
 API int vhid_activity_count(void) { return activity_count; }

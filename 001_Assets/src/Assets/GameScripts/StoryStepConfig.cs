@@ -48,17 +48,13 @@ namespace FootballDrama
         // values of the popup image Animator's "AnimationTypePopup"
         public enum PopupAnimation
         {
-            None,
-            Pulse,
-            Swing
         }
 
         // values of the actor Animator's "AnimationTypeActor"
         public enum ActorAnimation
         {
             Idle,
-            Jump,
-            Shake
+            Jump
         }
 
         [Serializable]

@@ -225,7 +225,6 @@ namespace FootballDrama
             Set(play, "SpecialCardsContainer", special);
             UICardRoller roller = Component<UICardRoller>(special.transform, "Cards");
             Set(play, "UIManager", roller);
-            Set(play, "CardsContainerPanelRoot", roller);
             Set(play, "CardPrefab", MatchCardPrefab(prefabs));
             input.CloseCardBtn = Button(container.transform, "Close", "X", input.PushBtnCloseCard, play.CloseSpecialCards);
             input.LeftCardBtn = Button(container.transform, "Left", "<", roller.MoveLeft);
@@ -532,10 +531,7 @@ namespace FootballDrama
                 Set(tutorial, tip + "ContainerCat", Image(container.transform, "Cat"));
                 container.gameObject.AddComponent<UIButtonDefault>().onClick.AddListener(tip == "Late" ? (UnityEngine.Events.UnityAction) tutorial.CloseLateFeedback : tutorial.CloseVuvuzelasFeedback);
                 if (tip == "Late")
-                {
-                    Set(tutorial, "LateCards", Panel(container.transform, "LateCards"));
                     Set(tutorial, "LateCardsText", Text(container.transform, "LateCardsText"));
-                }
                 else
                     Set(tutorial, "VuvuzelasText", Text(container.transform, "VuvuzelasText"));
             }

@@ -17,14 +17,7 @@ namespace FootballDrama
         public TextMeshProUGUI ContinueText;
         public Button ContinueButton;
 
-        public static PostMatchSceneManager I;
-
         bool leaving;
-
-        void Awake()
-        {
-            I = this;
-        }
 
         void Start()
         {

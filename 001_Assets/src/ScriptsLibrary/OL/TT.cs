@@ -266,10 +266,9 @@ namespace OL
         {
             public enum FadeType
             {
-                IN, OUT
+                IN
             }
 
-            public FadeType Type;
             public CanvasGroup Canvas;
             public float FadeInDuration = 0.5f;
             public Ease MovingInEase = Ease.OutQuad;
@@ -277,14 +276,13 @@ namespace OL
 
             public FadeConfiguration(FadeType type)
             {
-                Type = type;
             }
         }
 
         public static void FadeInOut(FadeConfiguration config)
         {
-            if (config.Type == FadeConfiguration.FadeType.IN) config.Canvas.gameObject.SetActive(true);
-            config.Canvas.DOFade(config.Type == FadeConfiguration.FadeType.IN ? 1 : 0, config.FadeInDuration)
+            config.Canvas.gameObject.SetActive(true);
+            config.Canvas.DOFade(1, config.FadeInDuration)
                 .SetEase(config.MovingInEase)
                 .OnComplete(() => config.Callback?.Invoke());
         }

@@ -11,13 +11,12 @@ namespace FootballDrama
             EXCITING
         }
 
-        /// <summary>Animator "StandState": 1 applause, 2 excited, 3 keep as it is.</summary>
+        /// <summary>Animator "StandState": 1 applause, 2 excited.</summary>
         public enum SupportersState
         {
             QUIET,
             APPLAUSE,
-            EXCITED,
-            KEEP
+            EXCITED
         }
 
         public bool ConcerningCalc;

@@ -6,9 +6,6 @@ namespace FootballDrama
 {
     public enum MatchEventTypeId
     {
-        COMMENTATORS,
-        ENTER_FIELD,
-        COACH_MOVE,
         BOUNCED_OUT_TO_ATTACK,
         BOUNCED_OUT_TO_DEFENCE,
         GOALKEEPER_KICK,
@@ -23,7 +20,6 @@ namespace FootballDrama
         RED_CARD,
         FREE_KICK,
         PENALTY,
-        CROSS,
         SHOT,
         GOAL,
         OFFSIDE,

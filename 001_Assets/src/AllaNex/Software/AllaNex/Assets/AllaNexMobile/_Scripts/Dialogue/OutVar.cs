@@ -5,11 +5,11 @@ namespace FootballDrama
     // the dialogue project's global variables, typed
     public static class OutVar
     {
-        public static int SwitchIncoming { get => OutspokenVars.GetInt("SwitchIncoming"); set => OutspokenVars.Set("SwitchIncoming", value); }
-        public static int SwitchIncomingTwo { get => OutspokenVars.GetInt("SwitchIncomingTwo"); set => OutspokenVars.Set("SwitchIncomingTwo", value); }
-        public static int SpecialIncomingIntValue { get => OutspokenVars.GetInt("SpecialIncomingIntValue"); set => OutspokenVars.Set("SpecialIncomingIntValue", value); }
-        public static int SpecialIncomingIntValueTwo { get => OutspokenVars.GetInt("SpecialIncomingIntValueTwo"); set => OutspokenVars.Set("SpecialIncomingIntValueTwo", value); }
-        public static int SpecialIncomingIntValueThree { get => OutspokenVars.GetInt("SpecialIncomingIntValueThree"); set => OutspokenVars.Set("SpecialIncomingIntValueThree", value); }
+        public static int SwitchIncoming { set => OutspokenVars.Set("SwitchIncoming", value); }
+        public static int SwitchIncomingTwo { set => OutspokenVars.Set("SwitchIncomingTwo", value); }
+        public static int SpecialIncomingIntValue { set => OutspokenVars.Set("SpecialIncomingIntValue", value); }
+        public static int SpecialIncomingIntValueTwo { set => OutspokenVars.Set("SpecialIncomingIntValueTwo", value); }
+        public static int SpecialIncomingIntValueThree { set => OutspokenVars.Set("SpecialIncomingIntValueThree", value); }
         public static int SpecialFocusedIntValue { get => OutspokenVars.GetInt("SpecialFocusedIntValue"); set => OutspokenVars.Set("SpecialFocusedIntValue", value); }
         public static int Karma { get => OutspokenVars.GetInt("Karma"); set => OutspokenVars.Set("Karma", value); }
         public static int Chaos { get => OutspokenVars.GetInt("Chaos"); set => OutspokenVars.Set("Chaos", value); }
@@ -18,16 +18,16 @@ namespace FootballDrama
         public static int PressSilvioQuestions { get => OutspokenVars.GetInt("PressSilvioQuestions"); set => OutspokenVars.Set("PressSilvioQuestions", value); }
         public static int PressSplatterQuestions { get => OutspokenVars.GetInt("PressSplatterQuestions"); set => OutspokenVars.Set("PressSplatterQuestions", value); }
 
-        public static string SpecialIncomingStringValue { get => OutspokenVars.GetString("SpecialIncomingStringValue"); set => OutspokenVars.Set("SpecialIncomingStringValue", value); }
-        public static string SpecialIncomingStringValueTwo { get => OutspokenVars.GetString("SpecialIncomingStringValueTwo"); set => OutspokenVars.Set("SpecialIncomingStringValueTwo", value); }
-        public static string SpecialIncomingStringValueThree { get => OutspokenVars.GetString("SpecialIncomingStringValueThree"); set => OutspokenVars.Set("SpecialIncomingStringValueThree", value); }
+        public static string SpecialIncomingStringValue { set => OutspokenVars.Set("SpecialIncomingStringValue", value); }
+        public static string SpecialIncomingStringValueTwo { set => OutspokenVars.Set("SpecialIncomingStringValueTwo", value); }
+        public static string SpecialIncomingStringValueThree { set => OutspokenVars.Set("SpecialIncomingStringValueThree", value); }
         public static string SpecialIncomingStringValueFour { get => OutspokenVars.GetString("SpecialIncomingStringValueFour"); set => OutspokenVars.Set("SpecialIncomingStringValueFour", value); }
         public static string SpecialIncomingStringValueFive { get => OutspokenVars.GetString("SpecialIncomingStringValueFive"); set => OutspokenVars.Set("SpecialIncomingStringValueFive", value); }
-        public static string SpecialIncomingStringValueSix { get => OutspokenVars.GetString("SpecialIncomingStringValueSix"); set => OutspokenVars.Set("SpecialIncomingStringValueSix", value); }
+        public static string SpecialIncomingStringValueSix { set => OutspokenVars.Set("SpecialIncomingStringValueSix", value); }
         public static string Layout { get => OutspokenVars.GetString("Layout"); set => OutspokenVars.Set("Layout", value); }
         public static string Image { get => OutspokenVars.GetString("Image"); set => OutspokenVars.Set("Image", value); }
-        public static string ImageColor { get => OutspokenVars.GetString("ImageColor"); set => OutspokenVars.Set("ImageColor", value); }
-        public static string TextColor { get => OutspokenVars.GetString("TextColor"); set => OutspokenVars.Set("TextColor", value); }
+        public static string ImageColor { get => OutspokenVars.GetString("ImageColor"); }
+        public static string TextColor { get => OutspokenVars.GetString("TextColor"); }
         public static string PopupAnimation { get => OutspokenVars.GetString("PopupAnimation"); set => OutspokenVars.Set("PopupAnimation", value); }
         public static string Inventory { get => OutspokenVars.GetString("Inventory"); set => OutspokenVars.Set("Inventory", value); }
         public static string FirstActorAnimation { get => OutspokenVars.GetString("FirstActorAnimation"); set => OutspokenVars.Set("FirstActorAnimation", value); }
@@ -37,9 +37,9 @@ namespace FootballDrama
         public static string AudioFXTwo { get => OutspokenVars.GetString("AudioFXTwo"); set => OutspokenVars.Set("AudioFXTwo", value); }
 
         public static bool DisableInput { get => OutspokenVars.GetBool("DisableInput"); set => OutspokenVars.Set("DisableInput", value); }
-        public static bool EnableWordWrapping { get => OutspokenVars.GetBool("EnableWordWrapping"); set => OutspokenVars.Set("EnableWordWrapping", value); }
+        public static bool EnableWordWrapping { get => OutspokenVars.GetBool("EnableWordWrapping"); }
 
-        public static float ShowImageFor { get => OutspokenVars.GetFloat("ShowImageFor"); set => OutspokenVars.Set("ShowImageFor", value); }
-        public static float IntroBalloonDuration { get => OutspokenVars.GetFloat("IntroBalloonDuration"); set => OutspokenVars.Set("IntroBalloonDuration", value); }
+        public static float ShowImageFor { get => OutspokenVars.GetFloat("ShowImageFor"); }
+        public static float IntroBalloonDuration { get => OutspokenVars.GetFloat("IntroBalloonDuration"); }
     }
 }
