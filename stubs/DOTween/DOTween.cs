@@ -117,15 +117,21 @@ namespace DG.Tweening
             return Make<T1, T2, TP>(target, duration, () => s = get(), t => set(Lerp(s, end, t)));
         }
 
-        internal static TweenerCore<Color, Color, ColorOptions> Color(object target, float duration, Func<Color> get, Action<Color> set, Color end, bool alphaOnly)
+        internal static TweenerCore<Color, Color, ColorOptions> Color(object target, float duration, Func<Color> get, Action<Color> set, Color end)
         {
             Color s = default;
-            return Make<Color, Color, ColorOptions>(target, duration, () => s = get(), t =>
+            return Make<Color, Color, ColorOptions>(target, duration, () => s = get(),
+                t => set(new Color(s.r + (end.r - s.r) * t, s.g + (end.g - s.g) * t, s.b + (end.b - s.b) * t, s.a + (end.a - s.a) * t)));
+        }
+
+        internal static TweenerCore<Color, Color, ColorOptions> Fade(object target, float duration, Func<Color> get, Action<Color> set, float end)
+        {
+            return Number<Color, Color, ColorOptions>(target, duration, () => get().a, a =>
             {
-                var c = alphaOnly ? get() : new Color(s.r + (end.r - s.r) * t, s.g + (end.g - s.g) * t, s.b + (end.b - s.b) * t);
-                c.a = s.a + (end.a - s.a) * t;
+                var c = get();
+                c.a = a;
                 set(c);
-            });
+            }, end);
         }
 
         internal static TweenerCore<Quaternion, Vector3, QuaternionOptions> Rotate(object target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 end, RotateMode mode)
@@ -134,10 +140,10 @@ namespace DG.Tweening
             return Make<Quaternion, Vector3, QuaternionOptions>(target, duration, () =>
             {
                 s = get();
-                change = new Vector3(end.x - s.x, end.y - s.y, end.z - s.z);
+                change = end - s;
                 if (mode == RotateMode.Fast)
                     change = new Vector3(Shortest(change.x), Shortest(change.y), Shortest(change.z));
-            }, t => set(new Vector3(s.x + change.x * t, s.y + change.y * t, s.z + change.z * t)));
+            }, t => set(s + change * t));
         }
 
         internal static Tweener Punch(object target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 punch, int vibrato, float elasticity)
@@ -149,7 +155,7 @@ namespace DG.Tweening
                 float wave = (float)Math.Sin(t * Math.PI * Math.Max(1, vibrato));
                 if (wave < 0)
                     wave *= elasticity;
-                set(Lerp(s, new Vector3(s.x + punch.x, s.y + punch.y, s.z + punch.z), wave * (1 - t)));
+                set(Lerp(s, s + punch, wave * (1 - t)));
             });
         }
 
@@ -178,14 +184,14 @@ namespace DG.Tweening
                 if (t >= 1)
                     offset = default;
                 float fade = fadeOut ? 1 - Mathf.Clamp01(t) : 1;
-                var p = new Vector3(s.x + offset.x * fade, s.y + offset.y * fade, s.z + offset.z * fade);
+                var p = s + offset * fade;
                 set(snapping ? new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), Mathf.Round(p.z)) : p);
             });
         }
 
         static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+            return a + (b - a) * t;
         }
 
         static float Shortest(float delta)

@@ -112,14 +112,12 @@ namespace DG.Tweening
 
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Image target, float endValue, float duration)
         {
-            var end = target.color;
-            end.a = endValue;
-            return TweenManager.Color(target, duration, () => target.color, c => target.color = c, end, true);
+            return TweenManager.Fade(target, duration, () => target.color, c => target.color = c, endValue);
         }
 
         public static TweenerCore<Color, Color, ColorOptions> DOColor(this Image target, Color endValue, float duration)
         {
-            return TweenManager.Color(target, duration, () => target.color, c => target.color = c, endValue, false);
+            return TweenManager.Color(target, duration, () => target.color, c => target.color = c, endValue);
         }
 
         public static TweenerCore<float, float, FloatOptions> DOFillAmount(this Image target, float endValue, float duration)
@@ -166,14 +164,12 @@ namespace DG.Tweening
     {
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            var end = target.color;
-            end.a = endValue;
-            return TweenManager.Color(target, duration, () => target.color, c => target.color = c, end, true);
+            return TweenManager.Fade(target, duration, () => target.color, c => target.color = c, endValue);
         }
 
         public static TweenerCore<Color, Color, ColorOptions> DOColor(this SpriteRenderer target, Color endValue, float duration)
         {
-            return TweenManager.Color(target, duration, () => target.color, c => target.color = c, endValue, false);
+            return TweenManager.Color(target, duration, () => target.color, c => target.color = c, endValue);
         }
     }
 
@@ -181,9 +177,7 @@ namespace DG.Tweening
     {
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this TMP_Text target, float endValue, float duration)
         {
-            var end = target.color;
-            end.a = endValue;
-            return TweenManager.Color(target, duration, () => target.color, c => target.color = c, end, true);
+            return TweenManager.Fade(target, duration, () => target.color, c => target.color = c, endValue);
         }
     }
 }

@@ -76,8 +76,6 @@ namespace DG.Tweening
 
         internal void Kill()
         {
-            if (!active)
-                return;
             active = false;
         }
 

@@ -83,7 +83,6 @@ public static class ES3
         if (settings.location == Location.PlayerPrefs)
         {
             PlayerPrefs.SetString(settings.path, text);
-            PlayerPrefs.Save();
             return;
         }
         string path = FullPath(settings);

@@ -117,7 +117,7 @@ namespace DG.Outspoken
         private static double Num(string s)
         {
             if (string.Equals(s, "true", StringComparison.OrdinalIgnoreCase)) return 1;
-            double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d);
+            IsNum(s, out double d);
             return d;
         }
 

@@ -17,32 +17,12 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
-        bool done;
-
-        internal AsyncOperation() { pending.Add(this); }
+        internal AsyncOperation() { }
 
         /// <summary>True once the work has finished.</summary>
-        public bool isDone
-        {
-            get
-            {
-                if (!done && Poll())
-                {
-                    done = true;
-                    pending.Remove(this);
-                }
-                return done;
-            }
-        }
+        public bool isDone => Poll();
 
         internal virtual bool Poll() => true;
-
-        internal static void PollAll()
-        {
-            foreach (AsyncOperation op in pending.ToArray()) _ = op.isDone;
-        }
-        internal static void Clear() => pending.Clear();
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -47,7 +47,6 @@ namespace UnityEngine
                     finally { Time.inFixedStep = false; }
                 }
                 Broadcast(Message.Update);
-                AsyncOperation.PollAll();
                 Coroutine.RunAll();
                 Broadcast(Message.LateUpdate);
                 Coroutine.RunEndOfFrame();
@@ -75,7 +74,6 @@ namespace UnityEngine
             GameObjects.Clear(); behaviours.Clear(); pendingStart.Clear(); scriptableObjects.Clear();
             destroyQueue.Clear(); deferred.Clear(); deferDepth = 0;
             Coroutine.Clear();
-            AsyncOperation.Clear();
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();

@@ -22,7 +22,7 @@ namespace UnityEngine.Networking
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
-        static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         Task<(long code, string reason, byte[] body)> task;
         int sentFrame;
 
@@ -31,24 +31,20 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
         public string method { get; set; }
-        public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone => result != Result.InProgress;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (task != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its method cannot be changed");
             sentFrame = Time.frameCount;
-            int seconds = timeout > 0 ? timeout : 30;
             task = Task.Run(async () =>
             {
-                using var cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(seconds));
                 using var message = new HttpRequestMessage(new HttpMethod(method), url);
-                using HttpResponseMessage response = await client.SendAsync(message, cts.Token);
-                return ((long)response.StatusCode, response.ReasonPhrase, await response.Content.ReadAsByteArrayAsync(cts.Token));
+                using HttpResponseMessage response = await client.SendAsync(message);
+                return ((long)response.StatusCode, response.ReasonPhrase, await response.Content.ReadAsByteArrayAsync());
             });
             return new UnityWebRequestAsyncOperation(this);
         }
@@ -62,7 +58,6 @@ namespace UnityEngine.Networking
             try
             {
                 var (code, reason, body) = task.GetAwaiter().GetResult();
-                responseCode = code;
                 if (downloadHandler != null) downloadHandler.data = body;
                 if (code >= 400) { error = "HTTP/1.1 " + code + " " + reason; result = Result.ProtocolError; }
                 else result = Result.Success;

@@ -15,6 +15,8 @@ namespace UnityEngine
         static readonly Dictionary<string, Type> scriptTypes = new Dictionary<string, Type>();
         static SortedDictionary<string, List<string>> index;
 
+        static string Root => Path.Combine(Engine.ProjectRoot, "Assets", "Resources");
+
         internal static void ClearCache()
         {
             index = null;
@@ -28,13 +30,12 @@ namespace UnityEngine
             {
                 if (index != null) return index;
                 index = new SortedDictionary<string, List<string>>(StringComparer.Ordinal);
-                string root = Path.Combine(Engine.ProjectRoot, "Assets", "Resources");
+                string root = Root;
                 if (!Directory.Exists(root)) return index;
                 foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
                 {
                     if (file.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
-                    string rel = Path.GetRelativePath(root, file).Replace('\\', '/');
-                    string key = Key(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length));
+                    string key = Key(ResourcePath(file));
                     if (!index.TryGetValue(key, out var files)) index[key] = files = new List<string>();
                     files.Add(file);
                 }
@@ -47,17 +48,17 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type systemTypeInstance)
-            => Index.TryGetValue(Key(path), out var files) ? Pick(files, path, systemTypeInstance) : null;
+            => Index.TryGetValue(Key(path), out var files) ? Pick(files, systemTypeInstance) : null;
 
         /// <summary>Every asset of that type at the path or anywhere below the folder it names.</summary>
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string key = Key(path);
             return Index.Where(kv => key == "" || kv.Key == key || kv.Key.StartsWith(key + "/"))
-                .Select(kv => Pick(kv.Value, kv.Key, systemTypeInstance)).Where(o => o != null).ToArray();
+                .Select(kv => Pick(kv.Value, systemTypeInstance)).Where(o => o != null).ToArray();
         }
 
-        static Object Pick(List<string> files, string path, Type type)
+        static Object Pick(List<string> files, Type type)
         {
             foreach (string f in files.OrderBy(f => Path.GetExtension(f).ToLowerInvariant() == ".asset" ? 0 : 1))
             {
@@ -92,7 +93,7 @@ namespace UnityEngine
 
         static string ResourcePath(string file)
         {
-            string rel = Path.GetRelativePath(Path.Combine(Engine.ProjectRoot, "Assets", "Resources"), file).Replace('\\', '/');
+            string rel = Path.GetRelativePath(Root, file).Replace('\\', '/');
             return rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
         }
 
@@ -160,11 +161,11 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> values;
+        static Dictionary<string, string> values;
         static string loadedFrom;
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-        static Dictionary<string, object> Values
+        static Dictionary<string, string> Values
         {
             get
             {
@@ -176,31 +177,24 @@ namespace UnityEngine
         internal static void Reload()
         {
             loadedFrom = FilePath;
-            values = new Dictionary<string, object>();
+            values = new Dictionary<string, string>();
             if (!File.Exists(loadedFrom)) return;
             try
             {
-                using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(loadedFrom));
-                foreach (JsonProperty kind in doc.RootElement.EnumerateObject())
-                    foreach (JsonProperty p in kind.Value.EnumerateObject())
-                        values[p.Name] = kind.Name == "int" ? p.Value.GetInt32() : kind.Name == "float" ? p.Value.GetSingle() : (object)p.Value.GetString();
+                var kinds = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(loadedFrom));
+                values = kinds?.GetValueOrDefault("string") ?? values;
             }
             catch (Exception e) { Debug.LogError("PlayerPrefs: cannot read " + loadedFrom + ": " + e.Message); }
         }
 
-        public static void Save()
+        static void Save()
         {
-            var kinds = new Dictionary<string, Dictionary<string, object>> { ["int"] = new(), ["float"] = new(), ["string"] = new() };
-            foreach (var kv in Values)
-                kinds[kv.Value is int ? "int" : kv.Value is float ? "float" : "string"][kv.Key] = kv.Value;
+            var kinds = new Dictionary<string, Dictionary<string, string>> { ["string"] = Values };
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(loadedFrom, JsonSerializer.Serialize(kinds, new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
         }
 
-        static void Set(string key, object value) { Values[key] = value; Save(); }
-        static T Get<T>(string key, T defaultValue) => Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue;
-
-        public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
+        public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
     }
 }
