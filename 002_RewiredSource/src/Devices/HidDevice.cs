@@ -28,8 +28,6 @@ internal enum JoystickKind {
 /// A joystick on one logical HID device: its identity, its elements' values and its vibration.
 /// </summary>
 internal abstract class HidDevice : JoystickElement, IDisposable {
-    private const InputSource platformInputSource = (InputSource)3;
-
     protected readonly HidDevice2 device;
     protected IHidElementValueListener listener;
     private bool disposed;
@@ -65,7 +63,7 @@ internal abstract class HidDevice : JoystickElement, IDisposable {
     /// <summary>Controller extension of the driver.</summary>
     public Controller.Extension ypNADDciDLsxEGMisldNsLcEwod { get { return device.Extension; } }
     /// <summary>Input manager source.</summary>
-    public InputSource uVKKWCKiHlWOaFtCGAIgpfAdvTf { get { return platformInputSource; } }
+    public InputSource uVKKWCKiHlWOaFtCGAIgpfAdvTf { get { return InputSource.Native; } }
     /// <summary>Active (not disposed).</summary>
     public bool brIjElJURKVHLDWMFBVLUqClGvs { get { return !disposed; } }
 

@@ -1,21 +1,8 @@
+// CFIndex: a signed integer the size of a pointer, as NativeHandleValue already is.
+global using CFIndex = NativeHandleValue;
+
 using System;
 using System.Runtime.InteropServices;
-
-/// <summary>
-/// CFIndex: a signed integer the size of a pointer.
-/// </summary>
-[StructLayout(LayoutKind.Sequential)]
-internal struct CFIndex {
-    private IntPtr value;
-
-    public static explicit operator int(CFIndex index) {
-        return index.value.ToInt32();
-    }
-
-    public static explicit operator CFIndex(int value) {
-        return new CFIndex { value = new IntPtr(value) };
-    }
-}
 
 internal static class CfTypeIds {
     public static int GetArrayTypeId() {

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// IOKit HID Manager, device, element, queue and value functions.
 /// </summary>
 internal static class HidNativeApi {
-    private const string IOKitLibrary = "/System/Library/Frameworks/IOKit.framework/IOKit";
+    internal const string IOKitLibrary = "/System/Library/Frameworks/IOKit.framework/IOKit";
 
     #region Types
 

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// IOKit registry: service matching, iterators and object references.
 /// </summary>
 internal static class IoKit {
-    private const string IOKitLibrary = "/System/Library/Frameworks/IOKit.framework/IOKit";
+    private const string IOKitLibrary = HidNativeApi.IOKitLibrary;
 
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
     public static extern IntPtr IOServiceMatching([MarshalAs(UnmanagedType.LPUTF8Str)] string name);

@@ -17,7 +17,7 @@ typedef struct { CFIndex location, length; } CFRange;
 typedef struct { uint8_t b[16]; } CFUUIDBytes;
 
 enum { T_STRING = 1, T_NUMBER, T_BOOLEAN, T_ARRAY, T_DICT, T_UUID, T_RUNLOOP, T_MANAGER, T_DEVICE, T_ELEMENT, T_VALUE, T_QUEUE };
-enum { kIOReturnError = (int)0xE00002BC, kIOReturnNoDevice = (int)0xE00002C0, kIOReturnBadArgument = (int)0xE00002C2,
+enum { kIOReturnNoDevice = (int)0xE00002C0, kIOReturnBadArgument = (int)0xE00002C2,
        kIOReturnNotOpen = (int)0xE00002CD, kIOReturnNotFound = (int)0xE00002F0 };
 enum { FF_OK = 0, FFERR_INVALIDPARAM = (int)0x80000003, FFERR_NOINTERFACE = (int)0x80000004, FFERR_GENERIC = (int)0x80000008 };
 #define MAGIC 0xCF0B1EC7u
@@ -835,7 +835,7 @@ typedef struct {
     uint32_t dwStartDelay;
 } FFEFFECT;
 typedef struct { uint32_t magic; VDev *vd; Vec effects; } FFDev;
-typedef struct { uint32_t magic; FFDev *dev; const void *type; int downloaded, started, mag; uint32_t gain; } FFEff;
+typedef struct { uint32_t magic; FFDev *dev; int started, mag; uint32_t gain; } FFEff;
 
 static FFDev *ffdev(void *p) { return p && ((FFDev *)p)->magic == MAGIC_FFD ? p : NULL; }
 static FFEff *ffeff(void *p) { return p && ((FFEff *)p)->magic == MAGIC_FFE ? p : NULL; }
@@ -847,7 +847,6 @@ static int ff_read(FFEff *e, const FFEFFECT *def) {
     return FF_OK;
 }
 static void ff_start(FFEff *e) {
-    e->downloaded = 1;
     if (!e->started) { e->started = 1; e->dev->vd->ff_playing++; }
     e->dev->vd->ff_mag = e->mag; e->dev->vd->ff_gain = e->gain;
 }
@@ -896,7 +895,7 @@ API HRESULT FFDeviceCreateEffect(void *dev, CFTypeRef uuid, const FFEFFECT *def,
     if (!d || !is_type(uuid, T_UUID) || !out) return FFERR_INVALIDPARAM;
     if (!d->vd->plugged) return FFERR_GENERIC;
     FFEff *e = calloc(1, sizeof(FFEff));
-    e->magic = MAGIC_FFE; e->dev = d; e->type = uuid;
+    e->magic = MAGIC_FFE; e->dev = d;
     if (ff_read(e, def)) { free(e); return FFERR_INVALIDPARAM; }
     L();
     vpush(&d->effects, e);
@@ -909,7 +908,6 @@ API HRESULT FFEffectDownload(void *eff) {
     FFEff *e = ffeff(eff);
     if (!e) return FFERR_INVALIDPARAM;
     if (!e->dev->vd->plugged) return FFERR_GENERIC;
-    e->downloaded = 1;
     return FF_OK;
 }
 API HRESULT FFEffectStart(void *eff, uint32_t iterations, uint32_t flags) {
@@ -928,7 +926,7 @@ API HRESULT FFEffectStop(void *eff) {
 API HRESULT FFEffectUnload(void *eff) {
     FFEff *e = ffeff(eff);
     if (!e) return FFERR_INVALIDPARAM;
-    L(); ff_stop(e); e->downloaded = 0; U();
+    L(); ff_stop(e); U();
     return FF_OK;
 }
 API HRESULT FFDeviceSendForceFeedbackCommand(void *dev, uint32_t command) {
@@ -938,7 +936,6 @@ API HRESULT FFDeviceSendForceFeedbackCommand(void *dev, uint32_t command) {
     for (long i = 0; i < d->effects.n; i++) {
         FFEff *e = d->effects.v[i];
         if (command & 3) ff_stop(e);           /* FFSFFC_RESET, FFSFFC_STOPALL */
-        if (command & 1) e->downloaded = 0;
     }
     U();
     return FF_OK;
