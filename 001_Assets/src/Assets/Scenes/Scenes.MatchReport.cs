@@ -80,7 +80,7 @@ namespace FootballDrama
             ui.EmulatorCover.gameObject.AddComponent<UIButtonDefault>().onClick.AddListener(MatchEventUIWriter.CloseEmulatorByHand);
             ui.EmulatorCover.gameObject.SetActive(false);
             UIButtonDefault commentary = Button(hud, "Commentary", "", ui.EndType);
-            ui.CommentingBackground = commentary.gameObject.AddComponent<Image>();
+            ui.CommentingBackground = commentary.GetComponent<Image>();
             ui.InfoPitchText = Label(commentary);
             MatchFill(ui, hud);
             ui.CoverIntro.gameObject.SetActive(false);
@@ -102,7 +102,7 @@ namespace FootballDrama
             Set(tap, "SpeedUpFactor", 3f);
             Set(tap, "SpeedUpFactorDisabledButtons", 6f);
             UIButtonDefault voidTap = Button(hud, "VoidTap", "", tap.VoidTap);
-            Set(tap, "VoidTapImage", voidTap.gameObject.AddComponent<Image>());
+            Set(tap, "VoidTapImage", voidTap.GetComponent<Image>());
             input.SpeedUpBtnAction = Button(hud, "SpeedUp", ">>", tap.VoidTap);
 
             // team info

@@ -43,8 +43,7 @@ namespace FootballDrama
         public void DoRestore(TheMatchRunningState RS)
         {
             var state = RS.GetPossessionState();
-            var shooting = state == TheMatchRunningState.PossState.INITIATIVE || state == TheMatchRunningState.PossState.PENALTY
-                                                                              || state == TheMatchRunningState.PossState.FREE_KICK;
+            var shooting = TheMatch.IsShooting(state);
             if (!RS.CalcHasPossession)
             {
                 ControlText.text = I18n.T("BUTTON_MARK");

@@ -73,6 +73,7 @@ namespace FootballDrama
 
         void Update()
         {
+            if (kickedOff) return;
             var single = FVManager.I().SingleMatch;
             if (InfoMatch.IsEnded() && Training.IsToBeSetupped())
             {
@@ -90,7 +91,7 @@ namespace FootballDrama
                 else
                     MatchDeckBuilder.I.SetupCards();
             }
-            else if (BuildDeck.IsEnded() && !kickedOff)
+            else if (BuildDeck.IsEnded())
             {
                 KickOff(single);
             }
@@ -184,7 +185,7 @@ namespace FootballDrama
             MatchEventUIWriter.UpdateUIAndDoCallbacks();
         }
 
-        static bool IsShooting(TheMatchRunningState.PossState state)
+        public static bool IsShooting(TheMatchRunningState.PossState state)
         {
             return state == TheMatchRunningState.PossState.INITIATIVE || state == TheMatchRunningState.PossState.PENALTY
                                                                      || state == TheMatchRunningState.PossState.FREE_KICK;
@@ -203,7 +204,7 @@ namespace FootballDrama
                 return;
             }
             if (defenceTackle && Foul()) return;
-            if (AttackPower(state, attackRisk) < DefencePower(defenceTackle))
+            if (AttackPower(state, attackRisk) < Power(false, defenceTackle))
             {
                 RS.SwitchControl();
                 Queue(defenceTackle ? MatchEventTypeId.TACKLE_WON : MatchEventTypeId.BALL_LOST,
@@ -238,28 +239,29 @@ namespace FootballDrama
                 Move(PitchState.GetNextZoneForward(from, north), MatchEventTypeId.ADVANCE);
         }
 
-        /// <summary>The team with the ball: half its dominance, the dimension its choice rests on, a die, and the choice's bonus.</summary>
+        /// <summary>The team with the ball: its power, and the cautious choice's bonus.</summary>
         int AttackPower(TheMatchRunningState.PossState state, bool risk)
         {
-            var calc = RS.CalcHasPossession;
-            var dimensions = calc ? RS.CalcConfig : RS.OppConfig;
-            var power = (calc ? RS.LastComputedDominanceCalc : RS.LastComputedDominanceOpp) / 2 + Random.Range(0, 6);
-            if (risk)
-                return power + Random.Range(Config.ActiveOpeningMin, Config.ActiveOpeningMax + 1) + (int) (3 * dimensions.Surprise.CurrentLevelPerc);
-            power += (int) (3 * dimensions.Focus.CurrentLevelPerc);
+            var power = Power(true, risk);
+            if (risk) return power;
             if (IsShooting(state)) return power + Config.CautiousControlBonus;
             if (RS.IsCurrentZoneDefenseOfController()) power += Config.DefenseControlBonus;
             if (PitchState.IsMidfieldZone(RS.CurrentPitchState.CurrentPosition())) power += Config.MidfieldControlBonus;
             return power + Config.KeepingControlBonus;
         }
 
-        int DefencePower(bool tackle)
+        /// <summary>
+        ///     Half the team's dominance and a die, then for an active choice (risk, tackle) an opening and its surprise
+        ///     (attacking) or pressure (defending), else its focus.
+        /// </summary>
+        int Power(bool attacking, bool active)
         {
-            var calc = !RS.CalcHasPossession;
+            var calc = RS.CalcHasPossession == attacking;
             var dimensions = calc ? RS.CalcConfig : RS.OppConfig;
             var power = (calc ? RS.LastComputedDominanceCalc : RS.LastComputedDominanceOpp) / 2 + Random.Range(0, 6);
-            if (tackle)
-                return power + Random.Range(Config.ActiveOpeningMin, Config.ActiveOpeningMax + 1) + (int) (3 * dimensions.Pressure.CurrentLevelPerc);
+            if (active)
+                return power + Random.Range(Config.ActiveOpeningMin, Config.ActiveOpeningMax + 1)
+                             + (int) (3 * (attacking ? dimensions.Surprise : dimensions.Pressure).CurrentLevelPerc);
             return power + (int) (3 * dimensions.Focus.CurrentLevelPerc);
         }
 

@@ -49,17 +49,24 @@ namespace FootballDrama
             }
         }
 
-        public static void KickIfInRange(FieldActor a)
+        /// <summary>Runs to the ball while it is out of reach (false); in reach, starts the line and takes the ball (true).</summary>
+        static bool TakeBallIfInRange(FieldActor a)
         {
             a.UpdateWorldAroundMe();
             if (!a.BallKickable)
             {
                 Approach(a, BallT.position);
-                return;
+                return false;
             }
             a.StopAnyMovement();
             a.StartActionForCurrentLine();
             DOTween.Kill(BallT);
+            return true;
+        }
+
+        public static void KickIfInRange(FieldActor a)
+        {
+            if (!TakeBallIfInRange(a)) return;
             var to = Target(a);
             if (a.CurrentLine.Action == FieldActor.Act.KICK_BALL_TO_ROUND)
                 Loft(Duration(BallT, to, Cfg.BallRequiredTimePerUnit));
@@ -73,17 +80,8 @@ namespace FootballDrama
 
         public static void GoalShotIfInRange(FieldActor a)
         {
-            a.UpdateWorldAroundMe();
-            if (!a.BallKickable)
-            {
-                Approach(a, BallT.position);
-                return;
-            }
+            if (!TakeBallIfInRange(a)) return;
             var em = Em;
-            a.StopAnyMovement();
-            a.StartActionForCurrentLine();
-            DOTween.Kill(BallT);
-
             var result = PickResult(em);
             var aim = Aim(result);
             var keeper = Keeper(em);
