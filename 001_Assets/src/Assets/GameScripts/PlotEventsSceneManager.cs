@@ -1,10 +1,7 @@
-using System.Collections.Generic;
-using DG.Tweening;
 using InputManager;
 using OL;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace FootballDrama
 {

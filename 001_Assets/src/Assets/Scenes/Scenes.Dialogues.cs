@@ -1,5 +1,4 @@
 using OL;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

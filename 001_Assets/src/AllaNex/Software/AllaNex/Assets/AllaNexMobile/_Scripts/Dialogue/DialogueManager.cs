@@ -31,7 +31,6 @@ namespace FootballDrama
             CurrentDialogue = step.Dialogue;
             CurrentDialogue.OnNodeReached += NodeReached;
             CurrentDialogue.OnEnd += DialogueEnded;
-            CurrentLayout = TriggerType.NONE;
             Delogger.Log("DialogueManager", "step " + step.Step + ", dialogue " + CurrentDialogue.name);
 
             // a continued game first shows the story state, then the step
@@ -84,12 +83,9 @@ namespace FootballDrama
         {
             // a node met while a special layout is open only feeds that layout
             bool inSpecialLayout = CurrentLayout == TriggerType.GRAPH;
-            if (inSpecialLayout)
-                CurrentLayout = TriggerType.NONE;
-            else if (!OutVar.Layout.IsNullOrWhitespace())
-                CurrentLayout = (TriggerType) Enum.Parse(typeof(TriggerType), OutVar.Layout.Trim());
-            else
-                CurrentLayout = TriggerType.NONE;
+            CurrentLayout = !inSpecialLayout && !OutVar.Layout.IsNullOrWhitespace()
+                ? (TriggerType) Enum.Parse(typeof(TriggerType), OutVar.Layout.Trim())
+                : TriggerType.NONE;
             OutVar.Layout = null;
 
             if (!OutVar.Inventory.IsNullOrWhitespace())
