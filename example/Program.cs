@@ -131,13 +131,13 @@ static class Program
     }
 
     /// <summary>One frame; first the run loop is pumped, as a macOS player's main thread does (the gamepad's callbacks)</summary>
-    static void Frame()
+    internal static void Frame()
     {
         VirtualGamepad.Pump();
         Engine.Frame(FrameTime);
     }
 
-    static void Run(float seconds)
+    internal static void Run(float seconds)
     {
         float until = Time.unscaledTime + seconds - 1e-4f;
         while (!Engine.QuitRequested && Time.unscaledTime < until)
@@ -186,22 +186,28 @@ static class Program
         foreach (MaskableGraphic text in UnityEngine.Object.FindObjectsOfType<MaskableGraphic>())
         {
             string content = text is TMP_Text tmp ? tmp.text : text is Text legacy ? legacy.text : null;
-            if (content == null || !text.isActiveAndEnabled)
+            if (content == null || !text.isActiveAndEnabled || Hidden(text.transform))
                 continue;
-            bool hidden = false;
-            for (Transform t = text.transform; t != null && !hidden; t = t.parent)
-            {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                hidden = group != null && group.alpha <= 0.001f;
-            }
             string shown = Regex.Replace(content, "<[^>]+>", "").Replace("\n", " / ");
-            if (!hidden && shown.Trim().Length > 0)
+            if (shown.Trim().Length > 0)
                 visible.Add(shown);
         }
         return visible;
     }
 
-    static string ProjectRoot()
+    /// <summary>Under a transparent canvas group</summary>
+    internal static bool Hidden(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0.001f)
+                return true;
+        }
+        return false;
+    }
+
+    internal static string ProjectRoot()
     {
         foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
         {

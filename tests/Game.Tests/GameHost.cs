@@ -19,10 +19,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class GameHost
 {
-    public const float FrameTime = 1f / 30f;
-
-    static string projectRoot;
-
     /// <summary>The errors and exceptions the game logged since the last boot</summary>
     public static readonly List<string> Errors = new List<string>();
 
@@ -35,22 +31,8 @@ public static class GameHost
         };
     }
 
-    /// <summary>The repository's 001_Assets/src, found upward from the test assembly</summary>
-    public static string ProjectRoot
-    {
-        get
-        {
-            if (projectRoot != null)
-                return projectRoot;
-            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                string candidate = Path.Combine(dir.FullName, "001_Assets", "src");
-                if (Directory.Exists(Path.Combine(candidate, "Assets", "Resources")))
-                    return projectRoot = candidate;
-            }
-            throw new DirectoryNotFoundException("001_Assets/src above " + AppContext.BaseDirectory);
-        }
-    }
+    /// <summary>The repository's 001_Assets/src, found as the start finds it</summary>
+    public static string ProjectRoot => Program.ProjectRoot();
 
     static readonly string SaveFolders = Path.Combine(Path.GetTempPath(), "FootballDramaTests");
 
@@ -105,19 +87,10 @@ public static class GameHost
         return true;
     }
 
-    /// <summary>One frame, the run loop pumped first as the macOS host does (the gamepad's callbacks)</summary>
-    public static void Frame()
-    {
-        VirtualGamepad.Pump();
-        Engine.Frame(FrameTime);
-    }
+    /// <summary>One frame as the start runs it: the run loop pumped first (the gamepad's callbacks)</summary>
+    public static void Frame() => Program.Frame();
 
-    public static void Run(float seconds)
-    {
-        float until = Time.unscaledTime + seconds - 1e-4f;
-        while (!Engine.QuitRequested && Time.unscaledTime < until)
-            Frame();
-    }
+    public static void Run(float seconds) => Program.Run(seconds);
 
     /// <summary>Presses and releases a keyboard key (Unity key names: "return", "escape", "up", ...), then runs the given seconds</summary>
     public static void Press(string key, float thenRun = 0.5f)
@@ -169,22 +142,11 @@ public static class GameHost
         foreach (MaskableGraphic text in UnityEngine.Object.FindObjectsOfType<MaskableGraphic>())
         {
             string content = text is TMP_Text tmp ? tmp.text : text is Text legacy ? legacy.text : null;
-            if (string.IsNullOrWhiteSpace(content) || !text.isActiveAndEnabled || Hidden(text.transform))
+            if (string.IsNullOrWhiteSpace(content) || !text.isActiveAndEnabled || Program.Hidden(text.transform))
                 continue;
             texts.Add(content);
         }
         return texts;
-    }
-
-    static bool Hidden(Transform t)
-    {
-        for (; t != null; t = t.parent)
-        {
-            CanvasGroup group = t.GetComponent<CanvasGroup>();
-            if (group != null && group.alpha <= 0.001f)
-                return true;
-        }
-        return false;
     }
 
     public static bool Sees(string text)

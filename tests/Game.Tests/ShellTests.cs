@@ -390,6 +390,7 @@ public class ShellTests
         fvm.CurrentStoryStep.Run();
         ClubInstance.ClubName[] calcMatch = fvm.AllFixtures[0].First(m => m.Contains(ClubInstance.ClubName.Calchester_Assembled));
         fvm.LatestCompletedCalcMatch = new Match { HomeID = calcMatch[0], VisitorsID = calcMatch[1], HomeScore = 3, VisitorsScore = 1 };
+        ChampionshipGenerator.FillUpThisWeekMatches();
         PlotManager.EndCurrentSetNextStoryStepAndChangeScene();
         GameHost.Run(7);
         Assert.Equal("PostMatch", GameHost.ActiveScene());

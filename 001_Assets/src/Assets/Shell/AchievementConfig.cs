@@ -9,12 +9,7 @@ namespace FootballDrama
 
         public Sprite GetSpriteForAchievement(string achievementId)
         {
-            foreach (IdImage idImage in Achievements)
-            {
-                if (idImage.Name == achievementId)
-                    return idImage.Image;
-            }
-            return null;
+            return IdImage.Find(Achievements, achievementId);
         }
     }
 }

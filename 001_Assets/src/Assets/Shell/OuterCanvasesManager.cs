@@ -13,8 +13,8 @@ namespace FootballDrama
     /// </summary>
     public class OuterCanvasesManager : MonoBehaviour
     {
-        public const float HD_UPPER = 9f / 16f;
-        public static bool ThinnerThanHd;
+        public static readonly float HD_UPPER = EasyResizer.HD;
+        public static bool ThinnerThanHd => EasyResizer.ThinnerThanHd;
         public static string LatestAchievementURL;
         public static OuterCanvasesManager I;
 
@@ -79,7 +79,6 @@ namespace FootballDrama
 
         public void DoSetupAfterSceneSetups()
         {
-            ThinnerThanHd = (float)Screen.width / Screen.height < HD_UPPER;
             InDepthLabel.text = I18n.T("ACHIEVEMENT_UNLOCKED");
         }
 

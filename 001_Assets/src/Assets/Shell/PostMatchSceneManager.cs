@@ -22,7 +22,6 @@ namespace FootballDrama
         void Start()
         {
             FVManager fvm = FVManager.I();
-            ChampionshipGenerator.FillUpThisWeekMatches();
             Title.text = I18n.T("WEEK") + " " + fvm.AtChampionshipWeek;
             ScoreText.text = fvm.LatestCompletedCalcMatch != null ? fvm.LatestCompletedCalcMatch.Result() : "";
             ContinueText.text = I18n.T("CONTINUE");

@@ -79,11 +79,7 @@ namespace OL
 
         public static void Shuffle<T>(IList<T> list)
         {
-            for (int i = list.Count - 1; i > 0; i--)
-            {
-                int j = UnityEngine.Random.Range(0, i + 1);
-                (list[i], list[j]) = (list[j], list[i]);
-            }
+            DG.DeExtensions.ListExtensions.Shuffle(list);
         }
 
         public static Color HexToColor(string hex)

@@ -17,21 +17,12 @@ namespace FootballDrama
 
         public Sprite GetSpriteForCard(string imageName)
         {
-            return Find(CardImages, imageName);
+            return IdImage.Find(CardImages, imageName);
         }
 
         public Sprite GetSpriteForEffectSymbol(string dimension)
         {
-            return Find(EffectSymbols, dimension);
-        }
-
-        static Sprite Find(List<IdImage> images, string name)
-        {
-            foreach (var idImage in images)
-            {
-                if (idImage.Name == name) return idImage.Image;
-            }
-            return null;
+            return IdImage.Find(EffectSymbols, dimension);
         }
     }
 }
