@@ -65,7 +65,7 @@ static class Program
         return 0;
     }
 
-    static void Command(string[] words)
+    internal static void Command(string[] words)
     {
         switch (words[0])
         {
@@ -76,11 +76,20 @@ static class Program
                 Pad(words);
                 Run(AfterCommand);
                 return;
+            case "open":
+                SceneManager.LoadScene(words[1]);
+                Run(AfterCommand);
+                return;
+            case "click":
+                Click(words[1]);
+                Run(AfterCommand);
+                return;
             default:
-                Input.SetKey(words[0], true);
+                string key = string.Join(" ", words);
+                Input.SetKey(key, true);
                 Frame();
                 Frame();
-                Input.SetKey(words[0], false);
+                Input.SetKey(key, false);
                 Run(AfterCommand);
                 return;
         }
@@ -100,7 +109,10 @@ static class Program
                 return;
         }
         if (pad == 0)
+        {
             pad = VirtualGamepad.PlugIn();
+            Run(AfterCommand);
+        }
         int index = (int)Number(words[2]);
         switch (words[1])
         {
@@ -119,6 +131,17 @@ static class Program
                 return;
         }
         throw new ArgumentException("pad plug|unplug|button N [0|1]|axis N VALUE|hat DIRECTION");
+    }
+
+    /// <summary>Clicks the button of that name on screen, as the mouse does</summary>
+    static void Click(string name)
+    {
+        GameObject target = GameObject.Find(name);
+        Button button = target != null ? target.GetComponent<Button>() : null;
+        if (button == null)
+            throw new ArgumentException("No button " + name + " on screen");
+        if (button.interactable)
+            button.onClick.Invoke();
     }
 
     static void Tap(Func<bool> down, Func<bool> up)
