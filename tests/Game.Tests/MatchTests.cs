@@ -476,6 +476,49 @@ public class MatchTests
         Assert.Empty(GameHost.Errors);
     }
 
+    [Fact]
+    public void OptionsInAMatchOpenTheSettingsThatBringTheTutorialBack()
+    {
+        SingleMatchAtFirstChoice();
+        Until(GameHost.InputEnabled, 10, "the match's input");
+        GameHost.Press(InputManager.InputAction.OPTIONS, 1f);
+        Assert.True(GameHost.Sees(I18n.T("RESTORE_TUTORIAL")), string.Join(" | ", GameHost.VisibleTexts()));
+        GameHost.Press(InputManager.InputAction.CANCEL, 1f);
+        Assert.Equal(InputManager.InputContext.MATCH, InputManager.InputCollectRemapRaise.I.GetCurrentContext());
+        Assert.False(GameHost.Sees(I18n.T("RESTORE_TUTORIAL")));
+
+        GameHost.Press(InputManager.InputAction.OPTIONS, 1f);
+        Click(SettingsManager.I.TutorialBtn);
+        Until(() => GameHost.Sees(I18n.T("TUT_TITLE")), 5, "the tutorial again");
+        Assert.Empty(GameHost.Errors);
+    }
+
+    [Fact]
+    public void AWorkingCardIsItsTeamsLastMoveInTheTeamInfoAndOnThePitch()
+    {
+        SingleMatchAtFirstChoice();
+        MatchReportInput input = FindObjectOfType<MatchReportInput>();
+        CardType card = CardType.CardTypes["TECH_PRESSING"];
+        string name = I18n.T(card.Type);
+        int shown = 0;
+        foreach (bool calc in new[] { true, false })
+        {
+            Play(() => false, () =>
+            {
+                if (RS.CoachPendingMoves.Count == 0)
+                    RS.CoachPendingMoves.Add(new TriggerableCoachMove { Card = card, GaveOrderAtMinute = RS.PlayMinute() - 5, IsHome = calc == RS.IsCalcHome });
+                return (calc ? RS.LastAdoptedFormationCalc : RS.LastAdoptedFormationOpp) != card;
+            });
+            Play(() => false, () => !MatchUIButtonsManager.I.Control.interactable);
+            Assert.Equal(++shown, GameHost.VisibleTexts().Count(t => t == name));
+            Click(calc ? input.RedTeamBtnAction : input.BlueTeamBtnAction);
+            GameHost.Run(2f);
+            Assert.Contains(name, (Field(TeamInfoManager.I, "Info") as TMPro.TextMeshProUGUI).text);
+            Click(input.CloseTeamBtn);
+            GameHost.Run(1f);
+        }
+    }
+
     #endregion
 
     #region Rules

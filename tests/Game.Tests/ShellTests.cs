@@ -288,7 +288,7 @@ public class ShellTests
     [Fact]
     public void Settings_RestartBuildsTheIntroAgainAndQuitEndsTheGame()
     {
-        GameHost.Boot();
+        string folder = GameHost.Boot();
         FVManager first = FVManager.I();
         GameHost.Press(InputAction.OPTIONS, 1);
         Press(InputAction.DOWN, InputAction.DOWN, InputAction.DOWN);
@@ -303,12 +303,16 @@ public class ShellTests
         Focus("Quit");
         GameHost.Press(InputAction.FIRE);
         Assert.True(Engine.QuitRequested);
+
+        // quitting before any game leaves no game to continue
+        GameHost.Boot(folder);
+        Assert.False(IntroManager.I.ContinueButton.interactable);
     }
 
     [Fact]
     public void Achievements_UnlockThroughSteamWithTheirPopUpOnce()
     {
-        GameHost.Boot();
+        string folder = GameHost.Boot();
         AchievementManager.I.UnlockAchievement("IChing");
         Assert.Contains("Achievement 'IChing' unlocked!", Console(() => GameHost.Run(0.5f)));
         Assert.True(SteamUserStats.GetAchievement("IChing", out bool achieved) && achieved);
@@ -318,6 +322,7 @@ public class ShellTests
         GameHost.Run(6);
         Assert.False(GameHost.Sees("I Ching"));
 
+        GameHost.Boot(folder); // the next launch
         AchievementManager.I.UnlockAchievement("IChing");
         GameHost.Run(0.5f);
         Assert.False(GameHost.Sees("I Ching"));

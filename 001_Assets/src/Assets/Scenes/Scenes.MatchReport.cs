@@ -143,7 +143,7 @@ namespace FootballDrama
             input.CloseWonCard = Child(prefabs, "CloseWonCard");
             Set(input, "defaultSelected", buttons.Control.transform);
 
-            AddSettings(canvas, input.ReturnToMatchContext, true);
+            input.SettingsObj = AddSettings(canvas, input.ReturnToMatchContext, true).transform.Find("OpenSettings").GetComponent<Button>();
             GoLive();
         }
 

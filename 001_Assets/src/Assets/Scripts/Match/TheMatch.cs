@@ -369,6 +369,8 @@ namespace FootballDrama
                 if (success)
                 {
                     state.SuccessfullyApplyCard(move.Card);
+                    if (calcMove) RS.LastAdoptedFormationCalc = move.Card;
+                    else RS.LastAdoptedFormationOpp = move.Card;
                     RS.RecomputeDominance();
                     cardEffectToShow = move.Card;
                 }

@@ -131,7 +131,7 @@ namespace FootballDrama
         {
 			FVManager dl = FVManager.I();
 
-            if (dl.currentStoryStep == null)
+            if (dl.CurrentStoryStep == null)
             {
 				return;
 			}
