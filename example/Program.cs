@@ -26,6 +26,12 @@ static class Program
     static List<string> texts = new List<string>();
     static uint pad;
 
+    /// <summary>The joystick element identifier (a developer tool) opens as a scene: open ElementIdentifier</summary>
+    static Program()
+    {
+        SceneManager.RegisterScene("ElementIdentifier", () => new GameObject("ElementIdentifier").AddComponent<Rewired.Components.ElementIdentifier>());
+    }
+
     static int Main(string[] args)
     {
         string root = ProjectRoot();
@@ -95,13 +101,13 @@ static class Program
         }
     }
 
-    /// <summary>pad plug | unplug | button N [0|1] | axis N VALUE | hat DIRECTION (0 up .. 7, -1 centred); without a value, a tap</summary>
+    /// <summary>pad plug [SERIAL] | unplug | button N [0|1] | axis N VALUE [hold] | hat DIRECTION [hold] (0 up .. 7, -1 centred); without a value or hold, a tap</summary>
     static void Pad(string[] words)
     {
         switch (words[1])
         {
             case "plug":
-                pad = VirtualGamepad.PlugIn();
+                pad = VirtualGamepad.PlugIn(serial: words.Length > 2 ? words[2] : "");
                 return;
             case "unplug":
                 VirtualGamepad.Unplug(pad);
@@ -124,10 +130,10 @@ static class Program
                 return;
             case "axis":
                 float value = Number(words[3]);
-                Tap(() => VirtualGamepad.SetAxis(pad, index, value), () => VirtualGamepad.SetAxis(pad, index, 0));
+                Tap(() => VirtualGamepad.SetAxis(pad, index, value), () => words.Length > 4 || VirtualGamepad.SetAxis(pad, index, 0));
                 return;
             case "hat":
-                Tap(() => VirtualGamepad.SetHat(pad, index), () => VirtualGamepad.SetHat(pad, -1));
+                Tap(() => VirtualGamepad.SetHat(pad, index), () => words.Length > 3 || VirtualGamepad.SetHat(pad, -1));
                 return;
         }
         throw new ArgumentException("pad plug|unplug|button N [0|1]|axis N VALUE|hat DIRECTION");

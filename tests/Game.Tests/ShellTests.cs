@@ -382,6 +382,24 @@ public class ShellTests
     }
 
     [Fact]
+    public void ElementIdentifier_OpenedByTheStartShowsThePadItsHeldValuesAndTheNextPad()
+    {
+        GameHost.Boot(toStartPanel: false);
+        string Text(params string[] commands)
+        {
+            foreach (string command in commands)
+                Program.Command(command.Split(' '));
+            return string.Join("", GameHost.VisibleTexts());
+        }
+        string text = Text("pad plug", "open ElementIdentifier", "pad button 2 1", "pad axis 0 -1 hold", "pad hat 4 hold");
+        foreach (string line in new[] { "1 connected devices:", "Product Name = Virtual Gamepad", "Vendor Id = 4617", "Product Id = 1",
+            "Axis Count = 4", "Button Count = 12", "Hat Count = 1", "Stick 0 Axis X: = -65535", "Stick 0 Hat 0 = 18000", "Buttons  = 2" })
+            Assert.Contains(line + "\n", text);
+        Assert.Contains("Current OSX device 1:", Text("pad plug S2", "="));
+        Assert.Contains("1 connected devices:", Text("pad unplug"));
+    }
+
+    [Fact]
     public void PostMatch_ShowsTheResultAndTheWeekThenGoesOnToThePress()
     {
         string folder = GameSavedAtTheme();
