@@ -373,20 +373,19 @@ public class MatchTests
         string folder = Directory.GetCurrentDirectory();
         try
         {
-            GameHost.Boot();
+            GameHost.Boot(toStartPanel: false);
             Directory.SetCurrentDirectory(GameHost.ProjectRoot);
-            SceneManager.LoadScene("EmulatorTester");
-            GameHost.Run(0.5f);
+            Program.Command(new[] { "open", "EmulatorTester" });
             EmulatorManagerWithTester tester = EmulatorManagerWithTester.I;
-            Assert.True(tester.DebugPanel.gameObject.activeSelf, string.Join("\n", GameHost.Errors));
+            Assert.Empty(GameHost.Errors);
             Assert.Equal(7, tester.ConfigButtonPanel.childCount);
-            Assert.Equal("TEAM SHOT PASS", tester.ConfigButtonPanel.Find("TEAM_SHOT_PASS").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
-            Click(Named(tester.ConfigButtonPanel, "TEAM_SHOT_PASS"));
+            Assert.True(GameHost.Sees("TEAM SHOT PASS"));
+            Program.Command(new[] { "click", "TEAM_SHOT_PASS" });
             Assert.Equal("TEAM_SHOT", tester.Group);
             Assert.Equal(new Vector3(2, 6, 0), GameObject.Find("Att2").transform.position);
-            Click(Named(tester.DebugPanel, "Success"));
-            Assert.Equal("GOAL True", tester.SuccessButtonText.text);
-            Click(Named(tester.DebugPanel, "Test"));
+            Program.Command(new[] { "click", "Success" });
+            Assert.True(GameHost.Sees("GOAL True"));
+            Program.Command(new[] { "click", "Test" });
             Until(() => tester.LatestResult != EmulatorManager.EmulatorResult.NONE, 10, "the shot");
             Assert.Equal(EmulatorManager.EmulatorResult.GOAL, tester.LatestResult);
             Assert.True(Ball.I.transform.position.y > FieldActorPerformer.GoalLineY);
