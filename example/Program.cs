@@ -209,7 +209,7 @@ static class Program
     }
 
     /// <summary>The texts a player sees: active, not empty, not under a transparent canvas group; rich-text tags are not shown</summary>
-    static List<string> VisibleTexts()
+    internal static List<string> VisibleTexts()
     {
         List<string> visible = new List<string>();
         foreach (MaskableGraphic text in UnityEngine.Object.FindObjectsOfType<MaskableGraphic>())

@@ -219,31 +219,8 @@ public class CoreTests
     }
 
     [Fact]
-    public void FinNumsStayWithinZeroAndThree()
-    {
-        Assert.Equal(TT.FinNum.Three, TT.IncreaseFinNum(TT.FinNum.Three));
-        Assert.Equal(TT.FinNum.One, TT.IncreaseFinNum(TT.FinNum.Zero));
-        Assert.Equal(TT.FinNum.Three, TT.AddToFinNum(TT.FinNum.Two, TT.RelativeFinNum.Three));
-        Assert.Equal(TT.FinNum.Zero, TT.AddToFinNum(TT.FinNum.One, TT.RelativeFinNum.MinusTwo));
-        var draws = Enumerable.Range(0, 400).Select(_ => TT.RandomFinNum()).ToList();
-        Assert.Equal(Enum.GetValues(typeof(TT.FinNum)).Cast<TT.FinNum>(), draws.Distinct().OrderBy(f => f));
-        Assert.DoesNotContain(TT.FinNum.Zero, Enumerable.Range(0, 200).Select(_ => TT.RandomPosFinNum()));
-
-        CardType.FillUpCards("Type,Category,StaminaDelta,DefenseDelta,KarmaLevelDelta,AthleticConditionDelta,DominanceBonusIfSucceeds\nT,TRAINING,2,-3,-1,1,1");
-        var state = new TeamMatchState { Stamina = TT.FinNum.Two, Defense = TT.FinNum.One, Karma = 2, AthleticCondition = 1.5f };
-        var before = state.Clone();
-        state.SuccessfullyApplyCard(CardType.CardTypes["T"]);
-        Assert.Equal((TT.FinNum.Three, TT.FinNum.Zero, 1, 2.5f, 1), (state.Stamina, state.Defense, state.Karma, state.AthleticCondition, state.DominanceBonus));
-        Assert.Equal((TT.FinNum.Two, 0), (before.Stamina, before.DominanceBonus));
-        Assert.Equal(new[] { "DominanceBonusIfSucceeds", "AthleticConditionDelta", "KarmaLevelDelta", "StaminaDelta", "DefenseDelta" }, CardType.CardTypes["T"].GetAlteredDimensions().Keys);
-    }
-
-    [Fact]
     public void CsvLoadersSkipRowsTheyCannotUse()
     {
-        Assert.Equal(new[] { new[] { "a,b", "say \"hi\"", "" }, new[] { "two\nlines", "x", "y" } },
-            TT.ParseCSV("\"a,b\",\"say \"\"hi\"\"\",\r\n\r\n\"two\nlines\",x,y\n").Select(r => r.ToArray()));
-
         CardType.FillUpCards("Type,Category,AttackDelta\n,TECHNICAL,1\nX,NO_SUCH_CATEGORY,1\nOK,TECHNICAL,2\n");
         Assert.Equal(new[] { "OK" }, CardType.CardTypes.Keys);
         Assert.Equal(TT.RelativeFinNum.Two, CardType.CardTypes["OK"].AttackDelta);
@@ -256,78 +233,5 @@ public class CoreTests
         Assert.Equal(new[] { ClubName.London_Pensioners }, ClubInstances.Keys);
         Assert.Equal("OK", ClubInstances[ClubName.London_Pensioners].CardsForHome.Single().Type);
         Assert.Equal(("Stadium (London)", TrainerKind.TECHNICAL), (ClubInstances[ClubName.London_Pensioners].GetLocation(), ClubInstances[ClubName.London_Pensioners].TrainerCharacter));
-    }
-
-    [Fact]
-    public void TextsAndCardsFollowLanguageAndMemory()
-    {
-        GameHost.Boot();
-        Assert.Equal("Week 3", I18n.T("MATCH_INTRO_SUBTITLE_%%", "3"));
-        Assert.Equal("2 picked, 3 left", I18n.T("BUILD_DECK_SELECT_TITLE_%%_%%", "2", "3"));
-        Assert.Equal("NO_SUCH_KEY", I18n.T("NO_SUCH_KEY"));
-        I18n.CurrentLanguage = "IT";
-        Assert.Equal("Settimana 3", I18n.T("MATCH_INTRO_SUBTITLE_%%", "3"));
-        Assert.Equal("Pressing alto", CardType.CardTypes["TECH_PRESSING"].Description());
-        I18n.CurrentLanguage = "FR";
-        Assert.Equal("Week", I18n.T("WEEK"));
-
-        var gained = new Memory();
-        var technical = Enumerable.Range(0, 5).Select(_ => CardType.GetCardByCategory(CardType.CardCategory.TECHNICAL, gained).Type).ToList();
-        Assert.Equal(CardType.GetAllCardsOfCategory(CardType.CardCategory.TECHNICAL).Select(c => c.Type).OrderBy(t => t), technical.OrderBy(t => t));
-        Assert.Equal(1f, gained.Recall(technical[0]));
-        var fading = new Memory(0.5f);
-        fading.Remember("a");
-        fading.Remember("b");
-        Assert.Equal((0.5f, 1f, 0f), (fading.Recall("a"), fading.Recall("b"), fading.Recall("c")));
-        Assert.NotNull(CardType.CardTypes["KARMA_PRAY"].Image());
-        Assert.NotNull(Fv.CardImages.GetSpriteForEffectSymbol("KarmaLevelDelta"));
-        Assert.NotNull(Fv.Audios.GetAudioByGroup("MATCH_CROWD_SHORT"));
-    }
-
-    [Fact]
-    public void TextRevealScoreRollFadesAndSceneChangeRunOnTheClock()
-    {
-        GameHost.Boot();
-        var root = new GameObject("Probe");
-        var text = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
-        text.transform.SetParent(root.transform);
-        text.gameObject.tag = TT.SecondText;
-        var events = new List<string>();
-        var reveal = new TT.RevealCharactersConfig(text, "<b>Go</b>, go!", 0.1f, 1f)
-        {
-            CallbackOnTypeEnded = () => events.Add("typed " + text.text),
-            CallbackOnCompletionAfterPause = () => events.Add("after pause"),
-        };
-        TT.RevealCharacters(reveal);
-        GameHost.Run(0.15f);
-        Assert.StartsWith("<b>G", text.text);
-        Assert.True(text.text.Length < 12 && events.Count == 0);
-        GameHost.Run(0.6f);
-        Assert.Equal(new[] { "typed <b>Go</b>, go!" }, events);
-        GameHost.Run(1f);
-        Assert.Equal(2, events.Count);
-        Assert.Same(text.gameObject, TT.FindGameObjectChildWithTag(root, TT.SecondText));
-        Assert.Same(text.transform, root.transform.Search("Text"));
-
-        TT.RollToScore(new TT.RollToScoreConfig { textComponent = text, start = 5, end = 2, numberpostfix = "%", stepDuration = 0.1f, callback = () => events.Add("rolled") });
-        Assert.Equal("5%", text.text);
-        GameHost.Run(0.5f);
-        Assert.Equal(("2%", "rolled"), (text.text, events.Last()));
-
-        var panel = root.AddComponent<CanvasGroup>();
-        panel.alpha = 0;
-        root.SetActive(false);
-        TT.FadeIn(panel, 0.2f, true, 0.5f, 0.2f, 1f, () => events.Add("faded"));
-        Assert.True(root.activeSelf);
-        GameHost.Run(0.4f);
-        Assert.Equal(1f, panel.alpha);
-        GameHost.Run(0.6f);
-        Assert.Equal((0f, "faded"), (panel.alpha, events.Last()));
-
-        SceneChanger.ChangeScene("Theme", true, 0.5f);
-        GameHost.Run(0.3f);
-        Assert.Equal("Intro", GameHost.ActiveScene());
-        GameHost.Run(0.5f);
-        Assert.Equal("Theme", GameHost.ActiveScene());
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
 using FootballDrama;
 using InputManager;
 using MacFrameworks;
@@ -102,21 +103,16 @@ public static class GameHost
         Run(thenRun);
     }
 
-    /// <summary>The keyboard key the input map binds to each action</summary>
-    public static readonly Dictionary<InputAction, string> Keys = new Dictionary<InputAction, string>
+    /// <summary>The first keyboard key the input map (Resources/Rewired/InputMap.json) binds to the action</summary>
+    static string Key(InputAction action)
     {
-        { InputAction.FIRE, "return" },
-        { InputAction.CANCEL, "escape" },
-        { InputAction.UP, "up" },
-        { InputAction.DOWN, "down" },
-        { InputAction.LEFT, "left" },
-        { InputAction.RIGHT, "right" },
-        { InputAction.OPTIONS, "tab" },
-    };
+        JsonNode map = JsonNode.Parse(File.ReadAllText(Path.Combine(ProjectRoot, "Assets", "Resources", "Rewired", "InputMap.json")));
+        return (string)map["keyboard"].AsArray().First(entry => (string)entry["action"] == action.ToString())["keys"][0];
+    }
 
     public static void Press(InputAction action, float thenRun = 0.5f)
     {
-        Press(Keys[action], thenRun);
+        Press(Key(action), thenRun);
     }
 
     public static bool InputEnabled()
@@ -135,19 +131,8 @@ public static class GameHost
         return SceneManager.GetActiveScene().name;
     }
 
-    /// <summary>The texts a player sees: active, not empty, not under a transparent canvas group</summary>
-    public static List<string> VisibleTexts()
-    {
-        List<string> texts = new List<string>();
-        foreach (MaskableGraphic text in UnityEngine.Object.FindObjectsOfType<MaskableGraphic>())
-        {
-            string content = text is TMP_Text tmp ? tmp.text : text is Text legacy ? legacy.text : null;
-            if (string.IsNullOrWhiteSpace(content) || !text.isActiveAndEnabled || Program.Hidden(text.transform))
-                continue;
-            texts.Add(content);
-        }
-        return texts;
-    }
+    /// <summary>The texts a player sees, as the start prints them</summary>
+    public static List<string> VisibleTexts() => Program.VisibleTexts();
 
     public static bool Sees(string text)
     {

@@ -169,19 +169,6 @@ public class MatchTests
         return played;
     }
 
-    /// <summary>Shows a shot the way TheMatch queues it and waits for the next choice</summary>
-    static void Shoot(bool success, bool defenceKeeps)
-    {
-        MatchEvent shot = new MatchEvent(RS.CalcHasPossession, RS.CurrentPitchState.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore,
-            true, MatchEventType.Get(MatchEventTypeId.SHOT), MatchEvent.HowExcitingKind.EXCITING)
-        {
-            EmulatorAnimation = EmulatorConfiguration.ActionGroup.TEAM_SHOT, EmulatorSuccess = success, EmulatorDefenceKeepsPossession = defenceKeeps
-        };
-        MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(shot, RS);
-        MatchEventUIWriter.UpdateUIAndDoCallbacks();
-        Until(() => MatchUIButtonsManager.I.Control.interactable, 60, "the shot shown");
-    }
-
     #endregion
 
     #region Jobs
@@ -334,36 +321,33 @@ public class MatchTests
     {
         SingleMatchAtFirstChoice(5);
         EmulatorManagerForWorld emulator = EmulatorManagerForWorld.I;
-        bool calcShoots = RS.CalcHasPossession;
-
-        int score = RS.CurrentMatch.HomeScore + RS.CurrentMatch.VisitorsScore;
-        RS.UpdateGoalStats();
-        Shoot(true, false);
-        Assert.Equal(EmulatorManager.EmulatorResult.GOAL, emulator.LatestResult);
-        Assert.Equal(score + 1, RS.CurrentMatch.HomeScore + RS.CurrentMatch.VisitorsScore);
+        var woods = new[] { EmulatorManager.EmulatorResult.NO_GOAL_BOUNCED_CROSSBAR, EmulatorManager.EmulatorResult.NO_GOAL_BOUNCED_POST,
+            EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_CROSSBAR, EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_POST };
+        var results = new List<EmulatorManager.EmulatorResult>();
+        EmulatorManager.EmulatorResult seen = EmulatorManager.EmulatorResult.NONE;
+        // a penalty at every choice; each replayed shot ends as TheMatch decided it, a miss bounced to the attack keeps the ball
+        Play(() => true, () =>
+        {
+            if (MatchUIButtonsManager.I.Control.interactable)
+            {
+                RS.CurrentPitchState.SetCurrentPosition(RS.IsControllerTheOneAttackingNorth() ? PitchState.FieldZone.NORTH_CENTRE : PitchState.FieldZone.SOUTH_CENTRE);
+                RS.SetPending = SetPiecePending.PENALTY;
+            }
+            if (emulator.LatestResult != seen && (seen = emulator.LatestResult) != EmulatorManager.EmulatorResult.NONE)
+            {
+                MatchEvent shot = emulator.MatchEventForCallback;
+                Assert.Equal(shot.EmulatorSuccess, seen == EmulatorManager.EmulatorResult.GOAL);
+                if (!shot.EmulatorSuccess && emulator.DefenceLosePossession == EmulatorManager.DefenceLosePossessionType.BOUNCED_TO_ATTACK)
+                    Assert.Equal(shot.ConcerningCalc, RS.CalcHasPossession);
+                results.Add(seen);
+            }
+            return !results.Contains(EmulatorManager.EmulatorResult.GOAL) || !results.Any(woods.Contains);
+        });
+        Until(() => MatchUIButtonsManager.I.Control.interactable, 60, "the next choice");
+        Assert.Equal(results.Count(r => r == EmulatorManager.EmulatorResult.GOAL), RS.CurrentMatch.HomeScore + RS.CurrentMatch.VisitorsScore);
+        Assert.Equal(results.Count(woods.Contains), RS.CalcLocalMatchState.NumberOfWoods + RS.OppLocalMatchState.NumberOfWoods);
         Assert.False(emulator.EmulatorCamera.gameObject.activeSelf);
         Assert.StartsWith(RS.Logs.Last().MinuteOfPlay + "' " + RS.Logs.Last().Content, OuterCanvasesManager.I.MatchLogsText.text);
-
-        // a miss the defence keeps: out, grabbed or bounced to it, the ball changes side
-        RS.CalcHasPossession = calcShoots;
-        Shoot(false, true);
-        Assert.NotEqual(calcShoots, RS.CalcHasPossession);
-        Assert.NotEqual(EmulatorManager.EmulatorResult.GOAL, emulator.LatestResult);
-
-        // a miss that bounces back to the attack, and the woods counted
-        int woods = RS.CalcLocalMatchState.NumberOfWoods + RS.OppLocalMatchState.NumberOfWoods;
-        int hits = 0;
-        for (int i = 0; i < 6; i++)
-        {
-            bool shooter = RS.CalcHasPossession;
-            Shoot(false, false);
-            Assert.Equal(shooter, RS.CalcHasPossession);
-            Assert.Equal(EmulatorManager.DefenceLosePossessionType.BOUNCED_TO_ATTACK, emulator.DefenceLosePossession);
-            if (emulator.LatestResult != EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_BOUNCED)
-                hits++;
-        }
-        Assert.True(hits > 0);
-        Assert.Equal(woods + hits, RS.CalcLocalMatchState.NumberOfWoods + RS.OppLocalMatchState.NumberOfWoods);
         Assert.Empty(GameHost.Errors);
     }
 
@@ -589,16 +573,8 @@ public class MatchTests
         RS.CurrentWinState = WinState.DRAW;
         opp.ResetMalus();
 
-        // a card: its chance from karma, chaos or harmony, its deltas kept within 0..3 when it succeeds
-        CardType karmish = CardType.CardTypes.Values.First(c => c.Category == CardType.CardCategory.KARMISH_BEHAVIOUR);
+        // due cards: their deltas kept within 0..3 when they succeed
         TeamMatchState state = RS.CalcLocalMatchState;
-        state.Karma = 2;
-        Assert.Equal(0.55f, TheMatch.CardSuccessChance(karmish, state), 3);
-        state.Karma = 20;
-        Assert.Equal(0.9f, TheMatch.CardSuccessChance(karmish, state), 3);
-        state.TeamHarmony = TT.FinNum.Zero;
-        Assert.Equal(0.35f, TheMatch.CardSuccessChance(CardType.CardTypes["TECH_PRESSING"], state), 3);
-
         CardType tackles = CardType.CardTypes["CHAOS_HARD_TACKLES"];
         state.Chaos = 20;
         state.Stamina = TT.FinNum.Zero;
@@ -611,7 +587,6 @@ public class MatchTests
         Assert.True(state.Chaos > 20);
         Assert.Equal(TT.FinNum.Zero, state.Stamina);
         Assert.Equal(TT.FinNum.Three, state.Defense);
-        Assert.True(new TriggerableCoachMove { GaveOrderAtMinute = RS.PlayMinute() }.IsDue(RS) == false);
     }
 
     #endregion

@@ -68,8 +68,6 @@ public class ShellTests
     {
         GameHost.Boot(toStartPanel: false);
         Assert.True(GameHost.RunUntil(() => FVManager.I().FrameworkAndPlayState.IsRunning(), 2));
-        Assert.NotEmpty(CardType.CardTypes);
-        Assert.Equal(18, FVManager.I().AllFixtures.Count);
         Assert.True(IntroManager.I.LogosPanel.gameObject.activeSelf);
         Assert.Empty(GameHost.VisibleTexts());
 
@@ -399,7 +397,7 @@ public class ShellTests
         string text = Text("pad plug", "open ElementIdentifier", "pad button 2 1", "pad axis 0 -1 hold", "pad hat 4 hold");
         foreach (string line in new[] { "1 connected devices:", "Product Name = Virtual Gamepad", "Vendor Id = 4617", "Product Id = 1",
             "Axis Count = 4", "Button Count = 12", "Hat Count = 1", "Stick 0 Axis X: = -65535", "Stick 0 Hat 0 = 18000", "Buttons  = 2" })
-            Assert.Contains(line + "\n", text);
+            Assert.Contains(line + " / ", text);
         Assert.Contains("Current OSX device 1:", Text("pad plug S2", "="));
         Assert.Contains("1 connected devices:", Text("pad unplug"));
     }

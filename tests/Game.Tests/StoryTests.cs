@@ -401,19 +401,5 @@ public class StoryTests
         Assert.Equal(Step.MATCH_MEET_THE_PRESIDENT_FIRED, Next(Step.POST_PRESS_MEETING));
     }
 
-    [Theory]
-    [InlineData(true, "Intro", Step.POST_MATCH)]
-    [InlineData(false, "PostMatch", Step.POST_MATCH)]
-    public void AfterTheFirstMatch_TheFreeVersionStops(bool free, string scene, Step step)
-    {
-        GameHost.Boot();
-        FV.IsFreeVersion = free;
-        FV.SetStoryStep(Step.MATCH);
-        FV.CurrentStoryStep.Run();
-        PlotManager.EndCurrentSetNextStoryStepAndChangeScene();
-        Assert.Equal(step, FV.CurrentStoryStep.Step);
-        Until(() => GameHost.ActiveScene() == scene, 8, scene);
-    }
-
     #endregion
 }

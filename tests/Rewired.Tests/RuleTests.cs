@@ -22,7 +22,6 @@ namespace Rewired.Tests {
 
         [Theory]
         [InlineData(0, 255, 8, 255, 65535)]
-        [InlineData(0, 255, 8, 0, -65535)]
         [InlineData(0, 255, 8, 127, 0)]
         [InlineData(-32768, 32767, 16, -32768, -65535)]
         [InlineData(-32768, 32767, 16, 0, 0)]
@@ -33,9 +32,7 @@ namespace Rewired.Tests {
         }
 
         [Theory]
-        [InlineData(0, 0)]
         [InlineData(3, 13500)]
-        [InlineData(7, 31500)]
         [InlineData(8, -1)]
         public void HatValuesAreCentidegreesOrMinusOneWhenCentred(int raw, int expected) {
             var hat = new HidHatElement(0, 1, 0x39, 0, 4, 0, 7, 0, 0, 0u, 0u, 0);

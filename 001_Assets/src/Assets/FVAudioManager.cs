@@ -11,9 +11,15 @@ namespace FootballDrama
     {
         public const DeAudioGroupId GROUP_AMBIENCE = DeAudioGroupId.Ambient;
 
-        public static void Play(SoundType sound) => Play(sound.ToString());
+        public static void Play(SoundType sound)
+        {
+            Play(sound.ToString());
+        }
 
-        public static void Stop(SoundType sound) => Stop(sound.ToString());
+        public static void Stop(SoundType sound)
+        {
+            Stop(sound.ToString());
+        }
 
         public static void Play(string name, bool loop = false)
         {

@@ -14,7 +14,7 @@ namespace FootballDrama
     public class OuterCanvasesManager : MonoBehaviour
     {
         public static readonly float HD_UPPER = EasyResizer.HD;
-        public static bool ThinnerThanHd => EasyResizer.ThinnerThanHd;
+        public static bool ThinnerThanHd { get { return EasyResizer.ThinnerThanHd; } }
         public static string LatestAchievementURL;
         public static OuterCanvasesManager I;
 

@@ -60,9 +60,9 @@ namespace FootballDrama
             Type = type;
         }
 
-        public bool DoPowerFlashes => Type.PowerFlashes;
+        public bool DoPowerFlashes { get { return Type.PowerFlashes; } }
 
-        public int WhistleTimes => Type.WhistleTimes;
+        public int WhistleTimes { get { return Type.WhistleTimes; } }
 
         public string GetContent()
         {

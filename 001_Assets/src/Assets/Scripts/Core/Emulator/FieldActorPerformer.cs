@@ -10,10 +10,10 @@ namespace FootballDrama
         public const float PostX = 2f;
         const string ID = "EMULATOR";
 
-        static EmulatorManager Em => EmulatorManager.I();
-        static EmulatorConfiguration Cfg => EmulatorManager.I().Config;
-        static float Speed => Mathf.Max(Em.ReproductionSpeedScale, 0.1f);
-        static Transform BallT => Ball.I.transform;
+        static EmulatorManager Em { get { return EmulatorManager.I(); } }
+        static EmulatorConfiguration Cfg { get { return EmulatorManager.I().Config; } }
+        static float Speed { get { return Mathf.Max(Em.ReproductionSpeedScale, 0.1f); } }
+        static Transform BallT { get { return Ball.I.transform; } }
 
         static Vector3 Target(FieldActor a)
         {
