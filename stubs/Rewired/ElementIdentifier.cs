@@ -1,6 +1,5 @@
 // Stand-in for Rewired's host of the platform's element identifier tool: a component that shows the joysticks' elements as text.
 using Rewired.Interfaces;
-using Rewired.Platforms;
 using UnityEngine;
 
 namespace Rewired.Components {
@@ -13,8 +12,7 @@ namespace Rewired.Components {
         private void Awake() {
             text = gameObject.AddComponent<UnityEngine.UI.Text>();
             if (Application.platform != RuntimePlatform.OSXPlayer) return;
-            var main = System.Reflection.Assembly.Load("Rewired_OSX").GetType("Rewired.Utils.Platforms.OSX.Main", true);
-            tool = ((PlatformInitializer)main.GetMethod("GetPlatformInitializer").Invoke(null, null)).CreateTool("OSX");
+            tool = ReInput.GetPlatformInitializer().CreateTool("OSX");
             tool.Initialize(guiText);
         }
 

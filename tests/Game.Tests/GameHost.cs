@@ -9,10 +9,8 @@ using System.Text.Json.Nodes;
 using FootballDrama;
 using InputManager;
 using MacFrameworks;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 /// <summary>
 /// The shared boot of the game for the tests: a fresh engine and save folder, the scenes registered, the Intro loaded
@@ -103,11 +101,13 @@ public static class GameHost
         Run(thenRun);
     }
 
-    /// <summary>The first keyboard key the input map (Resources/Rewired/InputMap.json) binds to the action</summary>
+    /// <summary>The game's input map (Resources/Rewired/InputMap.json), read once</summary>
+    static readonly JsonNode InputMap = JsonNode.Parse(File.ReadAllText(Path.Combine(ProjectRoot, "Assets", "Resources", "Rewired", "InputMap.json")));
+
+    /// <summary>The first keyboard key the input map binds to the action</summary>
     static string Key(InputAction action)
     {
-        JsonNode map = JsonNode.Parse(File.ReadAllText(Path.Combine(ProjectRoot, "Assets", "Resources", "Rewired", "InputMap.json")));
-        return (string)map["keyboard"].AsArray().First(entry => (string)entry["action"] == action.ToString())["keys"][0];
+        return (string)InputMap["keyboard"].AsArray().First(entry => (string)entry["action"] == action.ToString())["keys"][0];
     }
 
     public static void Press(InputAction action, float thenRun = 0.5f)
