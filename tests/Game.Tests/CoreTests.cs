@@ -79,6 +79,11 @@ public class CoreTests
         Fv.LatestCompletedCalcMatch = null;
         ChampionshipGenerator.FillUpThisWeekMatches();
         Assert.All(Enumerable.Range(0, 5), i => Assert.NotNull(Fv.PlayedMatches[0, i]));
+
+        Fv.DialogueJumpMatch = FVState.JumpedMatchResult.JUMP_WINNING;
+        ChampionshipGenerator.AddToChampionshipWeek(2);
+        Assert.Equal(3, Fv.AtChampionshipWeek);
+        Assert.Equal(3, Fv.Rocco.WalletFromNotLosses);
     }
 
     [Fact]

@@ -369,10 +369,15 @@ public class MatchTests
             Assert.Equal(new Vector3(2, 6, 0), GameObject.Find("Att2").transform.position);
             Program.Command(new[] { "click", "Success" });
             Assert.True(GameHost.Sees("GOAL True"));
+            float firstRun = Time.unscaledTime;
             Program.Command(new[] { "click", "Test" });
             Until(() => tester.LatestResult != EmulatorManager.EmulatorResult.NONE, 10, "the shot");
             Assert.Equal(EmulatorManager.EmulatorResult.GOAL, tester.LatestResult);
             Assert.True(Ball.I.transform.position.y > FieldActorPerformer.GoalLineY);
+            GameHost.Run(11 - (Time.unscaledTime - firstRun));
+            Program.Command(new[] { "click", "Test" });
+            Until(() => tester.LatestResult != EmulatorManager.EmulatorResult.NONE, 10, "the shot run again");
+            Assert.Equal(EmulatorManager.EmulatorResult.GOAL, tester.LatestResult);
         }
         finally
         {

@@ -458,4 +458,29 @@ public class ShellTests
         Assert.Equal("Intro", GameHost.ActiveScene());
         Assert.False(IntroManager.I.ContinueButton.interactable);
     }
+
+    [Fact]
+    public void ConsoleSave_RestoresAWeekHalfPlayedWithEachResultInItsFixture()
+    {
+        GameHost.Boot();
+        FVManager fv = FVManager.I();
+        fv.SetStoryStep(StoryStepConfig.StepName.THEME);
+        LocalAndCloudSaveLoad.EmulateSwitch = true;
+        LocalAndCloudSaveLoad.dataField = new DataManager.SavedDataField();
+        try
+        {
+            ClubInstance.ClubName[] fixture = fv.AllFixtures[0][3];
+            fv.PlayedMatches[0, 3] = new Match { HomeID = fixture[0], VisitorsID = fixture[1], HomeScore = 2 };
+            LocalAndCloudSaveLoad.I.SaveState();
+            fv.PlayedMatches = null;
+            LocalAndCloudSaveLoad.I.RestoreState();
+            Assert.Null(fv.PlayedMatches[0, 0]);
+            Assert.Equal(2, fv.PlayedMatches[0, 3].HomeScore);
+        }
+        finally
+        {
+            LocalAndCloudSaveLoad.EmulateSwitch = false;
+            LocalAndCloudSaveLoad.dataField = null;
+        }
+    }
 }

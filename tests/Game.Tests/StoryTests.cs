@@ -176,9 +176,10 @@ public class StoryTests
     [Fact]
     public void PressMeeting_FullScreenText_AndConsequenceChoiceLayout()
     {
-        Play(Step.PRESS_MEETING);
+        Play(Step.PRESS_MEETING, () => FV.LatestCompletedCalcMatch = new Match { HomeID = ClubInstance.ClubName.Calchester_Assembled, VisitorsID = ClubInstance.ClubName.FC_Bollywood, HomeScore = 3, VisitorsScore = 1 });
         See("Press room, week 1.");
         Assert.StartsWith("Press room, week 1. Calchester is number", TextOf("FullScreenText"));
+        FireUntil("A victory, goal difference +2!");
         FireUntil("Answer us, coach!");
         See("Ask the referee, not me!");
         Assert.True(GameHost.Sees("We play for the supporters."));

@@ -92,7 +92,7 @@ namespace FootballDrama
             }
             else if (TT.Between(minuteOfDay, 13 * 60, 18 * 60))
             {
-                DayState = StateOfDay.EVENING;
+                DayState = StateOfDay.AFTERNOON;
 
             }
             else if (TT.Between(minuteOfDay, 18 * 60,  23 * 60))

@@ -49,8 +49,8 @@ public class SaveCanvasManager : MonoBehaviour
         if (FVManager.I().IsHDVersion)
         {
             LocalAndCloudSaveLoad.I.OnSaveGame -= OnSave;
-            SceneManager.sceneLoaded -= OnSceneChange;
         }
+        SceneManager.sceneLoaded -= OnSceneChange;
     }
 
     public void OnSave()

@@ -298,6 +298,7 @@ namespace FootballDrama {
 
       if (TheMatch.I.RS.CalcesterFullDeck.Count > 1 && !TT.IsEven(TheMatch.I.RS.CalcesterFullDeck.Count) && !FVManager.I().IsHDVersion) {
         RectTransform newCard = InstantiateCard(TheMatch.I.RS.CalcesterFullDeck[0]);
+        newCard.name = "Filler";
         newCard.GetComponent<Image>().enabled = false;
         foreach (Transform child in newCard.transform) {
           child.gameObject.SetActive(false);

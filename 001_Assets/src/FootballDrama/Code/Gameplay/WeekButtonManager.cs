@@ -77,6 +77,7 @@ namespace FootballDrama
         private void SetupPersonalState()
         {
             Navigation PersonalStateNav = new Navigation();
+            PersonalStateNav.mode = Navigation.Mode.Explicit;
             PersonalStateNav.selectOnLeft = ActiveWeek;
             if (PlayerItems.Count > 0)
             {
@@ -148,6 +149,7 @@ namespace FootballDrama
         private void SetupExitButton()
         {
             Navigation ExitButtonNav = new Navigation();
+            ExitButtonNav.mode = Navigation.Mode.Explicit;
             if (PlayerCards.Count > 0)
             {
                 ExitButtonNav.selectOnUp = PlayerCards[0];
@@ -225,7 +227,7 @@ namespace FootballDrama
         {
             int buttonsAmount = base.transform.childCount;
             int columnsAmount = base.GetComponent<GridLayoutGroup>().constraintCount;
-            int rowsAmount = buttonsAmount / columnsAmount;
+            int rowsAmount = (buttonsAmount + columnsAmount - 1) / columnsAmount;
             int row = 0;
 
             for (int i = 0; i < buttonsAmount; i++)
@@ -242,7 +244,8 @@ namespace FootballDrama
                     button.onClick.AddListener(() => { SwitchToResults(); });
 
                     Navigation WeekButtonNav = new Navigation();
-                    if (row == rowsAmount)
+                    WeekButtonNav.mode = Navigation.Mode.Explicit;
+                    if (row == rowsAmount || i + columnsAmount >= buttonsAmount)
                     {
                         if (PlayerCards.Count > 0)
                         {
@@ -271,7 +274,7 @@ namespace FootballDrama
                         WeekButtonNav.selectOnLeft = previousColButton;
                     }
 
-                    if (weekNumber % columnsAmount == 0)
+                    if (weekNumber % columnsAmount == 0 || weekNumber == buttonsAmount)
                     {
                         WeekButtonNav.selectOnRight = PersonalState;
                     }

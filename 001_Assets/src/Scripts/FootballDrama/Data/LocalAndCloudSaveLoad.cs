@@ -425,7 +425,7 @@ namespace FootballDrama
                     for (int j = 0; j < numOfMatchPerDay; j++)
                     {
                         if (dataField.PlayedMatches[i] != null && dataField.PlayedMatches[i].MatchForDay.Count > 0)
-                            dl.PlayedMatches[i, j] = dataField.PlayedMatches[i].MatchForDay[j];
+                            dl.PlayedMatches[i, j] = dataField.PlayedMatches[i].MatchForDay.Find(m => m.HomeID == dl.AllFixtures[i][j][0]);
                         else
                             dl.PlayedMatches[i, j] = null;
                     }

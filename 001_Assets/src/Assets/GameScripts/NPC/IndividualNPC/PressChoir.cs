@@ -40,7 +40,7 @@ namespace FootballDrama
 
             OutVar.SwitchIncomingTwo = (int) FVManager.I().Rocco.CurrentChampionshipPhase;
 
-            OutVar.SpecialIncomingIntValueTwo = FVI.AtChampionshipWeek;
+            OutVar.SpecialIncomingIntValueFour = FVI.AtChampionshipWeek;
 
             OutVar.SpecialIncomingIntValueThree =
                 ChampionshipGenerator.CurrentStandingOf(ClubInstance.ClubName.Calchester_Assembled).Position;

@@ -225,7 +225,7 @@ namespace FootballDrama
             DOVirtual.DelayedCall(0.1f, () =>
             {
                 ActionPhase = ActionPhaseConst.RUNNING;
-            });
+            }).SetId("EMULATOR");
 
 
             if (AutoCloseOnExpiry)
@@ -233,7 +233,7 @@ namespace FootballDrama
                 DOVirtual.DelayedCall(ExpiryTime, () =>
                 {
                     FutureActionClose(false);
-                });
+                }).SetId("EMULATOR");
             }
             else if (Mathf.Approximately(ExpiryTime, 0f))
             {
@@ -257,7 +257,7 @@ namespace FootballDrama
                         FutureActionClose(false);
 
                     }
-                });
+                }).SetId("EMULATOR");
             }
             
         }

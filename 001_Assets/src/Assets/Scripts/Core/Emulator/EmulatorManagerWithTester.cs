@@ -68,7 +68,8 @@ namespace FootballDrama
                 }
 
 
-                aFilePaths = Directory.GetFiles("Assets/Resources/Emulator/DirectorConfigs/");
+                if (Directory.Exists("Assets/Resources/Emulator/DirectorConfigs/"))
+                    aFilePaths = Directory.GetFiles("Assets/Resources/Emulator/DirectorConfigs/");
 
                 foreach (ActionConfigAsset item in AllConfigs)
                 {

@@ -113,7 +113,7 @@ namespace FootballDrama
                     do_res.VisitorsID = match[1];
                     bool result_forced = false;
                     var fvm = FVManager.I();
-                    if (do_res.HomeID == ClubInstance.ClubName.Calchester_Assembled)
+                    if (do_res.HomeID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
                     {
                         if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
                         {
@@ -129,7 +129,7 @@ namespace FootballDrama
                             result_forced = true;
                         }
                     }
-                    else if (do_res.VisitorsID == ClubInstance.ClubName.Calchester_Assembled)
+                    else if (do_res.VisitorsID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
                     {
                         if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
                         {

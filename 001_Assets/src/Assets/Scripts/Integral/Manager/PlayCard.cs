@@ -392,7 +392,7 @@ namespace FootballDrama
             SelectedCardImage.sprite = DefaultIntroSprite;
             OL.TT.FadeInCallback(this.CardsContainer, 0.5f, () =>
             {
-                if (!flippedSample)
+                if (!flippedSample && cards.Count > 0)
                 {
                     flippedSample = true;
                     var ct = cards[cards.Count / 2];

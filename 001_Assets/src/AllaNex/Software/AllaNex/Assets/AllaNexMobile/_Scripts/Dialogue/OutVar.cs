@@ -10,6 +10,7 @@ namespace FootballDrama
         public static int SpecialIncomingIntValue { set { OutspokenVars.Set("SpecialIncomingIntValue", value); } }
         public static int SpecialIncomingIntValueTwo { set { OutspokenVars.Set("SpecialIncomingIntValueTwo", value); } }
         public static int SpecialIncomingIntValueThree { set { OutspokenVars.Set("SpecialIncomingIntValueThree", value); } }
+        public static int SpecialIncomingIntValueFour { set { OutspokenVars.Set("SpecialIncomingIntValueFour", value); } }
         public static int SpecialFocusedIntValue { get { return OutspokenVars.GetInt("SpecialFocusedIntValue"); } set { OutspokenVars.Set("SpecialFocusedIntValue", value); } }
         public static int Karma { get { return OutspokenVars.GetInt("Karma"); } set { OutspokenVars.Set("Karma", value); } }
         public static int Chaos { get { return OutspokenVars.GetInt("Chaos"); } set { OutspokenVars.Set("Chaos", value); } }
