@@ -191,6 +191,9 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+
+        public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
     }
 }

@@ -214,7 +214,6 @@ namespace FootballDrama
 
 	    public void OpenSettings()
 	    {
-            DeAudioManager.GetMixerGroup(DeAudioGroupId.Music).audioMixer.FindSnapshot("musicCutoffSnapshot").TransitionTo(0.5f);
 	        GlobalUISettings uiS = FVManager.I().UISettings;
 	        if(justClicked)
 	        {
@@ -241,6 +240,7 @@ namespace FootballDrama
             }
 	        if(SettingsPanel.alpha.Approximately(0))
 	        {
+	            DeAudioManager.GetMixerGroup(DeAudioGroupId.Music).audioMixer.FindSnapshot("musicCutoffSnapshot").TransitionTo(0.5f);
 	            ThreeDObjectsInOuterSpace();
 	            justClicked = true;
                 OutlineBorder.gameObject.SetActive(true);

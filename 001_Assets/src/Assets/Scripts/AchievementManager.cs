@@ -168,6 +168,9 @@ namespace FootballDrama {
 		[DeMethodButton("ResetAchievements", 0)]
 		public void ResetAchievements() {
 			var success = SteamUserStats.ResetAllStats(true);
+			if (success) {
+				Achieved.Clear();
+			}
 		}
 		#endregion
 	}

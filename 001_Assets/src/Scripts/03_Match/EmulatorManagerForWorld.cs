@@ -104,7 +104,7 @@ namespace FootballDrama
                         DOVirtual.DelayedCall(0.2f, () =>
                         {
                             EmulatorCamera.DOShakePosition(ShakeDuration, 
-                                new Vector3(ShakeYAmplitude, ShakeXAmplitude, 0), ShakeTimes).SetEase(Ease.Linear);
+                                new Vector3(ShakeXAmplitude, ShakeYAmplitude, 0), ShakeTimes).SetEase(Ease.Linear);
                             EmulatorcameraFX.enabled = true;
                             DOVirtual.DelayedCall(0.8f, () =>
                             {
@@ -320,7 +320,7 @@ namespace FootballDrama
 
         void AnimateNet()
         {
-            NorthGoalNet.transform.DOScaleX(0.4f, 0.5f).SetLoops(2, LoopType.Yoyo);
+            (EmulatorOrientedNorth ? NorthGoalNet : SouthGoalNet).transform.DOScaleX(0.4f, 0.5f).SetLoops(2, LoopType.Yoyo);
         }
 
         

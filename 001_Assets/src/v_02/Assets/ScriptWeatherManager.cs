@@ -134,6 +134,7 @@ namespace FootballDrama
 
 			RainCover.gameObject.SetActive(false);
 			RainCoverBold.gameObject.SetActive(false);
+			DOTween.Kill(RainCoverBold);
 
 			NightMode.gameObject.SetActive(false);
 		}

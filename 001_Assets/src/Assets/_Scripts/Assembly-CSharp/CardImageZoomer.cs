@@ -133,7 +133,6 @@ namespace FootballDrama
             }
             CardTitle.text = content;
             FadeIn(Root, UI.FadeFast);
-            closeCardEnabled = true;
             DOVirtual.DelayedCall(1f, () => {
                 closeCardEnabled = true;
             });

@@ -346,7 +346,7 @@ namespace FootballDrama
 
         //row and value based
         private void ShowRow(GameObject row, int calcValue, int oppValue, string propName, bool showStar = false) {
-            ShowRow(row, calcValue, oppValue, Mathf.Max(calcValue, oppValue), propName, showStar);
+            ShowRow(row, calcValue, oppValue, Mathf.Max(Mathf.Max(calcValue, oppValue), 1), propName, showStar);
         }
 
         //row and value based

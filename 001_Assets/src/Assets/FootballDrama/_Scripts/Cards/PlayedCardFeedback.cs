@@ -37,22 +37,22 @@ namespace FootballDrama
             {
                 DOVirtual.DelayedCall (UI.FadeFast, () => {
                     FeedbackIntro.FadeOut (UI.FadeFast, () => {
-                        CheckPanel (delay, "DominanceBonusIfSucceeds", currentCard.DominanceBonusIfSucceeds);
-                        CheckPanel (delay, "PassingSkillDelta", currentCard.PassingSkillDelta);
-                        CheckPanel (delay, "AthleticConditionDelta", currentCard.AthleticConditionDelta);
-                        CheckPanel (delay, "KarmaLevelDelta", currentCard.KarmaLevelDelta);
-                        CheckPanel (delay, "ChaosLevelDelta", currentCard.ChaosLevelDelta);
-                        CheckPanel (delay, "TechnicalSkillDelta", currentCard.TechnicalSkillDelta);
-                        CheckPanel (delay, "TacticalSkillDelta", currentCard.TacticalSkillDelta);
-                        CheckPanel (delay, "StaminaDelta", currentCard.StaminaDelta);
-                        CheckPanel (delay, "AerialDelta", currentCard.AerialDelta);
-                        CheckPanel (delay, "AttackDelta", currentCard.AttackDelta);
-                        CheckPanel (delay, "MidfieldDelta", currentCard.MidfieldDelta);
-                        CheckPanel (delay, "DefenseDelta", currentCard.DefenseDelta);
-                        CheckPanel (delay, "GoalkeepingDelta", currentCard.GoalkeepingDelta);
-                        CheckPanel (delay, "FreeKickPenaltyDelta", currentCard.FreeKickPenaltyDelta);
-                        CheckPanel (delay, "TeamHarmonyDelta", currentCard.TeamHarmonyDelta);
-                        CheckPanel (delay, "RobustnessLikelihoodDelta", currentCard.RobustnessLikelihoodDelta) ;
+                        CheckPanel (ref delay, "DominanceBonusIfSucceeds", currentCard.DominanceBonusIfSucceeds);
+                        CheckPanel (ref delay, "PassingSkillDelta", currentCard.PassingSkillDelta);
+                        CheckPanel (ref delay, "AthleticConditionDelta", currentCard.AthleticConditionDelta);
+                        CheckPanel (ref delay, "KarmaLevelDelta", currentCard.KarmaLevelDelta);
+                        CheckPanel (ref delay, "ChaosLevelDelta", currentCard.ChaosLevelDelta);
+                        CheckPanel (ref delay, "TechnicalSkillDelta", currentCard.TechnicalSkillDelta);
+                        CheckPanel (ref delay, "TacticalSkillDelta", currentCard.TacticalSkillDelta);
+                        CheckPanel (ref delay, "StaminaDelta", currentCard.StaminaDelta);
+                        CheckPanel (ref delay, "AerialDelta", currentCard.AerialDelta);
+                        CheckPanel (ref delay, "AttackDelta", currentCard.AttackDelta);
+                        CheckPanel (ref delay, "MidfieldDelta", currentCard.MidfieldDelta);
+                        CheckPanel (ref delay, "DefenseDelta", currentCard.DefenseDelta);
+                        CheckPanel (ref delay, "GoalkeepingDelta", currentCard.GoalkeepingDelta);
+                        CheckPanel (ref delay, "FreeKickPenaltyDelta", currentCard.FreeKickPenaltyDelta);
+                        CheckPanel (ref delay, "TeamHarmonyDelta", currentCard.TeamHarmonyDelta);
+                        CheckPanel (ref delay, "RobustnessLikelihoodDelta", currentCard.RobustnessLikelihoodDelta) ;
 
                     });
                     DOVirtual.DelayedCall (8f, () => {
@@ -62,7 +62,7 @@ namespace FootballDrama
             });
         }
 
-        void CheckPanel(float delay, string objectName, TT.RelativeFinNum change)
+        void CheckPanel(ref float delay, string objectName, TT.RelativeFinNum change)
         {
             GlobalUISettings UI = FVManager.I().UISettings;
 

@@ -364,7 +364,7 @@ namespace FootballDrama
 
                     if (!string.IsNullOrEmpty(mili.TargetActorId))
                     {
-                        cloned.TargetActor = GameObject.Find(mili.TargetActorId).GetComponent<FieldActor>();
+                        cloned.TargetActor = GameObject.Find(mili.TargetActorId)?.GetComponent<FieldActor>();
                     }
                     else
                     {

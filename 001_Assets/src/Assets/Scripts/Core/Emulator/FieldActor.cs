@@ -265,6 +265,7 @@ namespace FootballDrama
             {
                 Setup.SetupCompleted(false);
 
+                EmulatorManager.EmulationStateChanged -= EmulationStateChanged;
                 EmulatorManager.EmulationStateChanged += EmulationStateChanged;
                 
             }

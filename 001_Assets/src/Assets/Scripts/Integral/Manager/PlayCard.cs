@@ -455,7 +455,6 @@ namespace FootballDrama
             else
             {
                 openInfo = true;
-                changingInfo = false;
                 OL.TT.FadeInCallback(InfoSymbolPanel, UI.FadeFast, () =>
                 {
                     changingInfo = false;

@@ -79,6 +79,7 @@ namespace FootballDrama{
 
 
 		bool clicked;
+		bool labelsSwapped;
 		public void SetupAndNext(){
 			clicked = false;
 			Setup();
@@ -95,7 +96,8 @@ namespace FootballDrama{
 			LargeCovering.gameObject.SetActive(true);
 			LargeCoveringBorder.gameObject.SetActive(true);
 
-			if (atPanel == 0 && !TheMatch.I.RS.IsCalcHome) {
+			if (atPanel == 0 && !TheMatch.I.RS.IsCalcHome && !labelsSwapped) {
+				labelsSwapped = true;
 				var t = AwayText.text;
 				AwayText.text = HomeText.text;
 				HomeText.text = t;

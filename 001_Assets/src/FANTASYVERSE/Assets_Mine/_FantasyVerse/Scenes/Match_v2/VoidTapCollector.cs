@@ -47,7 +47,7 @@ namespace FootballDrama {
 
 			FVAudioManager.Play("VUVUZELA", false);
 
-			if (!fadingDown){
+			if (!fadingDown || !fader.IsActive()){
 				fadingDown = true;
 				fader = VoidTapImage.DOFade(0.3f, 0.1f * GetCurrentSpeedUpFactor()).OnComplete(()=>{
 					VoidTapImage.DOFade(0f, GetCurrentSpeedUpFactor()).OnComplete(()=>{

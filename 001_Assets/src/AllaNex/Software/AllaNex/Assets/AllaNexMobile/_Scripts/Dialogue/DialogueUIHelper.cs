@@ -360,7 +360,7 @@ namespace FootballDrama
 
                 var anim = DUI.PopupImageContainer.GetComponent<Animator>();
                 DUI.PopupImage.transform.SetLocalScale(0.3f);
-                DUI.PopupImage.transform.Rotate(0, 0, 180);
+                DUI.PopupImage.transform.rotation = Quaternion.Euler(0, 0, 180);
                 
                 DUI.PopupImage.SetAlpha(0);
                 
@@ -407,6 +407,7 @@ namespace FootballDrama
             catch (Exception ex)
             {
                 Delogger.Log(ex, ex.Message);
+                OutVar.PopupAnimation = null;
                 DisplayNodeContentsAfterImageIfAny();
             }
         }
