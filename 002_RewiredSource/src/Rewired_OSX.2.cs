@@ -88,7 +88,7 @@ internal static class CoreFoundationBridge {
 	public static bool GetBooleanIfBoolean(IntPtr cfBoolean) {
 		if(cfBoolean == IntPtr.Zero) return false;
 		if(CoreFoundationNative2.CFGetTypeID(cfBoolean) != CoreFoundationNative2.CFBooleanGetTypeID()) return false;
-		return Marshal.ReadByte(cfBoolean) != 0x00;
+		return CoreFoundationNative2.CFBooleanGetValue(cfBoolean);
 	}
 
 	public static string GetStringIfString(IntPtr cfString) {
@@ -141,7 +141,7 @@ internal static class CoreFoundationBridge {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		bool value = Marshal.ReadByte(cfValue) != 0;
+		bool value = CoreFoundationNative2.CFBooleanGetValue(cfValue);
 		return value;
 	}
 	

@@ -178,7 +178,7 @@ internal class HidUsageRouter
 			SystemSetup = 162,
 			SystemBreak = 163,
 			SystemDebugBreak = 164,
-			SystemDiscovery = 166,
+			SystemDiscovery = 165,
 			SystemDebugMenu = 166,
 			SystemFunctionMenu = 167,
 			SystemFunctionKey = 168,

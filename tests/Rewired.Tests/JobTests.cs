@@ -84,6 +84,34 @@ namespace Rewired.Tests {
         }
 
         [Fact]
+        public void ASecondPadOfTheSameModelIsAnnouncedAndReadApart() {
+            Start();
+            VirtualGamepad.PlugIn();
+            Step();
+            uint second = VirtualGamepad.PlugIn();
+            Step();
+            Assert.Equal(new[] { 0, 1 }, connected.Select(c => c.sourceJoystick.rewiredId));
+
+            VirtualGamepad.SetButton(second, 3, true);
+            Step();
+            Assert.Equal(new[] { false, true }, connected.Select(c => Pull(c).buttonValues[3]));
+        }
+
+        [Fact]
+        public void APadOfButtonsOnlyShowsItsPressesToThePlayerAndTheElementIdentifier() {
+            new GameObject("Rewired").AddComponent<InputManager>();
+            GameObject tool = new GameObject("ElementIdentifier");
+            tool.AddComponent<ElementIdentifier>();
+            uint id = VirtualGamepad.PlugIn(buttons: 4, axes: 0, hat: false);
+            Frame();
+            Frame();
+            VirtualGamepad.SetButton(id, 2, true);
+            Frame();
+            Assert.True(Assert.Single(ReInput.controllers.Joysticks).GetButton(2));
+            Assert.Contains("Buttons  = 2\n", tool.GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
         public void PlayerVibrationPlaysAForceFeedbackEffectForItsDuration() {
             new GameObject("Rewired").AddComponent<InputManager>();
             uint id = VirtualGamepad.PlugIn();

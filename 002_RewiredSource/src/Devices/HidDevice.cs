@@ -126,7 +126,7 @@ internal abstract class HidDevice : JoystickElement, IDisposable {
     /// <summary>Strict: the same device instance. Relaxed: the same vendor, product, name and logical device.</summary>
     public bool Matches(HidDevice other, bool strict) {
         if (other == null) return false;
-        if (ReferenceEquals(other, this) || other.ProductGuid == ProductGuid) return true;
+        if (ReferenceEquals(other, this) || (other.ProductGuid == ProductGuid && other.rGifkpvXnuwqLJisRYLQgExHUjr == rGifkpvXnuwqLJisRYLQgExHUjr)) return true;
         if (strict) return false;
         return other.JUAqVOqyARhYNLoyKGORBcFAxfb == JUAqVOqyARhYNLoyKGORBcFAxfb
             && other.DnqFkukAdqHIQALhoRdLOABxkKUp == DnqFkukAdqHIQALhoRdLOABxkKUp

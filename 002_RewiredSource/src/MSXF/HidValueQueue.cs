@@ -111,7 +111,7 @@ internal sealed class HidValueQueue : IDisposable {
         for(int i = 0; i < elements.Count; ++i) {
             var element = elements[i];
             EnqueueElement(element);
-            if(addChildren) AddElements(element.Children);
+            if(addChildren) AddElements(element.Children, true);
         }
     }
     

@@ -61,6 +61,10 @@ internal static class CoreFoundationNative2 {
     public static extern NativeHandleValue CFBooleanGetTypeID();
 
     [DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.I1)]
+    public static extern bool CFBooleanGetValue(IntPtr boolean);
+
+    [DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
     public static extern NativeHandleValue CFArrayGetTypeID();
 
     #endregion

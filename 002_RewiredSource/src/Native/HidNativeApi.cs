@@ -121,6 +121,10 @@ internal static class HidNativeApi {
 
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
     [return: MarshalAs(UnmanagedType.I1)]
+    public static extern bool IOHIDElementHasPreferredState(IntPtr element);
+
+    [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.I1)]
     public static extern bool IOHIDElementIsArray(IntPtr element);
 
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]

@@ -64,6 +64,7 @@ internal static class HidDeviceInfo
             elementInfo.Add("ElementRefPtr", element);
             elementInfo.Add("Name", CoreFoundationBridge.GetStringIfString(HidNativeApi.IOHIDElementGetName(element)));
             elementInfo.Add("HasNullState", HidNativeApi.IOHIDElementHasNullState(element));
+            elementInfo.Add("HasPreferredState", HidNativeApi.IOHIDElementHasPreferredState(element));
             elementInfo.Add("IsArray", HidNativeApi.IOHIDElementIsArray(element));
             elementInfo.Add("IsRelative", HidNativeApi.IOHIDElementIsRelative(element));
             elementInfo.Add("IsWrapping", HidNativeApi.IOHIDElementIsWrapping(element));

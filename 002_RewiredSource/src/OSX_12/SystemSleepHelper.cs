@@ -133,7 +133,7 @@ namespace Rewired.OSX
         {
             if (disposed) return;
 
-            if (disposeManaged)
+            if (disposeManaged || assertionActive)
             {
                 if (isSupported) ReleaseAssertion();
             }

@@ -572,6 +572,7 @@ class JoystickInputManager : PlatformInputManager {
 
                 joystick.CopyStateFrom(device);
                 recordStore.Store(joystick);
+                break;
             }
         }
     }
@@ -954,9 +955,9 @@ class JoystickInputManager : PlatformInputManager {
         public void SetStickValue(StickComponent component, int stickIndex, int index, int value, double timestamp) {
             if(!IsActive) return;
 
-            if(stickIndex < 0 || stickIndex >= stickCount) throw new ArgumentOutOfRangeException("stickIndex");
+            if(component != StickComponent.Button && (stickIndex < 0 || stickIndex >= stickCount)) throw new ArgumentOutOfRangeException("stickIndex");
 
-            var stick = sticks[stickIndex];
+            var stick = component == StickComponent.Button ? null : sticks[stickIndex];
             switch(component) {
                 case StickComponent.XAxis:
                     if(!stick.hasXAxis) {

@@ -76,6 +76,7 @@ API CFTypeID CFGetTypeID(CFTypeRef p) { return is_obj(p) ? ((const Obj *)p)->typ
 API CFTypeID CFStringGetTypeID(void) { return T_STRING; }
 API CFTypeID CFNumberGetTypeID(void) { return T_NUMBER; }
 API CFTypeID CFBooleanGetTypeID(void) { return T_BOOLEAN; }
+API Boolean CFBooleanGetValue(CFTypeRef p) { return 0; } /* the stand-in makes no CFBoolean */
 API CFTypeID CFArrayGetTypeID(void) { return T_ARRAY; }
 
 /* ---- CFString ---- */
@@ -637,6 +638,7 @@ ELEM_GET(uint32_t, IOHIDElementGetReportSize, e->size, 0)
 ELEM_GET(CFIndex, IOHIDElementGetLogicalMin, e->min, 0)
 ELEM_GET(CFIndex, IOHIDElementGetLogicalMax, e->max, 0)
 ELEM_GET(Boolean, IOHIDElementHasNullState, e->null_state, 0)
+ELEM_GET(Boolean, IOHIDElementHasPreferredState, 1, 0)
 ELEM_GET(Boolean, IOHIDElementIsArray, 0, 0)
 ELEM_GET(Boolean, IOHIDElementIsRelative, 0, 0)
 ELEM_GET(Boolean, IOHIDElementIsWrapping, 0, 0)

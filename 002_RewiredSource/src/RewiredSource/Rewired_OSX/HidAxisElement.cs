@@ -94,7 +94,7 @@ internal class HidAxisElement : HidReportElement
 		}
 		else
 		{
-			CenterValue = (LogicalMax - LogicalMin) / 2;
+			CenterValue = LogicalMin + (LogicalMax - LogicalMin) / 2;
 		}
 		NeutralValue = 0;
 		ValueMin = -65535;

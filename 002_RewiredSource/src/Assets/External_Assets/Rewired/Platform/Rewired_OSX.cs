@@ -503,6 +503,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
                 break;
         }
 
+        if (!_isOpen) return;
         _isListening = true;
     }
 
@@ -718,7 +719,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
 
         try
         {
-            var result = HidNativeApi.IOHIDDeviceOpen(_hidDeviceRef, 0u);
+            var result = HidNativeApi.IOHIDDeviceOpen(_hidDeviceRef, options);
             if (result != 0) return false;
             _isOpen = true;
             return true;
@@ -880,9 +881,10 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
             }
             else
             {
-                return -1;
+                return x._gamepadPlatform.CompareTo(y._gamepadPlatform);
             }
         }
+        if (y._gamepadPlatform != HidStateKind.Centered) return 1;
         return 0;
     }
 }

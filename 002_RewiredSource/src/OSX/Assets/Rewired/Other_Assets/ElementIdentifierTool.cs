@@ -233,10 +233,10 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 		}
 		
 		public void SetElementValue(ElementKind a, int b, int f, int g) {
-			if(b < 0 || b >= this.stickCount) {
+			if(a != ElementKind.Button && (b < 0 || b >= this.stickCount)) {
 				throw new ArgumentOutOfRangeException("stickIndex");
 			}
-			var stick = this.sticks[b];
+			var stick = a == ElementKind.Button ? null : this.sticks[b];
 
 			switch(a) {
 				case ElementKind.XAxis:

@@ -194,7 +194,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
             HidDevice2 device = connected[i];
             if (device == null) continue;
 
-            int j = FindJoystickIndex(_DeviceRecords, device.ProductGuid);
+            int j = FindJoystickIndex(_DeviceRecords, device.ProductGuid, device.InstanceId);
             if (j >= 0)
             {
                 device.Dispose();
@@ -441,14 +441,14 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         return -1;
     }
 
-    private int FindJoystickIndex(HidDevice[] devices, Guid productGuid)
+    private int FindJoystickIndex(HidDevice[] devices, Guid productGuid, uint service)
     {
         if (devices == null) return -1;
 
         for (int i = 0; i < devices.Length; i++)
         {
             if (devices[i] == null) continue;
-            if (devices[i].ProductGuid == productGuid) return i;
+            if (devices[i].ProductGuid == productGuid && devices[i].rGifkpvXnuwqLJisRYLQgExHUjr == (int)service) return i;
         }
 
         return -1;

@@ -29,7 +29,7 @@ internal sealed class HidElement {
     public string Name { get { return (string)__properties["Name"]; } }
 
     public bool HasNullState { get { return (bool)__properties["HasNullState"]; } }
-    public bool HasPreferredState { get { return (bool)__properties["HasNullState"]; } }
+    public bool HasPreferredState { get { return (bool)__properties["HasPreferredState"]; } }
     public bool IsArray { get { return (bool)__properties["IsArray"]; } }
     public bool IsRelative { get { return (bool)__properties["IsRelative"]; } }
     public bool IsWrapping { get { return (bool)__properties["IsWrapping"]; } }
