@@ -572,6 +572,7 @@ class JoystickInputManager : PlatformInputManager {
 
                 joystick.CopyStateFrom(device);
                 recordStore.Store(joystick);
+                break;
             }
         }
     }
