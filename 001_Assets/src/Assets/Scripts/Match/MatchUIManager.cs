@@ -343,11 +343,11 @@ namespace FootballDrama
             });
         }
 
-        public void FlashFeedback(bool isCalc, float pressureBonusMalusForThisMatch, int lastPowerComputed)
+        public void FlashFeedback(bool isCalc, float averageMalus, int lastPowerComputed)
         {
             string strain = "";
-            var coaching_action = pressureBonusMalusForThisMatch < -.5f;
-            var strain_value = ((int) Math.Truncate(Mathf.Abs(pressureBonusMalusForThisMatch) * 100)).ToString("0");
+            var highStrain = averageMalus < -.5f;
+            var strain_value = ((int) Math.Truncate(Mathf.Abs(averageMalus) * 100)).ToString("0");
             strain += strain_value + "%";
 
             var punchConstant = new Vector3(0.3f, 0.3f, 0.3f);
@@ -409,7 +409,7 @@ namespace FootballDrama
                     OL.TT.RollToScore(myPower);
                 }
 
-                if (coaching_action)
+                if (highStrain)
                 {
                     FlashFeedbackStrainBackgroundCalc.DOColor(Color.red, 0.3f).SetLoops(9, LoopType.Yoyo);
                 }

@@ -28,7 +28,7 @@ namespace FootballDrama
         FieldZone currentPosition = FieldZone.MIDFIELD_MIDFIELD;
 
 
-        public PitchState(bool isCalcHome, FieldZone position)
+        public PitchState(bool calcStarts, FieldZone position)
         {
             SetCurrentPosition(position);
         }

@@ -92,7 +92,7 @@ namespace FootballDrama
 			string e = "</color>";
 			string spac = "  ";
 
-			ClubInstance opp = R.CurrentMatch.Opponent();
+			ClubInstance club = R.CurrentMatch.Opponent();
 			TeamMatchState st;
 			float tp;
 			float averageMalus;
@@ -103,7 +103,7 @@ namespace FootballDrama
 			string surprise;
 			if ((isHome && R.IsCalcHome) || (!isHome && !R.IsCalcHome))
 			{
-				opp = ClubInstance.Calc;
+				club = ClubInstance.Calc;
 				st = R.CalcLocalMatchState;
 				tp = R.LastComputedTotalPowerCalc;
 				averageMalus = R.CalcConfig.AverageMalus();
@@ -128,10 +128,10 @@ namespace FootballDrama
 				focus = ((int)(R.OppConfig.Focus.CurrentLevelPerc * 100f)).ToString();
 				surprise = ((int)(R.OppConfig.Surprise.CurrentLevelPerc * 100f)).ToString();
 			}
-			TeamLogo.overrideSprite = opp.GetConfig().Logo;
+			TeamLogo.overrideSprite = club.GetConfig().Logo;
 
-			Team.text = opp.DisplayName + "\n" + "\"" + opp.Nickname + "\"";
-			Manager.text = (m + I18n.T("MANAGER") + e + "\n" + opp.Trainer) ?? "";
+			Team.text = club.DisplayName + "\n" + "\"" + club.Nickname + "\"";
+			Manager.text = (m + I18n.T("MANAGER") + e + "\n" + club.Trainer) ?? "";
 
 
 			string txt = "";

@@ -128,14 +128,14 @@ namespace FootballDrama
             PitchState ps = js.CurrentPitchState;
             PitchManager.I.NorthStand.SetInteger("StandState", 0);
             PitchManager.I.SouthStand.SetInteger("StandState", 0);
-            var main = EffectGoalParticles.colorOverLifetime;
+            var particlesColour = EffectGoalParticles.colorOverLifetime;
             if (MatchEventForCallback.ConcerningCalc)
             {
-                main.color = new ParticleSystem.MinMaxGradient(UI.PaleReddish);
+                particlesColour.color = new ParticleSystem.MinMaxGradient(UI.PaleReddish);
             }
             else
             {
-                main.color = new ParticleSystem.MinMaxGradient(UI.PaleBlueish);
+                particlesColour.color = new ParticleSystem.MinMaxGradient(UI.PaleBlueish);
             }
 
             if (I.MissedGoal) 

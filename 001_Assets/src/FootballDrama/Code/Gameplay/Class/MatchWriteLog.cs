@@ -23,12 +23,12 @@ namespace FootballDrama
                 MatchUIManager.I.ColourCommenterPosY = MatchUIManager.I.ColourCommenterImage.transform.localPosition.y;
             }
 
-            var skip = WriteMainAndColorLog(me, pitchText, tip1, tip2, MatchUIManager.I.MainCommenterImage, MatchUIManager.I.ColourCommenterImage, MatchUIManager.I.MainCommenterAnimator, MatchUIManager.I.ColourCommenterAnimator, MatchUIManager.I.MainCommenterPosY, MatchUIManager.I.ColourCommenterPosY, true, 1f, callback, RS);
+            var reveal = WriteMainAndColorLog(me, pitchText, tip1, tip2, MatchUIManager.I.MainCommenterImage, MatchUIManager.I.ColourCommenterImage, MatchUIManager.I.MainCommenterAnimator, MatchUIManager.I.ColourCommenterAnimator, MatchUIManager.I.MainCommenterPosY, MatchUIManager.I.ColourCommenterPosY, true, 1f, callback, RS);
             if (me.GetContent().Length > 5)
             {
                 MatchUIManager.I.MainCommenterAnimator.SetInteger("CommenterState", 1);
             }
-            RevealCharacters(skip);
+            RevealCharacters(reveal);
         }
 
         public static RevealCharactersConfig WriteMainAndColorLog(MatchEvent me, TextMeshProUGUI pitchText, Image tip1, Image tip2, SpriteRenderer MainCommenterImage, SpriteRenderer ColourCommenterImage, Animator MainCommenterAnimator, Animator ColourCommenterAnimator, float MainCommenterPosY, float ColourCommenterPosY, bool isTop, float additionalDelayOnCompletionCallbackColour, Action callback, TheMatchRunningState RS, Action callbackOnTypeEnded = null)
@@ -59,7 +59,7 @@ namespace FootballDrama
 
             string colourContent = me.GetColourContent();
             bool hasColorContent = !string.IsNullOrEmpty(colourContent);
-            var skipTyping = new RevealCharactersConfig(pitchText, mainContent, UI.TextCharWriteSpeedSlow, hasColorContent ? UI.TextCharInducedPause : me.WillRemainVisible ? 0 : UI.TextCharInducedPause)
+            var mainReveal = new RevealCharactersConfig(pitchText, mainContent, UI.TextCharWriteSpeedSlow, hasColorContent ? UI.TextCharInducedPause : me.WillRemainVisible ? 0 : UI.TextCharInducedPause)
             {
             #region When the text writing is finished
                 CallbackOnCompletionAfterPause = () =>
@@ -77,7 +77,7 @@ namespace FootballDrama
                     {
                         DOVirtual.DelayedCall(0.5f, () =>
                         {
-                            SkipColourContent();
+                            WriteColourContent();
                         });
                     }
 
@@ -107,7 +107,7 @@ namespace FootballDrama
             #endregion VerifyEndTypeNow & the skipping method
             #region skip description
 
-            void SkipColourContent()
+            void WriteColourContent()
             {
                 tip1.gameObject.SetActive(false);
                 pitchText.text = "";
@@ -124,7 +124,7 @@ namespace FootballDrama
                     tip2.gameObject.SetActive(true);
                     tip2.fillAmount = 0;
                     tip2.DOFillAmount(1, 0.3f).SetEase(Ease.InOutSine);
-                    var skip2 = new RevealCharactersConfig(pitchText, colourContent, UI.TextCharWriteSpeedSlow, UI.TextCharInducedPause)
+                    var colourReveal = new RevealCharactersConfig(pitchText, colourContent, UI.TextCharWriteSpeedSlow, UI.TextCharInducedPause)
                     {
                         AdditionalDelayOnCompletionCallback = additionalDelayOnCompletionCallbackColour,
                     #region When the writing of color content finished
@@ -152,16 +152,16 @@ namespace FootballDrama
                     pitchText.margin = new Vector4(isTop ? 160 : 80, pitchText.margin.y, isTop ? 160 : 40, pitchText.margin.w);
                     pitchText.alignment = TextAlignmentOptions.Left;
                     ColourCommenterAnimator.SetInteger("CommenterState", 1);
-                    skip2.CallbackOnTypeEnded = () =>
+                    colourReveal.CallbackOnTypeEnded = () =>
                     {
                         ColourCommenterAnimator.SetInteger("CommenterState", 0);
                     };
-                    skip2.CallbackOnTypeEnded += callbackOnTypeEnded;
-                    RevealCharacters(skip2);
+                    colourReveal.CallbackOnTypeEnded += callbackOnTypeEnded;
+                    RevealCharacters(colourReveal);
                 });
             };
             #endregion skip description
-            return skipTyping;
+            return mainReveal;
         }
 
         private static void AnimateStands(MatchEvent me, TheMatchRunningState RS)

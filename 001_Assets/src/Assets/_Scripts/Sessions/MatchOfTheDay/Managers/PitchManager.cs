@@ -336,16 +336,16 @@ namespace FootballDrama {
 			TheMatchRunningState RS = TheMatch.I.RS;
 			
 			if (calcIsHome) {
-				UpdateTechAreaSprites(RS.LastAdoptedFormationCalc, TechAreaSouth, TechAreaSouthText, RS.CalcLocalMatchState);
-				UpdateTechAreaSprites(RS.LastAdoptedFormationOpp, TechAreaNorth, TechAreaNorthText, RS.OppLocalMatchState);
+				UpdateTechAreaText(RS.LastAdoptedFormationCalc, TechAreaSouth, TechAreaSouthText, RS.CalcLocalMatchState);
+				UpdateTechAreaText(RS.LastAdoptedFormationOpp, TechAreaNorth, TechAreaNorthText, RS.OppLocalMatchState);
 				TechAreaSouth.color = CalcColorForArea;
 				TechAreaSouthText.color = CalcColorForStand;
 				TechAreaNorth.color = OppColorForArea;
 				TechAreaNorthText.color = OppColorForStand;
 			}
 			else {
-				UpdateTechAreaSprites(RS.LastAdoptedFormationCalc, TechAreaNorth, TechAreaNorthText, RS.CalcLocalMatchState);
-				UpdateTechAreaSprites(RS.LastAdoptedFormationOpp, TechAreaSouth, TechAreaSouthText, RS.OppLocalMatchState);
+				UpdateTechAreaText(RS.LastAdoptedFormationCalc, TechAreaNorth, TechAreaNorthText, RS.CalcLocalMatchState);
+				UpdateTechAreaText(RS.LastAdoptedFormationOpp, TechAreaSouth, TechAreaSouthText, RS.OppLocalMatchState);
 				TechAreaSouth.color = OppColorForArea;
 				TechAreaSouthText.color = OppColorForStand;
 				TechAreaNorth.color = CalcColorForArea;
@@ -353,7 +353,7 @@ namespace FootballDrama {
 			}
 		}
 
-		private void UpdateTechAreaSprites([CanBeNull] CardType lastFormation, SpriteRenderer TechArea, TextMeshPro TechAreatext, TeamMatchState localMatchState) {
+		private void UpdateTechAreaText([CanBeNull] CardType lastFormation, SpriteRenderer TechArea, TextMeshPro TechAreatext, TeamMatchState localMatchState) {
 			if (lastFormation != null) {
 				TechAreatext.text = I18n.T(lastFormation.Type);
 				return;
@@ -369,7 +369,7 @@ namespace FootballDrama {
 			}
 		}
 		
-		private void MoveActionFocus(FieldZoneUICOnfig current, bool towardsNorthInPossession, float longAnim, System.Action callback = null) {
+		private void MoveActionFocus(FieldZoneUICOnfig current, bool towardsNorthInPossession, float duration, System.Action callback = null) {
 
 			Vector3 pos = current.BallCenter.transform.position;
 			float w = current.BallCenter.GetComponent<SpriteRenderer>().bounds.size.x;
@@ -377,10 +377,10 @@ namespace FootballDrama {
 			pos += new Vector3(xOffset, 0f, 0f);
 			
 			DOVirtual.DelayedCall(0.2f, () => {
-				DeAudioManager.FadeIn(FVManager.I().Audios.GetAudioByGroup("MATCH_CROWD_SHORT"), longAnim / 2, true);
+				DeAudioManager.FadeIn(FVManager.I().Audios.GetAudioByGroup("MATCH_CROWD_SHORT"), duration / 2, true);
 			});
 			
-			ActionFocus.DOMove(pos, longAnim).OnComplete(() => {
+			ActionFocus.DOMove(pos, duration).OnComplete(() => {
 				callback?.Invoke();
 			});
 		}
