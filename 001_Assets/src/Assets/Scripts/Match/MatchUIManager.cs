@@ -72,17 +72,17 @@ namespace FootballDrama
             MatchUIButtonsManager.I.Setup();
 
             // Setup additional stats
-            ClubInstanceConfig calc_cic = FVManager.I().InstancesConfig.Get(calcId);
-            calc_cic.Pressure.Setup(OL.I18n.T("MATCH_PRESSURE"), this.PressureFeedbackCalc, this.PressureLevelCalc);
-            calc_cic.Focus.Setup(OL.I18n.T("MATCH_FOCUS"), this.FocusFeedbackCalc, this.FocusLevelCalc);
-            calc_cic.Surprise.Setup(OL.I18n.T("MATCH_SURPRISE"), this.SurpriseFeedbackCalc, this.SurpriseLevelCalc);
+            ClubInstanceConfig calcConfig = FVManager.I().InstancesConfig.Get(calcId);
+            calcConfig.Pressure.Setup(OL.I18n.T("MATCH_PRESSURE"), this.PressureFeedbackCalc, this.PressureLevelCalc);
+            calcConfig.Focus.Setup(OL.I18n.T("MATCH_FOCUS"), this.FocusFeedbackCalc, this.FocusLevelCalc);
+            calcConfig.Surprise.Setup(OL.I18n.T("MATCH_SURPRISE"), this.SurpriseFeedbackCalc, this.SurpriseLevelCalc);
 
             // Setup additional stats
-            ClubInstanceConfig opponent_cic = FVManager.I().InstancesConfig.Get(opponentId);
-            opponent_cic.Pressure.Setup(OL.I18n.T("MATCH_PRESSURE"), this.PressureFeedbackOpponent,
+            ClubInstanceConfig opponentConfig = FVManager.I().InstancesConfig.Get(opponentId);
+            opponentConfig.Pressure.Setup(OL.I18n.T("MATCH_PRESSURE"), this.PressureFeedbackOpponent,
                 this.PressureLevelOpponent);
-            opponent_cic.Focus.Setup(OL.I18n.T("MATCH_FOCUS"), this.FocusFeedbackOpponent, this.FocusLevelOpponent);
-            opponent_cic.Surprise.Setup(OL.I18n.T("MATCH_SURPRISE"), this.SurpriseFeedbackOpponent,
+            opponentConfig.Focus.Setup(OL.I18n.T("MATCH_FOCUS"), this.FocusFeedbackOpponent, this.FocusLevelOpponent);
+            opponentConfig.Surprise.Setup(OL.I18n.T("MATCH_SURPRISE"), this.SurpriseFeedbackOpponent,
                 this.SurpriseLevelOpponent);
 
             FlashFeedbackPowerLabelOpponent.text = OL.I18n.T("MATCH_POWER");
@@ -449,14 +449,14 @@ namespace FootballDrama
 
         public string BasicMatchData()
         {
-            string jornatetxt = "";
+            string matchData = "";
             TheMatchRunningState RS = TheMatch.I.RS;
 
-            jornatetxt += RS.PlayMinute() + "' ";
-            jornatetxt += RS.CurrentMatch.Home().Code + " " + RS.CurrentMatch.HomeScore + " - ";
-            jornatetxt += RS.CurrentMatch.Visitors().Code + " " + RS.CurrentMatch.VisitorsScore + "";
+            matchData += RS.PlayMinute() + "' ";
+            matchData += RS.CurrentMatch.Home().Code + " " + RS.CurrentMatch.HomeScore + " - ";
+            matchData += RS.CurrentMatch.Visitors().Code + " " + RS.CurrentMatch.VisitorsScore + "";
             OpponentBadge.overrideSprite = RS.OppConfig.Logo;
-            return jornatetxt;
+            return matchData;
         }
 
         public void UpdateTeamDescriptions(TheMatchRunningState RS)

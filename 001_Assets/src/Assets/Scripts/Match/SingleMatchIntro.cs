@@ -47,7 +47,7 @@ namespace FootballDrama
 
 		public void Show()
 		{
-			FVManager m = FVManager.I();
+			FVManager fv = FVManager.I();
 
 			Title.text = I18n.T("SINGLE_MATCH_EXPLAIN");
 			OkButton.text = I18n.T("SINGLE_MATCH_EXPLAIN_OK");
@@ -57,19 +57,19 @@ namespace FootballDrama
 			Buttons.alpha = 0f;
 
 			int i = 0;
-			foreach (string key in m.Rocco.CardInventory.Keys)
+			foreach (string key in fv.Rocco.CardInventory.Keys)
 			{
 				if (CardLabels.Count <= i)
 				{
 					break;
 				}
 				Transform cardRow = CardsRows[i];
-				CardType ct = CardType.CardTypes[key];
-				CardLabels[i].text = ct.Description();
-				Sprite sp = ct.Thumb();
-				if (sp != null)
+				CardType card = CardType.CardTypes[key];
+				CardLabels[i].text = card.Description();
+				Sprite thumb = card.Thumb();
+				if (thumb != null)
 				{
-					CardImages[i].overrideSprite = sp;
+					CardImages[i].overrideSprite = thumb;
 				}
 				cardRow.GetComponent<CanvasGroup>().alpha = 0f;
 				DOVirtual.DelayedCall(i * 0.2f, () =>

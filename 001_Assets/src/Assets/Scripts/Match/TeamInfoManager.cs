@@ -88,13 +88,13 @@ namespace FootballDrama
 
 			Stadium.text = R.CurrentMatch.Home().Stadium;
 
-			string m = "<color=#" + "E0D07D" + "FF" + ">";
-			string e = "</color>";
-			string spac = "  ";
+			string labelStart = "<color=#" + "E0D07D" + "FF" + ">";
+			string labelEnd = "</color>";
+			string spacing = "  ";
 
 			ClubInstance club = R.CurrentMatch.Opponent();
-			TeamMatchState st;
-			float tp;
+			TeamMatchState state;
+			float totalPower;
 			float averageMalus;
 
 			string formString = I18n.T("FORMATION_TRAINING");
@@ -104,12 +104,12 @@ namespace FootballDrama
 			if ((isHome && R.IsCalcHome) || (!isHome && !R.IsCalcHome))
 			{
 				club = ClubInstance.Calc;
-				st = R.CalcLocalMatchState;
-				tp = R.LastComputedTotalPowerCalc;
+				state = R.CalcLocalMatchState;
+				totalPower = R.LastComputedTotalPowerCalc;
 				averageMalus = R.CalcConfig.AverageMalus();
 				if (R.LastAdoptedFormationCalc != null)
 				{
-					formString = "<color=#" + FVManager.I().UISettings.PaleReddish.ToHex() + ">" + I18n.T(R.LastAdoptedFormationCalc.Type) + e;
+					formString = "<color=#" + FVManager.I().UISettings.PaleReddish.ToHex() + ">" + I18n.T(R.LastAdoptedFormationCalc.Type) + labelEnd;
 				}
 				pressure = ((int)(R.CalcConfig.Pressure.CurrentLevelPerc * 100f)).ToString();
 				focus = ((int)(R.CalcConfig.Focus.CurrentLevelPerc * 100f)).ToString();
@@ -117,12 +117,12 @@ namespace FootballDrama
 			}
 			else
 			{
-				st = R.OppLocalMatchState;
-				tp = R.LastComputedTotalPowerOpp;
+				state = R.OppLocalMatchState;
+				totalPower = R.LastComputedTotalPowerOpp;
 				averageMalus = R.OppConfig.AverageMalus();
 				if (R.LastAdoptedFormationOpp != null)
 				{
-					formString = "<color=#" + FVManager.I().UISettings.PaleBlueish.ToHex() + ">" + I18n.T(R.LastAdoptedFormationOpp.Type) + e;
+					formString = "<color=#" + FVManager.I().UISettings.PaleBlueish.ToHex() + ">" + I18n.T(R.LastAdoptedFormationOpp.Type) + labelEnd;
 				}
 				pressure = ((int)(R.OppConfig.Pressure.CurrentLevelPerc * 100f)).ToString();
 				focus = ((int)(R.OppConfig.Focus.CurrentLevelPerc * 100f)).ToString();
@@ -131,23 +131,23 @@ namespace FootballDrama
 			TeamLogo.overrideSprite = club.GetConfig().Logo;
 
 			Team.text = club.DisplayName + "\n" + "\"" + club.Nickname + "\"";
-			Manager.text = (m + I18n.T("MANAGER") + e + "\n" + club.Trainer) ?? "";
+			Manager.text = (labelStart + I18n.T("MANAGER") + labelEnd + "\n" + club.Trainer) ?? "";
 
 
 			string txt = "";
-			txt += m + I18n.T("MATCH_POWER_EXT") + e + spac + tp + "\n";
-			float posessione = R.ComputePossession(isHome);
-			if (!float.IsNaN(posessione))
+			txt += labelStart + I18n.T("MATCH_POWER_EXT") + labelEnd + spacing + totalPower + "\n";
+			float possession = R.ComputePossession(isHome);
+			if (!float.IsNaN(possession))
 			{
-				txt += m + I18n.T("MATCH_POSSESSION_EXT") + e + spac + (int)posessione + "%" + "\n";
+				txt += labelStart + I18n.T("MATCH_POSSESSION_EXT") + labelEnd + spacing + (int)possession + "%" + "\n";
 			}
 
-			int ap = (int)System.Math.Truncate(Mathf.Abs(averageMalus) * 100);
-			string stra = ap.ToString("0") + "%";
+			int strainPercent = (int)System.Math.Truncate(Mathf.Abs(averageMalus) * 100);
+			string strain = strainPercent.ToString("0") + "%";
 
-			txt += m + I18n.T("MATCH_STRAIN_EXT") + e + spac + stra + "\n";
+			txt += labelStart + I18n.T("MATCH_STRAIN_EXT") + labelEnd + spacing + strain + "\n";
 
-			txt += m + I18n.T("MATCH_LAST_FORMATION") + e + spac + formString;
+			txt += labelStart + I18n.T("MATCH_LAST_FORMATION") + labelEnd + spacing + formString;
 
 			if (FVManager.I().IsHDVersion)
 			{
@@ -158,19 +158,19 @@ namespace FootballDrama
 
 				//central column
 				string txtM = "";
-				txtM += "\n" + m + I18n.T("KARMA") + e + spac + st.Karma + "\n";
+				txtM += "\n" + labelStart + I18n.T("KARMA") + labelEnd + spacing + state.Karma + "\n";
 				TeamMatchState calcMatchStatePersistent = ClubInstance.Calc.MatchStatePersistent;
 				Delogger.Log("calcMatchStatePersistent ", calcMatchStatePersistent.Karma);
-				txtM += m + I18n.T("CHAOS") + e + spac + st.Chaos;
+				txtM += labelStart + I18n.T("CHAOS") + labelEnd + spacing + state.Chaos;
 
 				OL.TT.RevealCharactersConfig rccMiddle = new OL.TT.RevealCharactersConfig(InfoMiddle, txtM, UIS.TextCharWriteSpeedFast);
 				rccMiddle.AdditionalDelayOnCompletionCallback = 0f;
 
 				//right column
 				string txtR = "";
-				txtR += "\n" + m + I18n.T("MATCH_PRESSURE_EXT") + e + spac + pressure + "%\n";
-				txtR += m + I18n.T("MATCH_FOCUS_EXT") + e + spac + focus + "%\n";
-				txtR += m + I18n.T("MATCH_SURPRISE_EXT") + e + spac + surprise + "%";
+				txtR += "\n" + labelStart + I18n.T("MATCH_PRESSURE_EXT") + labelEnd + spacing + pressure + "%\n";
+				txtR += labelStart + I18n.T("MATCH_FOCUS_EXT") + labelEnd + spacing + focus + "%\n";
+				txtR += labelStart + I18n.T("MATCH_SURPRISE_EXT") + labelEnd + spacing + surprise + "%";
 
 				OL.TT.RevealCharactersConfig rccRight = new OL.TT.RevealCharactersConfig(InfoRight, txtR, UIS.TextCharWriteSpeedFast);
 				rccRight.AdditionalDelayOnCompletionCallback = 0f;
@@ -182,12 +182,12 @@ namespace FootballDrama
 				string txtCards = "";
 
 				//YELLOW CARDS
-				if (st.YellowCarded > 0)
-					txtCards += m + I18n.T("YELLOW_CARDS") + e + spac + st.YellowCarded + "\n";
+				if (state.YellowCarded > 0)
+					txtCards += labelStart + I18n.T("YELLOW_CARDS") + labelEnd + spacing + state.YellowCarded + "\n";
 
 				//RED CARDS
-				if (st.RedCarded > 0)
-					txtCards += m + I18n.T("RED_CARDS") + e + spac + st.RedCarded;
+				if (state.RedCarded > 0)
+					txtCards += labelStart + I18n.T("RED_CARDS") + labelEnd + spacing + state.RedCarded;
 
 				HDCardsText.text = txtCards;
 				
@@ -205,22 +205,22 @@ namespace FootballDrama
 			}
 			else
 			{
-				txt += "\n" + m + I18n.T("KARMA") + e + spac + st.Karma + "\n";
+				txt += "\n" + labelStart + I18n.T("KARMA") + labelEnd + spacing + state.Karma + "\n";
 				TeamMatchState calcMatchStatePersistent = ClubInstance.Calc.MatchStatePersistent;
 				Delogger.Log("calcMatchStatePersistent ", calcMatchStatePersistent.Karma);
-				txt += m + I18n.T("CHAOS") + e + spac + st.Chaos + "\n";
+				txt += labelStart + I18n.T("CHAOS") + labelEnd + spacing + state.Chaos + "\n";
 
-				txt += "\n" + m + I18n.T("MATCH_PRESSURE_EXT") + e + spac + pressure + "%\n";
-				txt += m + I18n.T("MATCH_FOCUS_EXT") + e + spac + focus + "%\n";
-				txt += m + I18n.T("MATCH_SURPRISE_EXT") + e + spac + surprise + "%";
+				txt += "\n" + labelStart + I18n.T("MATCH_PRESSURE_EXT") + labelEnd + spacing + pressure + "%\n";
+				txt += labelStart + I18n.T("MATCH_FOCUS_EXT") + labelEnd + spacing + focus + "%\n";
+				txt += labelStart + I18n.T("MATCH_SURPRISE_EXT") + labelEnd + spacing + surprise + "%";
 
 				//YELLOW CARDS
-				if (st.YellowCarded > 0)
-					txt += "\n\n" + m + I18n.T("YELLOW_CARDS") + e + spac + st.YellowCarded + "\n";
+				if (state.YellowCarded > 0)
+					txt += "\n\n" + labelStart + I18n.T("YELLOW_CARDS") + labelEnd + spacing + state.YellowCarded + "\n";
 
 				//RED CARDS
-				if (st.RedCarded > 0)
-					txt += "\n\n" + m + I18n.T("RED_CARDS") + e + spac + st.RedCarded + "\n";
+				if (state.RedCarded > 0)
+					txt += "\n\n" + labelStart + I18n.T("RED_CARDS") + labelEnd + spacing + state.RedCarded + "\n";
 
 				OL.TT.RevealCharactersConfig rcc = new OL.TT.RevealCharactersConfig(Info, txt, UIS.TextCharWriteSpeedFast);
 				rcc.AdditionalDelayOnCompletionCallback = 0f;

@@ -130,9 +130,9 @@ namespace FootballDrama{
 				if (atPanel > 0){
 					Panels[atPanel-1].Panel.alpha = 0f;
 				}
-				Image tbf = Panels[atPanel].ToBeFilled;
-				tbf.fillAmount = 0f;
-				tbf.DOFillAmount(1f, 0.5f);
+				Image toBeFilled = Panels[atPanel].ToBeFilled;
+				toBeFilled.fillAmount = 0f;
+				toBeFilled.DOFillAmount(1f, 0.5f);
 
 				Panels[atPanel].Panel.alpha = 1f;
 

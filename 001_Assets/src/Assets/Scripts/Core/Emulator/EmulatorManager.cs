@@ -146,7 +146,7 @@ namespace FootballDrama
         protected System.Action currentCallback;
         protected bool debugPanelOpen;
 
-        protected string[] aFilePaths;
+        protected string[] configFilePaths;
         public ActionConfigAsset[] AllConfigs;
 
 
@@ -202,8 +202,8 @@ namespace FootballDrama
 
 
 
-            EmulatorConfiguration cg = I().Config;
-            cg.GoalkeeperRunningRequiredTimePerUnitState = cg.GoalkeeperRunningRequiredTimePerUnit;
+            EmulatorConfiguration config = I().Config;
+            config.GoalkeeperRunningRequiredTimePerUnitState = config.GoalkeeperRunningRequiredTimePerUnit;
 
 
 
@@ -355,38 +355,38 @@ namespace FootballDrama
                 GameObject fieldActor = GameObject.Find(data.FieldActorName);
                 if (fieldActor == null) continue;
 
-                FieldActor each = fieldActor.GetComponent<FieldActor>();
-                each.Data = data;
-                each.EditorLines = new List<FieldActor.FieldActorConfigLine>();
-                foreach (FieldActor.FieldActorConfigLine mili in each.Data.Lines)
+                FieldActor actor = fieldActor.GetComponent<FieldActor>();
+                actor.Data = data;
+                actor.EditorLines = new List<FieldActor.FieldActorConfigLine>();
+                foreach (FieldActor.FieldActorConfigLine line in actor.Data.Lines)
                 {
-                    FieldActor.FieldActorConfigLine cloned = mili.Clone(null);
+                    FieldActor.FieldActorConfigLine cloned = line.Clone(null);
 
-                    if (!string.IsNullOrEmpty(mili.TargetActorId))
+                    if (!string.IsNullOrEmpty(line.TargetActorId))
                     {
-                        cloned.TargetActor = GameObject.Find(mili.TargetActorId)?.GetComponent<FieldActor>();
+                        cloned.TargetActor = GameObject.Find(line.TargetActorId)?.GetComponent<FieldActor>();
                     }
                     else
                     {
                         cloned.TargetActor = null;
                     }
 
-                    each.EditorLines.Add(cloned);
+                    actor.EditorLines.Add(cloned);
                 }
-                each.transform.position = data.PositionForJson;
+                actor.transform.position = data.PositionForJson;
             }
 
             GameObject gob = GameObject.FindGameObjectWithTag("Specific/BallPosition");
-            Transform pos = gob.transform;
+            Transform ballTransform = gob.transform;
 
             
             
-            pos.position = config.BallPosition;
-            pos.localScale = pos.GetComponent<Ball>().DefaultScale;
-            pos.GetComponent<SpriteRenderer>().SetAlpha(1f);
+            ballTransform.position = config.BallPosition;
+            ballTransform.localScale = ballTransform.GetComponent<Ball>().DefaultScale;
+            ballTransform.GetComponent<SpriteRenderer>().SetAlpha(1f);
 
 
-            Ball ball = pos.GetComponent<Ball>();
+            Ball ball = ballTransform.GetComponent<Ball>();
             if (config.TurnOffBallSpot)
             {
                 ball.Light.gameObject.SetActive(false);

@@ -123,9 +123,9 @@ namespace FootballDrama
             });
 
             EmulatorManagerForWorld I = EmulatorManagerForWorld.I;
-            TheMatchRunningState js = TheMatch.I.RS;
+            TheMatchRunningState RS = TheMatch.I.RS;
             GlobalUISettings UI = FVManager.I().UISettings;
-            PitchState ps = js.CurrentPitchState;
+            PitchState ps = RS.CurrentPitchState;
             PitchManager.I.NorthStand.SetInteger("StandState", 0);
             PitchManager.I.SouthStand.SetInteger("StandState", 0);
             var particlesColour = EffectGoalParticles.colorOverLifetime;
@@ -142,35 +142,35 @@ namespace FootballDrama
             {
                 if (I.DefenceLosePossession == DefenceLosePossessionType.BOUNCED_TO_ATTACK) 
                 {   
-                    MatchEvent ev = new MatchEvent(js.CalcHasPossession,
+                    MatchEvent ev = new MatchEvent(RS.CalcHasPossession,
                             ps.CurrentPosition(), 
-                            js.CurrentMatch.HomeScore,
-                            js.CurrentMatch.VisitorsScore,
+                            RS.CurrentMatch.HomeScore,
+                            RS.CurrentMatch.VisitorsScore,
                             true, MatchEventType.Get(MatchEventTypeId.BOUNCED_OUT_TO_ATTACK),
                             MatchEvent.HowExcitingKind.EXCITING) {
                         BallOwnerStandState = MatchEvent.SupportersState.EXCITED
                     };
    
-                    MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, js);
+                    MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, RS);
                 } else if (I.DefenceKeepsPossession && I.AttackLosePossession == AttackLosePossessionType.BOUNCED_TO_DEFENCE)
                 {
-                    js.SwitchControl();
+                    RS.SwitchControl();
                     
-                    MatchEvent ev = new MatchEvent(js.CalcHasPossession,
+                    MatchEvent ev = new MatchEvent(RS.CalcHasPossession,
                         ps.CurrentPosition(), 
-                        js.CurrentMatch.HomeScore,
-                        js.CurrentMatch.VisitorsScore,
+                        RS.CurrentMatch.HomeScore,
+                        RS.CurrentMatch.VisitorsScore,
                         true, MatchEventType.Get(MatchEventTypeId.BOUNCED_OUT_TO_DEFENCE),
                         MatchEvent.HowExcitingKind.EXCITING);
                     
-                    MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, js);
+                    MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, RS);
                                 
                 }
                 else
                 {
                     
-                    js.SwitchControl();
-                    if (js.IsControllerTheOneAttackingNorth())
+                    RS.SwitchControl();
+                    if (RS.IsControllerTheOneAttackingNorth())
                     {
                         ps.SetCurrentPosition(PitchState.FieldZone.SOUTH_CENTRE);
                     }
@@ -179,14 +179,14 @@ namespace FootballDrama
                         ps.SetCurrentPosition(PitchState.FieldZone.NORTH_CENTRE);
                     }
 
-                    MatchEvent ev = new MatchEvent(js.CalcHasPossession,
+                    MatchEvent ev = new MatchEvent(RS.CalcHasPossession,
                         ps.CurrentPosition(), 
-                        js.CurrentMatch.HomeScore,
-                        js.CurrentMatch.VisitorsScore,
+                        RS.CurrentMatch.HomeScore,
+                        RS.CurrentMatch.VisitorsScore,
                         true, MatchEventType.Get(MatchEventTypeId.GOALKEEPER_KICK),
                         MatchEvent.HowExcitingKind.SO_SO);
 
-                    MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, js);
+                    MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, RS);
                     
                     List<PitchState.FieldZone> choicesForAutomaticKick = new List<PitchState.FieldZone> 
                     { PitchState.FieldZone.MIDFIELD_MIDFIELD  };
@@ -206,27 +206,27 @@ namespace FootballDrama
 
                     if (UnityEngine.Random.Range(0f, 1f) < TheMatch.I.Likelyhoods.ChanceOfLosingBallFromGoalkeeperKick())
                     {
-                        js.SwitchControl();
+                        RS.SwitchControl();
                         
-                        ev = new MatchEvent(js.CalcHasPossession,
+                        ev = new MatchEvent(RS.CalcHasPossession,
                             ps.CurrentPosition(), 
-                            js.CurrentMatch.HomeScore,
-                            js.CurrentMatch.VisitorsScore,
+                            RS.CurrentMatch.HomeScore,
+                            RS.CurrentMatch.VisitorsScore,
                             true, MatchEventType.Get(MatchEventTypeId.GOALKEEPER_KICK_LOST_BALL),
                             MatchEvent.HowExcitingKind.EXCITING);
 
-                        MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, js);
+                        MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, RS);
                     }
                     else
                     {
-                        ev = new MatchEvent(js.CalcHasPossession,
+                        ev = new MatchEvent(RS.CalcHasPossession,
                             ps.CurrentPosition(), 
-                            js.CurrentMatch.HomeScore,
-                            js.CurrentMatch.VisitorsScore,
+                            RS.CurrentMatch.HomeScore,
+                            RS.CurrentMatch.VisitorsScore,
                             true, MatchEventType.Get(MatchEventTypeId.GOALKEEPER_KICK_AFTER),
                             MatchEvent.HowExcitingKind.SO_SO);
 
-                        MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, js);
+                        MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(ev, RS);
                     }
                 }
             } // else nothing happened

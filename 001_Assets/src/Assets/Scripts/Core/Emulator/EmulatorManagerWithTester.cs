@@ -69,24 +69,24 @@ namespace FootballDrama
 
 
                 if (Directory.Exists("Assets/Resources/Emulator/DirectorConfigs/"))
-                    aFilePaths = Directory.GetFiles("Assets/Resources/Emulator/DirectorConfigs/");
+                    configFilePaths = Directory.GetFiles("Assets/Resources/Emulator/DirectorConfigs/");
 
                 foreach (ActionConfigAsset item in AllConfigs)
                 {
-                    Button b = Instantiate(ConfigButtonPrefab, ConfigButtonPanel);
-                    b.name = item.Name;
+                    Button button = Instantiate(ConfigButtonPrefab, ConfigButtonPanel);
+                    button.name = item.Name;
 
-                    string p = item.Name;
-                    p = p.Replace("_", " ");
+                    string label = item.Name;
+                    label = label.Replace("_", " ");
 
-                    b.GetComponentInChildren<TextMeshProUGUI>().text = p;
+                    button.GetComponentInChildren<TextMeshProUGUI>().text = label;
 
-                    ActionConfigAsset tateFix = item;
+                    ActionConfigAsset config = item;
 
-                    b.onClick.AddListener(() =>
+                    button.onClick.AddListener(() =>
                     {
                         StopAllActionAndReset();
-                        RestoreConfig((Resources.Load("Emulator/DirectorConfigs/" + tateFix.Name)) as ActionConfigAsset);
+                        RestoreConfig((Resources.Load("Emulator/DirectorConfigs/" + config.Name)) as ActionConfigAsset);
                     });
                 }
 

@@ -161,7 +161,7 @@ namespace FootballDrama
         public Tweener localTween;
         public Tweener BallTween;
 
-        EmulatorConfiguration ECG;
+        EmulatorConfiguration config;
 
 
 
@@ -196,9 +196,9 @@ namespace FootballDrama
 
                     StopAnyMovement();
 
-                    DimAndScale l = latest5SecPositions.GetFromBottom();
+                    DimAndScale recorded = latest5SecPositions.GetFromBottom();
 
-                    Vector2 at = l != null ? l.pos : Vector2.zero;
+                    Vector2 at = recorded != null ? recorded.pos : Vector2.zero;
 
 
                     if (!(Mathf.Approximately(at.x, 0f) && Mathf.Approximately(at.y, 0)))
@@ -212,7 +212,7 @@ namespace FootballDrama
 
 
                       
-                        Vector3 scaze = l.scale;
+                        Vector3 scaze = recorded.scale;
 
                         transform.localScale = scaze;
                     }
@@ -250,7 +250,7 @@ namespace FootballDrama
 
         void Start()
         {
-            ECG = EmulatorManager.I().Config;
+            config = EmulatorManager.I().Config;
 
 
             EmulatorManager.I().AllActors.Add(this);
@@ -588,10 +588,10 @@ namespace FootballDrama
 
         public void UpdateWorldAroundMe()
         {
-            float dis = Vector3.Distance(transform.position, Ball.I.transform.position);
-            BallKickable = dis < ECG.DeltaBallKickable;
+            float distance = Vector3.Distance(transform.position, Ball.I.transform.position);
+            BallKickable = distance < config.DeltaBallKickable;
 
-            BallBeyondMeTowardsGoal = Ball.I.transform.position.y - transform.position.y > ECG.BallColliderDiameter;
+            BallBeyondMeTowardsGoal = Ball.I.transform.position.y - transform.position.y > config.BallColliderDiameter;
 
             
         }

@@ -144,21 +144,21 @@ namespace FootballDrama {
 				ChangeColors(SouthStand, OppColorForArea, OppColorForStand, SouthStandChoir);
 				ChangeColors(NorthStand, CalcColorForArea, CalcColorForStand, NorthStandChoir);
 				if (FVManager.I().IsHDVersion && RS.CurrentPeriod == TheMatchRunningState.Period.FIRST_HALF) {
-					var position1 = LeftSide.position;
-					position1.x *= -TheMatch.I.Config.TeamSwitchColumnX();
-					LeftSide.position = position1;
+					var leftSidePosition = LeftSide.position;
+					leftSidePosition.x *= -TheMatch.I.Config.TeamSwitchColumnX();
+					LeftSide.position = leftSidePosition;
 					
-					var position2 = LeftSideScore.position;
-					position2.x *= TheMatch.I.Config.TeamSwitchColumnOffsetX();
-					LeftSideScore.position = position2;
+					var leftScorePosition = LeftSideScore.position;
+					leftScorePosition.x *= TheMatch.I.Config.TeamSwitchColumnOffsetX();
+					LeftSideScore.position = leftScorePosition;
 					
-					var position3 = RightSide.position;
-					position3.x *= -TheMatch.I.Config.TeamSwitchColumnX();
-					RightSide.position = position3;
+					var rightSidePosition = RightSide.position;
+					rightSidePosition.x *= -TheMatch.I.Config.TeamSwitchColumnX();
+					RightSide.position = rightSidePosition;
 
-					var position4 = RightSideScore.position;
-					position4.x *= TheMatch.I.Config.TeamSwitchColumnOffsetX();
-					RightSideScore.position = position4;
+					var rightScorePosition = RightSideScore.position;
+					rightScorePosition.x *= TheMatch.I.Config.TeamSwitchColumnOffsetX();
+					RightSideScore.position = rightScorePosition;
 				}
 			}
 			
@@ -372,8 +372,8 @@ namespace FootballDrama {
 		private void MoveActionFocus(FieldZoneUICOnfig current, bool towardsNorthInPossession, float duration, System.Action callback = null) {
 
 			Vector3 pos = current.BallCenter.transform.position;
-			float w = current.BallCenter.GetComponent<SpriteRenderer>().bounds.size.x;
-			float xOffset = (towardsNorthInPossession ? 0.5f : -0.5f) * w;
+			float width = current.BallCenter.GetComponent<SpriteRenderer>().bounds.size.x;
+			float xOffset = (towardsNorthInPossession ? 0.5f : -0.5f) * width;
 			pos += new Vector3(xOffset, 0f, 0f);
 			
 			DOVirtual.DelayedCall(0.2f, () => {
