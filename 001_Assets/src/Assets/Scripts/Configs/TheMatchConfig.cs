@@ -163,8 +163,7 @@ namespace FootballDrama
         {
             if (BonusMalusForThisMatch < 0f) 
             {
-                float tempQuickAdjust = Mathf.Abs(BonusMalusForThisMatch) / 5f;
-                BonusMalusForThisMatch += tempQuickAdjust;
+                BonusMalusForThisMatch += Mathf.Abs(BonusMalusForThisMatch) / 5f;
             }
 
             if (text == null || level == null) throw new System.Exception("No UI");

@@ -376,8 +376,7 @@ namespace FootballDrama
                 actor.transform.position = data.PositionForJson;
             }
 
-            GameObject gob = GameObject.FindGameObjectWithTag("Specific/BallPosition");
-            Transform ballTransform = gob.transform;
+            Transform ballTransform = GameObject.FindGameObjectWithTag("Specific/BallPosition").transform;
 
             
             

@@ -122,7 +122,6 @@ namespace FootballDrama
                 SettingsManager.TurnOnSettingsClick();
             });
 
-            EmulatorManagerForWorld I = EmulatorManagerForWorld.I;
             TheMatchRunningState RS = TheMatch.I.RS;
             GlobalUISettings UI = FVManager.I().UISettings;
             PitchState ps = RS.CurrentPitchState;

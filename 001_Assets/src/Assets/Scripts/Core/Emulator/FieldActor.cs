@@ -212,9 +212,7 @@ namespace FootballDrama
 
 
                       
-                        Vector3 scaze = recorded.scale;
-
-                        transform.localScale = scaze;
+                        transform.localScale = recorded.scale;
                     }
 
                     lastReplayMove = Time.time;

@@ -246,8 +246,7 @@ namespace FootballDrama {
 							samePossessionColors.color = new ParticleSystem.MinMaxGradient(ballCircleColor);
 							BallAnimationManager.I.SetAnimationTo(BallAnimationManager.AnimationState.TO_SAME_PLACE_SAME_POSSESSION);
 							
-							Color c = new Color(1f,1f,1f,0f);
-							BallCircle.DOColor(c, shortAnim).OnComplete(() => {
+							BallCircle.DOColor(new Color(1f,1f,1f,0f), shortAnim).OnComplete(() => {
 								BallCircle.DOColor(ballCircleColor, shortAnim);
 							});
 						}
