@@ -125,8 +125,8 @@ namespace FootballDrama
             TheMatchRunningState RS = TheMatch.I.RS;
             GlobalUISettings UI = FVManager.I().UISettings;
             PitchState ps = RS.CurrentPitchState;
-            PitchManager.I.NorthStand.SetInteger("StandState", 0);
-            PitchManager.I.SouthStand.SetInteger("StandState", 0);
+            PitchManager.I.NorthStand.SetInteger("StandState", (int)MatchEvent.SupportersState.QUIET);
+            PitchManager.I.SouthStand.SetInteger("StandState", (int)MatchEvent.SupportersState.QUIET);
             var particlesColour = EffectGoalParticles.colorOverLifetime;
             if (MatchEventForCallback.ConcerningCalc)
             {

@@ -178,11 +178,11 @@ namespace FootballDrama
                 if (PitchManager.I.SouthStand.GetInteger("StandState") != 3)
                 {
                     PitchManager.I.SouthStand.SetInteger("StandState", ballOwnerState);
-                    if (ballOwnerState == 2)
+                    if (ballOwnerState == (int)MatchEvent.SupportersState.EXCITED)
                     {
                         FVAudioManager.Play("DRUM_RITUAL", true);
                     }
-                    else if (ballOwnerState == 1)
+                    else if (ballOwnerState == (int)MatchEvent.SupportersState.APPLAUSE)
                     {
                         FVAudioManager.Play("CROWD_APPLAUSE");
                     }
@@ -190,11 +190,11 @@ namespace FootballDrama
                 if (PitchManager.I.NorthStand.GetInteger("StandState") != 3)
                 {
                     PitchManager.I.NorthStand.SetInteger("StandState", ballNotOwnerState);
-                    if (ballNotOwnerState == 2)
+                    if (ballNotOwnerState == (int)MatchEvent.SupportersState.EXCITED)
                     {
                         FVAudioManager.Play("DRUM_RITUAL", true);
                     }
-                    else if (ballNotOwnerState == 1)
+                    else if (ballNotOwnerState == (int)MatchEvent.SupportersState.APPLAUSE)
                     {
                         FVAudioManager.Play("CROWD_APPLAUSE");
                     }
@@ -205,12 +205,12 @@ namespace FootballDrama
                 if (PitchManager.I.NorthStand.GetInteger("StandState") != 3)
                 {
                     PitchManager.I.NorthStand.SetInteger("StandState", ballOwnerState);
-                    if (ballOwnerState == 2)
+                    if (ballOwnerState == (int)MatchEvent.SupportersState.EXCITED)
                     {
                         FVAudioManager.Play("SUPPORTER_EXCITED", true);
                         FVAudioManager.Play("DRUM_RITUAL", true);
                     }
-                    else if (ballOwnerState == 1)
+                    else if (ballOwnerState == (int)MatchEvent.SupportersState.APPLAUSE)
                     {
                         FVAudioManager.Play("CROWD_APPLAUSE");
                     }
@@ -218,12 +218,12 @@ namespace FootballDrama
                 if (PitchManager.I.SouthStand.GetInteger("StandState") != 3)
                 {
                     PitchManager.I.SouthStand.SetInteger("StandState", ballNotOwnerState);
-                    if (ballNotOwnerState == 2)
+                    if (ballNotOwnerState == (int)MatchEvent.SupportersState.EXCITED)
                     {
                         FVAudioManager.Play("SUPPORTER_EXCITED", true);
                         FVAudioManager.Play("DRUM_RITUAL", true);
                     }
-                    else if (ballNotOwnerState == 1)
+                    else if (ballNotOwnerState == (int)MatchEvent.SupportersState.APPLAUSE)
                     {
                         FVAudioManager.Play("CROWD_APPLAUSE");
                     }
