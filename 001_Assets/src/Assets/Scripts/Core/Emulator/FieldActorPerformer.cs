@@ -17,8 +17,8 @@ namespace FootballDrama
 
         static Vector3 Target(FieldActor a)
         {
-            var l = a.CurrentLine;
-            return l.TargetActor != null ? l.TargetActor.transform.position : new Vector3(l.TargetX, l.TargetY, 0f);
+            var line = a.CurrentLine;
+            return line.TargetActor != null ? line.TargetActor.transform.position : new Vector3(line.TargetX, line.TargetY, 0f);
         }
 
         static float Duration(Transform t, Vector3 to, float timePerUnit)
