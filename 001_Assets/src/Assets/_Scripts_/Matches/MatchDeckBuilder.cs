@@ -96,7 +96,7 @@ namespace FootballDrama {
         if (prevIndex < 0) {
           return;
         }
-        RestoreActualCard();
+        RestoreCurrentCard();
         cardIndex = prevIndex;
       }
       AdjustScroll();
@@ -105,7 +105,7 @@ namespace FootballDrama {
 
     public void SelectNextCard() {
       if (cardIndex == -1) { return; }
-      RestoreActualCard();
+      RestoreCurrentCard();
       int nextIndex = cardIndex + 1;
       if (nextIndex >= cardList.Count) {
         SelectDoneBtn();
@@ -119,7 +119,7 @@ namespace FootballDrama {
     public void SelectDownCard() {
       if (cardIndex == -1) { return; }
 
-      RestoreActualCard();
+      RestoreCurrentCard();
       int nextIndex = cardIndex + CardPerRow;
       int numberCompleteRows = cardList.Count / CardPerRow;
       int remainder = cardList.Count % CardPerRow;
@@ -153,12 +153,12 @@ namespace FootballDrama {
       else {
         int prevIndex = cardIndex - CardPerRow;
         if (prevIndex < 0) {
-          RestoreActualCard();
+          RestoreCurrentCard();
           SelectDoneBtn();
           AdjustScroll();
           return;
         }
-        RestoreActualCard();
+        RestoreCurrentCard();
         cardIndex = prevIndex;
       }
       AdjustScroll();
@@ -315,9 +315,9 @@ namespace FootballDrama {
       instantiatedCard.name = type;
       instantiatedCard.GetComponentInChildren<TextMeshProUGUI>().text = cardType.Description();
 
-      Sprite iS = cardType.Image();
-      if (iS != null) {
-        TT.FindGameObjectChildWithTag(instantiatedCard.gameObject, "CardImage").GetComponent<Image>().overrideSprite = iS;
+      Sprite sprite = cardType.Image();
+      if (sprite != null) {
+        TT.FindGameObjectChildWithTag(instantiatedCard.gameObject, "CardImage").GetComponent<Image>().overrideSprite = sprite;
       }
 
       instantiatedCard.GetComponent<Button>().onClick.AddListener(delegate { CardClicked(instantiatedCard.name); });
@@ -424,14 +424,14 @@ namespace FootballDrama {
         if (selectedMatchCards.Count > i) {
           CardLayoutLine.GetComponent<CanvasGroup>().alpha = 0;
           CardLayoutLine.gameObject.SetActive(true);
-          TextMeshProUGUI t = row.GetComponentInChildren<TextMeshProUGUI>();
+          TextMeshProUGUI label = row.GetComponentInChildren<TextMeshProUGUI>();
           Image image = TT.FindGameObjectChildWithTag(row.gameObject, "CardLayoutLineImage").GetComponentInChildren<Image>();
 
           CardType cT = CardType.CardTypes[selectedMatchCards[i]];
-          t.text = cT.Description();
-          Sprite iS = cT.Thumb();
-          if (iS != null) {
-            image.overrideSprite = iS;
+          label.text = cT.Description();
+          Sprite thumb = cT.Thumb();
+          if (thumb != null) {
+            image.overrideSprite = thumb;
           }
 
           DOVirtual.DelayedCall(i * 0.15f, () => {
@@ -518,7 +518,7 @@ namespace FootballDrama {
         input.FocusOnCloseDeckIntro();
       }
     }
-    void RestoreActualCard() {
+    void RestoreCurrentCard() {
 
       Image img = cardList[cardIndex].GetComponent<Image>();
       GameObject selectedFeedback = TT.FindGameObjectChildWithTag(img.gameObject, TT.ThirdImage);

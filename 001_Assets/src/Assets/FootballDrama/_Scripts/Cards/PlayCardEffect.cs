@@ -100,12 +100,12 @@ namespace FootballDrama
             }
         }
 
-        public void FeedbackOnCard(CardType c, System.Action callback, string introText = null)
+        public void FeedbackOnCard(CardType card, System.Action callback, string introText = null)
         {
             UI = FVManager.I().UISettings;
 
             closeEnabled = false;
-            focusedCard = c;
+            focusedCard = card;
             ambientVolume = DeAudioManager.GetAudioGroup(FVAudioManager.GROUP_AMBIENCE).volume;
             DeAudioManager.FadeTo(FVAudioManager.GROUP_AMBIENCE, 0.2f, 1.5f);
 
@@ -345,17 +345,17 @@ namespace FootballDrama
         }
 
         //row and value based
-        private void ShowRow(GameObject row, int calcValue, int oppValue, string propName, bool showStar = false) {
-            ShowRow(row, calcValue, oppValue, Mathf.Max(Mathf.Max(calcValue, oppValue), 1), propName, showStar);
+        private void ShowRow(GameObject row, int homeValue, int awayValue, string propName, bool showStar = false) {
+            ShowRow(row, homeValue, awayValue, Mathf.Max(Mathf.Max(homeValue, awayValue), 1), propName, showStar);
         }
 
         //row and value based
-        private void ShowRow(GameObject row, OL.TT.FinNum calcValue, OL.TT.FinNum oppValue, string propName, bool showStar = false)
+        private void ShowRow(GameObject row, OL.TT.FinNum homeValue, OL.TT.FinNum awayValue, string propName, bool showStar = false)
         {
-            ShowRow(row, (int)calcValue, (int)oppValue, 3, propName, showStar);
+            ShowRow(row, (int)homeValue, (int)awayValue, (int)OL.TT.FinNum.Three, propName, showStar);
         }
 
-        private void ShowRow(GameObject row, float homePerc, float awayPerc, float max, string propName, bool showStar = false)
+        private void ShowRow(GameObject row, float homeValue, float awayValue, float max, string propName, bool showStar = false)
         {
             var currentMatch = TheMatch.I.RS;
 
@@ -422,8 +422,8 @@ namespace FootballDrama
 
             DOVirtual.DelayedCall(0.5f + (atBadge * 0.15f), () =>
             {
-                homefill.DOFillAmount(homePerc / max, 0.5f);
-                awayfill.DOFillAmount(awayPerc / max, 0.5f);
+                homefill.DOFillAmount(homeValue / max, 0.5f);
+                awayfill.DOFillAmount(awayValue / max, 0.5f);
             }, true);
 
             //label

@@ -66,13 +66,13 @@ namespace FootballDrama
         {
             GlobalUISettings UI = FVManager.I().UISettings;
 
-            Transform c = FeedbackEffectsRoot.Search (objectName);
-            TextMeshProUGUI label = c.gameObject.FindGameObjectChildWithTag ("CardFeedback/Label").GetComponent<TextMeshProUGUI> ();
-            TextMeshProUGUI value = c.gameObject.FindGameObjectChildWithTag ("CardFeedback/Value").GetComponent<TextMeshProUGUI> ();
+            Transform row = FeedbackEffectsRoot.Search (objectName);
+            TextMeshProUGUI label = row.gameObject.FindGameObjectChildWithTag ("CardFeedback/Label").GetComponent<TextMeshProUGUI> ();
+            TextMeshProUGUI value = row.gameObject.FindGameObjectChildWithTag ("CardFeedback/Value").GetComponent<TextMeshProUGUI> ();
 
             label.text = I18n.T("CARD_FEEDBACK_LABEL_" + objectName);
 
-            var rootCG = c.GetComponent<CanvasGroup> ();
+            var rootCG = row.GetComponent<CanvasGroup> ();
 
             if ((int)change != 0) {
                 rootCG.gameObject.SetActive (true);

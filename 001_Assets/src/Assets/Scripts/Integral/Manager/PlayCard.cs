@@ -102,26 +102,25 @@ namespace FootballDrama
                 var cardPosition = 0;
                 foreach (var cardType in CalcesterGameDeck)
                 {
-                    var t = Instantiate(CardPrefab, UIManager.transform);
+                    var card = Instantiate(CardPrefab, UIManager.transform);
                     cardTypeList.Add(cardType.Type);
-                    t.name = "DECK_CARD_" + cardType.Type;
-                    cards.Add(t);
-                    var cardImage = OL.TT.FindGameObjectChildWithTag(t.gameObject, "CardImage");
+                    card.name = "DECK_CARD_" + cardType.Type;
+                    cards.Add(card);
+                    var cardImage = OL.TT.FindGameObjectChildWithTag(card.gameObject, "CardImage");
                     cardImage.GetComponent<Image>().overrideSprite = cardType.Image();
-                    var cardNavButton = OL.TT.FindGameObjectChildWithTag(t.gameObject, TT.SecondText).GetComponent<Button>();
-                    t.GetComponentInChildren<TextMeshProUGUI>().text = cardType.Description();
+                    var cardNavButton = OL.TT.FindGameObjectChildWithTag(card.gameObject, TT.SecondText).GetComponent<Button>();
+                    card.GetComponentInChildren<TextMeshProUGUI>().text = cardType.Description();
                     cardNavButton.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("DO_THIS");
-                    var backupType = cardType;
                     typesInCards.Add(cardType);
                     cardButtons.Add(cardNavButton);
-                    cardNavButton.onClick.AddListener(() => { I.PickedSelectedCard(backupType.Type); });
+                    cardNavButton.onClick.AddListener(() => { I.PickedSelectedCard(cardType.Type); });
                     cardPosition++;
 
                     AddCardBtn(cardNavButton.transform);
 
-                    OL.TT.FindGameObjectChildWithTag(t.gameObject, "BackgroundImage")
+                    OL.TT.FindGameObjectChildWithTag(card.gameObject, "BackgroundImage")
                         .GetComponent<UIButtonDefault>()
-                        .onClick.AddListener(() => { ExplainCard(backupType.Type); });
+                        .onClick.AddListener(() => { ExplainCard(cardType.Type); });
 
                     DrawnFeedbackText.text = I18n.T("CARD_DRAWN");
                 }
@@ -180,10 +179,9 @@ namespace FootballDrama
                 if (alteredDimensions.Count > j)
                 {
                     symbolText.gameObject.SetActive(true);
-                    var symbolPath = symbols[j];
                     var image = FVManager.I().CardImages
                         .GetSpriteForEffectSymbol(alteredDimensions.ElementAt(j).Key);
-                    symbolPath.GetComponent<Image>().overrideSprite = image;
+                    symbol.GetComponent<Image>().overrideSprite = image;
                 }
                 else
                 {
@@ -266,13 +264,13 @@ namespace FootballDrama
             });
         }
 
-        public void PickedSelectedCard(string cardTypeType)
+        public void PickedSelectedCard(string cardType)
         {
             FocusOnPlayedCardPanel();
 
             confirmCloseEnabled = false;
             OL.TT.MakeButtonSafeForOneSec();
-            selected = CardType.CardTypes[cardTypeType];
+            selected = CardType.CardTypes[cardType];
             FVManager.I().Rocco.PlayedCard(selected);
 
             var realState = TheMatch.I.RS;
@@ -312,7 +310,7 @@ namespace FootballDrama
                         confirmCloseEnabled = true;
                     });
 
-                    CloseExplanation(cardTypeType, true);
+                    CloseExplanation(cardType, true);
                 });
                 return;
             }
@@ -351,18 +349,18 @@ namespace FootballDrama
 
         public void CardResult(CardType cardType, bool successfull)
         {
-            foreach (var t in cards)
-                                    if (t.name == "DECK_CARD_" + cardType.Type)
+            foreach (var card in cards)
+                                    if (card.name == "DECK_CARD_" + cardType.Type)
                                     {
-                                        OL.TT.FindGameObjectChildWithTag(t.gameObject, OL.TT.FirstImage).gameObject.SetActive(false);
+                                        OL.TT.FindGameObjectChildWithTag(card.gameObject, OL.TT.FirstImage).gameObject.SetActive(false);
                                         if (successfull)
                                         {
-                                            OL.TT.FindGameObjectChildWithTag(t.gameObject, OL.TT.SecondImage)
+                                            OL.TT.FindGameObjectChildWithTag(card.gameObject, OL.TT.SecondImage)
                                                 .gameObject.SetActive(true);
                                         }
                                         else
                                         {
-                                            OL.TT.FindGameObjectChildWithTag(t.gameObject, OL.TT.ThirdImage)
+                                            OL.TT.FindGameObjectChildWithTag(card.gameObject, OL.TT.ThirdImage)
                                                 .gameObject.SetActive(true);
                                         }
 
@@ -395,10 +393,10 @@ namespace FootballDrama
                 if (!flippedSample && cards.Count > 0)
                 {
                     flippedSample = true;
-                    var ct = cards[cards.Count / 2];
+                    var sampleCard = cards[cards.Count / 2];
                     DG.Tweening.DOVirtual.DelayedCall(0.5f, () =>
                     {
-                        var cardType = ct.name.Substring("DECK_CARD_".Length);
+                        var cardType = sampleCard.name.Substring("DECK_CARD_".Length);
                         ExplainCard(cardType);
                         DG.Tweening.DOVirtual.DelayedCall(1.0f, () =>
                         {
