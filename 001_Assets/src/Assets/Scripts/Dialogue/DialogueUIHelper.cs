@@ -99,7 +99,6 @@ namespace FootballDrama
             if (!FVManager.I().CurrentStoryStep.HasShortDesc)
                 didCloseDialogue = true;
             
-            var coverGroup= DUI.IntroductionCoverGroup;
             DialogueUIElements.I.Cover.DOFade(1, UI.FadeFast).OnComplete(() =>
             {
                 DUI.IntroductionCoverGroup.DOFade(1, UI.FadeFast);
@@ -205,7 +204,6 @@ namespace FootballDrama
             if (currentStory.StepIntro!=null)
             {
                 
-                var stepIntro = currentStory.StepIntro;
 
                 if (FVManager.I().IsHDVersion)
                 {
@@ -237,13 +235,12 @@ namespace FootballDrama
                         });
                 });
                 
-                DUI.IntroductionImage.overrideSprite = stepIntro;
-                string dialogueTitle = I18n.T(dialogue.title);
-                DUI.IntroductionTitle.text = dialogueTitle;
+                DUI.IntroductionImage.overrideSprite = currentStory.StepIntro;
+                DUI.IntroductionTitle.text = I18n.T(dialogue.title);
                 DUI.IntroductionShortDesc.text = "";
                 if (FVManager.I().CurrentStoryStep.HasShortDesc)
                 {
-                    var rcc=new TT.RevealCharactersConfig(DUI.IntroductionShortDesc,
+                    var revealConfig=new TT.RevealCharactersConfig(DUI.IntroductionShortDesc,
                         I18n.T("STEP_SHORT_DESC_" + FVManager.I().CurrentStoryStep.Step),
                         FVManager.I().UISettings.TextCharWriteSpeedSlow,
                         FVManager.I().UISettings.TextCharInducedPause);
@@ -251,7 +248,7 @@ namespace FootballDrama
                     DOVirtual.DelayedCall(1f, () =>
                     {
                         Delogger.Log("DIALOGUE", "Reveal description");
-                        TT.RevealCharacters(rcc);
+                        TT.RevealCharacters(revealConfig);
 
                         DOVirtual.DelayedCall(1, () =>
                         {
@@ -267,7 +264,7 @@ namespace FootballDrama
             }
             else
             {
-                coverGroup.gameObject.SetActive(false);
+                DUI.IntroductionCoverGroup.gameObject.SetActive(false);
                 DUI.IntroductionTitle.text = "";
                 DUI.IntroductionShortDesc.text = "";
                 DelayToWait = UI.FadeFast;
@@ -614,16 +611,16 @@ namespace FootballDrama
             
         }
         
-        private void AnimateActor(string animationParamName,Image ActorImage)
+        private void AnimateActor(string animationName,Image actorImage)
         {
             try
             {
-                var animType = (StoryStepConfig.ActorAnimation)Enum.Parse(typeof(StoryStepConfig.ActorAnimation), animationParamName);
-                var anim = ActorImage.GetComponent<Animator>();    
+                var animType = (StoryStepConfig.ActorAnimation)Enum.Parse(typeof(StoryStepConfig.ActorAnimation), animationName);
+                var anim = actorImage.GetComponent<Animator>();    
                 
                 if (animType == StoryStepConfig.ActorAnimation.Idle)
                 {
-                    anim.SetInteger("AnimationTypeActor",0);
+                    anim.SetInteger("AnimationTypeActor",(int) StoryStepConfig.ActorAnimation.Idle);
                 }
                 else
                 {
@@ -722,15 +719,15 @@ namespace FootballDrama
 
         protected void MoveCurrentBalloonsUp()
         {
-            float previousOldBalloonSize =
+            float newBalloonSize =
                 ((RectTransform) FocusedNodeBalloon.BackgroundImage.transform).sizeDelta.y;
-            float previousBalloonSize = previousOldBalloonSize;
+            float previousBalloonSize = newBalloonSize;
             if (previousBalloon != null)
                 previousBalloonSize = previousBalloon.sizeDelta.y;
             
             foreach (var oldBalloon in OldBalloons)
             {
-                oldBalloon.MoveUp(previousBalloonSize/2 + previousOldBalloonSize/2 + GetBalloonHeight());
+                oldBalloon.MoveUp(previousBalloonSize/2 + newBalloonSize/2 + GetBalloonHeight());
             }
         }
         
