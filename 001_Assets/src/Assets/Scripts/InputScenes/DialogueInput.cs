@@ -16,7 +16,7 @@ public class DialogueInput : InputScene
 
     #region Private
     private bool bOnBalloon;
-    private Transform ActualBalloon;
+    private Transform currentBalloon;
     #endregion
 
     #region Inherited
@@ -40,12 +40,12 @@ public class DialogueInput : InputScene
     #region Public Methods
     public void FocusOnBalloon(Transform target)
     {
-        ActualBalloon = target;
+        currentBalloon = target;
         bOnBalloon = true;
     }
     public override void FocusOnUIElement(Transform target)
     {
-        ActualBalloon = null;
+        currentBalloon = null;
         bOnBalloon = false;
         InputCollectRemapRaise.I.ForceFocus(target);
     }
@@ -180,7 +180,7 @@ public class DialogueInput : InputScene
                 }
                 else
                 {
-                    DialogueUIManager.I.GoOnClicked(ActualBalloon);
+                    DialogueUIManager.I.GoOnClicked(currentBalloon);
                 }
                 break;
             case InputAction.UP:
@@ -218,7 +218,7 @@ public class DialogueInput : InputScene
 
     private void ReadResultsInput(InputAction inputAction, int direction)
     {
-        var week = UnityEngine.Object.FindObjectOfType<WeekButtonManager>();
+        var weekButtons = UnityEngine.Object.FindObjectOfType<WeekButtonManager>();
 
         switch (inputAction)
         {
@@ -227,19 +227,19 @@ public class DialogueInput : InputScene
                 break;
 
             case InputAction.LEFT:   //see previous week
-                if (week != null && week.PrevWeekBtn.interactable && week.PrevWeekBtn.gameObject.activeInHierarchy)
-                    week.PrevWeekBtn.onClick.Invoke();
+                if (weekButtons != null && weekButtons.PrevWeekBtn.interactable && weekButtons.PrevWeekBtn.gameObject.activeInHierarchy)
+                    weekButtons.PrevWeekBtn.onClick.Invoke();
                 break;
             case InputAction.RIGHT:  //see next week
-                if (week != null && week.NextWeekBtn.interactable && week.NextWeekBtn.gameObject.activeInHierarchy)
-                    week.NextWeekBtn.onClick.Invoke();
+                if (weekButtons != null && weekButtons.NextWeekBtn.interactable && weekButtons.NextWeekBtn.gameObject.activeInHierarchy)
+                    weekButtons.NextWeekBtn.onClick.Invoke();
 
                 break;
 
             case InputAction.CANCEL:  //close results
-                if (week != null && week.CloseResultBtn != null)
+                if (weekButtons != null && weekButtons.CloseResultBtn != null)
                 {
-                    week.CloseResultBtn.onClick.Invoke();
+                    weekButtons.CloseResultBtn.onClick.Invoke();
                 }
                 break;
         }

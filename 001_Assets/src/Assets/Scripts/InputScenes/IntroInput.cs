@@ -34,17 +34,17 @@ public class IntroInput : InputScene
                     ChangeFocusHorizontal(direction);
                 break;
             case InputContext.RESULTS:
-                var wbm = FindObjectOfType<WeekButtonManager>();
+                var weekButtons = FindObjectOfType<WeekButtonManager>();
                 if(direction < 0)
                 {   
-                    if(wbm != null && wbm.PrevWeekBtn.interactable && wbm.PrevWeekBtn.gameObject.activeInHierarchy)
-                        wbm.PrevWeekBtn.onClick.Invoke();
+                    if(weekButtons != null && weekButtons.PrevWeekBtn.interactable && weekButtons.PrevWeekBtn.gameObject.activeInHierarchy)
+                        weekButtons.PrevWeekBtn.onClick.Invoke();
 
                 }
                 else
                 {
-                    if(wbm != null && wbm.NextWeekBtn.interactable && wbm.NextWeekBtn.gameObject.activeInHierarchy)
-                        wbm.NextWeekBtn.onClick.Invoke();
+                    if(weekButtons != null && weekButtons.NextWeekBtn.interactable && weekButtons.NextWeekBtn.gameObject.activeInHierarchy)
+                        weekButtons.NextWeekBtn.onClick.Invoke();
                 }
                 break;
             case InputContext.INFO:
@@ -221,8 +221,8 @@ public class IntroInput : InputScene
 
     void ExitFromResults()
     {
-        var wpb = FindObjectOfType<WeekButtonManager>();
-        if(wpb != null && wpb.CloseResultBtn != null)
-            wpb.CloseResultBtn.onClick.Invoke();
+        var weekButtons = FindObjectOfType<WeekButtonManager>();
+        if(weekButtons != null && weekButtons.CloseResultBtn != null)
+            weekButtons.CloseResultBtn.onClick.Invoke();
     }
 }

@@ -465,16 +465,16 @@ public class MatchReportInput : InputScene
             var focus = InputManager.InputCollectRemapRaise.I.GetFocused();
             if (focus)
             {
-                Transform cardName = focus.parent.parent.parent;
-                Transform explanation = cardName.Find("Explain");
+                Transform card = focus.parent.parent.parent;
+                Transform explanation = card.Find("Explain");
 
                 if (explanation != null && explanation.gameObject.activeInHierarchy)
                 {
-                    string cardExplanationToClose = cardName.name.Replace("DECK_CARD_", "");
+                    string cardExplanationToClose = card.name.Replace("DECK_CARD_", "");
                     PlayCard.I.CloseExplanation(cardExplanationToClose, false);
                     return;
                 }
-                Transform top = cardName.Find("Top");
+                Transform top = card.Find("Top");
                 if (top)
                 {
                     UIButtonDefault topBtn = top.GetComponentInChildren<UIButtonDefault>();
