@@ -93,7 +93,7 @@ namespace FootballDrama
                 return;
             }
 
-            string debugT = FVI.CurrentStoryStep.Step.ToString();
+            string previousStep = FVI.CurrentStoryStep.Step.ToString();
 
             bool earlyEnd = false;
             if(FVI.CurrentStoryStep != null && FVI.CurrentStoryStep.IsEnded())
@@ -130,7 +130,7 @@ namespace FootballDrama
                 FVI.CurrentStoryStep.Run();
 
                 if(PlotDebug == null) PlotDebug = new List<string>();
-                PlotDebug.Add(debugT + "->" + FVI.CurrentStoryStep.Name);
+                PlotDebug.Add(previousStep + "->" + FVI.CurrentStoryStep.Name);
             }
 
             if(save) LocalAndCloudSaveLoad.I.SaveState();
@@ -229,17 +229,17 @@ namespace FootballDrama
                         return EndGame(true);
                     }
 
-                    StoryStepConfig.StepName res = FVI.Boris.NextPresidentMeeting();
+                    StoryStepConfig.StepName meeting = FVI.Boris.NextPresidentMeeting();
 
-                    if(FVI.AtChampionshipWeek > 2 && FVI.AtChampionshipWeek < 15 && res == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
+                    if(FVI.AtChampionshipWeek > 2 && FVI.AtChampionshipWeek < 15 && meeting == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
                     {
                         // jump a week! there is no notable event difference:
                         // still on lead
                         HasToJumpWeek = true;
-                        res = StoryStepConfig.StepName.NONE;
+                        meeting = StoryStepConfig.StepName.NONE;
                     }
 
-                    return res;
+                    return meeting;
                 case StoryStepConfig.StepName.GAME_OVER_WON_CHAMPIONSHIP_SIMPLE:
                     return StoryStepConfig.StepName.GAME_OVER_WON_CHAMPIONSHIP_CELEBRATE;
                 default:
@@ -328,8 +328,8 @@ namespace FootballDrama
                 }
                 else
                 {
-                    Match.ResultType matchPositionResult = FVI.LatestCompletedCalcMatch.CalcResult();
-                    if(matchPositionResult == Match.ResultType.LOSS)
+                    Match.ResultType result = FVI.LatestCompletedCalcMatch.CalcResult();
+                    if(result == Match.ResultType.LOSS)
                     {
                         FVI.Splatter.FixedMatchOutcome = FifaPresident.FixedMatchResult.LOST_SPLATTER_GAINED;
                     }

@@ -26,27 +26,27 @@ namespace FootballDrama
 
         public static NPC GetNPCByActor(DG.Outspoken.Actor actor)
         {
-            NPC r = null;
+            NPC found = null;
 
-            foreach(var n in AllNPCs)
+            foreach(var npc in AllNPCs)
             {
-                if(actor.name == n.ActorID)
+                if(actor.name == npc.ActorID)
                 {
-                    r = n;
+                    found = npc;
                     break;
                 }
             }
 
-            return r;
+            return found;
         }
 
         public string GetName()
         {
-            Match m = FVManager.I().LatestCompletedCalcMatch;
+            Match latestMatch = FVManager.I().LatestCompletedCalcMatch;
 
-            if(Name == "ACTOR_OtherCoach" && m != null)
+            if(Name == "ACTOR_OtherCoach" && latestMatch != null)
             {
-                return m.Opponent().Trainer;
+                return latestMatch.Opponent().Trainer;
             }
 
             return I18n.T(Name);

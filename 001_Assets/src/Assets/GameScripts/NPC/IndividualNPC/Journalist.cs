@@ -23,9 +23,9 @@ namespace FootballDrama
             bool proof = true;
             string key;
 
-            var info = FVI.Boris.NextPresidentMeeting();
+            var presidentMeeting = FVI.Boris.NextPresidentMeeting();
 
-            if(info == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
+            if(presidentMeeting == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
             {
                 OutVar.SwitchIncoming = 0;
             }
@@ -49,7 +49,7 @@ namespace FootballDrama
             }
             else
             {
-                if(info == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
+                if(presidentMeeting == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
                 {
                     proof = true;
                     key = "SPLATTER_BRING_DOWN_BY_AUTHORITY";

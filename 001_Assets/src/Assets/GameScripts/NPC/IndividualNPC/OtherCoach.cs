@@ -15,35 +15,35 @@ namespace FootballDrama
         {
             RelationshipWithCoach = RelativeFinNum.Zero;
 
-            Match m = FVManager.I().LatestCompletedCalcMatch;
+            Match latestMatch = FVManager.I().LatestCompletedCalcMatch;
 
             // pretend result - it is not correct actually 
-            Match.ResultType mr;
-            if(m != null)
+            Match.ResultType result;
+            if(latestMatch != null)
             {
-                mr = m.CalcResult();
+                result = latestMatch.CalcResult();
             }
             else
             {
-                mr = (Match.ResultType) Random.Range(0, 3);
+                result = (Match.ResultType) Random.Range(0, 3);
             }
-            OutVar.SwitchIncoming = (int) mr;
+            OutVar.SwitchIncoming = (int) result;
 
-            if(m != null)
+            if(latestMatch != null)
             {
                 FinNum relationship;
-                if(FVI.Rocco.RelationshipWithOtherCoachesState.ContainsKey(m.Opponent().ID))
+                if(FVI.Rocco.RelationshipWithOtherCoachesState.ContainsKey(latestMatch.Opponent().ID))
                 {
-                    relationship = FVI.Rocco.RelationshipWithOtherCoachesState[m.Opponent().ID];
+                    relationship = FVI.Rocco.RelationshipWithOtherCoachesState[latestMatch.Opponent().ID];
                 }
                 else
                 {
-                    relationship = (FinNum) m.Opponent().TrainerCharacter;
+                    relationship = (FinNum) latestMatch.Opponent().TrainerCharacter;
                 }
 
                 OutVar.SwitchIncomingTwo = (int) relationship;
 
-                OutVar.SpecialIncomingStringValue = m.Opponent().Trainer;
+                OutVar.SpecialIncomingStringValue = latestMatch.Opponent().Trainer;
             }
             else
             {

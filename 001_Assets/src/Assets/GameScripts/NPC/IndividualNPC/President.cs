@@ -117,11 +117,11 @@ namespace FootballDrama
 
         public override void DialogueSetupCall()
         {
-            var lmatch = FVManager.I().LatestCompletedCalcMatch;
-            if(lmatch != null)
+            var latestMatch = FVManager.I().LatestCompletedCalcMatch;
+            if(latestMatch != null)
             {
-                OutVar.SwitchIncoming = (int) lmatch.CalcResult();
-                OutVar.SpecialFocusedIntValue = lmatch.NumberOfCalcCardsPlayedSuccess > 0 ? 1 : 0;
+                OutVar.SwitchIncoming = (int) latestMatch.CalcResult();
+                OutVar.SpecialFocusedIntValue = latestMatch.NumberOfCalcCardsPlayedSuccess > 0 ? 1 : 0;
             }
 
             if(situationAtExtremeEnd)

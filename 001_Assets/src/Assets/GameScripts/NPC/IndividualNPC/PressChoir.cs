@@ -15,28 +15,28 @@ namespace FootballDrama
 
         public IdImage GetDeclarationForWeek(int atWeek)
         {
-            List<IdImage> convsplat = FVI.CardImages.GazzettinoReaction;
-            return convsplat[Mathf.Min(convsplat.Count - 1, atWeek - 1)];
+            List<IdImage> reactions = FVI.CardImages.GazzettinoReaction;
+            return reactions[Mathf.Min(reactions.Count - 1, atWeek - 1)];
         }
 
         public override void DialogueSetupCall()
         {
             FVManager.I().Rocco.UpdateSituation();
 
-            Match.ResultType mr;
-            Match lmatch = FVManager.I().LatestCompletedCalcMatch;
-            if(lmatch != null)
+            Match.ResultType result;
+            Match latestMatch = FVManager.I().LatestCompletedCalcMatch;
+            if(latestMatch != null)
             {
-                mr = lmatch.CalcResult();
-                OutVar.SpecialIncomingIntValue = lmatch.NumberOfCalcCardsPlayedSuccess + lmatch.NumberOfCalcCardsPlayedFailure;
-                OutVar.SpecialIncomingStringValue = lmatch.Opponent().DisplayName;
-                OutVar.SpecialIncomingIntValueTwo = lmatch.CalcScore() - lmatch.OpponentScore();
+                result = latestMatch.CalcResult();
+                OutVar.SpecialIncomingIntValue = latestMatch.NumberOfCalcCardsPlayedSuccess + latestMatch.NumberOfCalcCardsPlayedFailure;
+                OutVar.SpecialIncomingStringValue = latestMatch.Opponent().DisplayName;
+                OutVar.SpecialIncomingIntValueTwo = latestMatch.CalcScore() - latestMatch.OpponentScore();
             }
             else
             {
-                mr = (Match.ResultType) Random.Range(0, 3);
+                result = (Match.ResultType) Random.Range(0, 3);
             }
-            OutVar.SwitchIncoming = (int) mr;
+            OutVar.SwitchIncoming = (int) result;
 
             OutVar.SwitchIncomingTwo = (int) FVManager.I().Rocco.CurrentChampionshipPhase;
 
