@@ -695,7 +695,7 @@ namespace FootballDrama
             }
         }
 
-        public float GetBalloonHeight()
+        public float GetBalloonDistance()
         {
             if (FVManager.I().IsHDVersion)
                 return balloonHeightDistanceHD;
@@ -727,7 +727,7 @@ namespace FootballDrama
             
             foreach (var oldBalloon in OldBalloons)
             {
-                oldBalloon.MoveUp(previousBalloonSize/2 + newBalloonSize/2 + GetBalloonHeight());
+                oldBalloon.MoveUp(previousBalloonSize/2 + newBalloonSize/2 + GetBalloonDistance());
             }
         }
         
