@@ -601,9 +601,9 @@ public class MatchReportInput : InputScene
 
         public void FocusOnCloseWonCard()
         {
-            float timeToDecrease = 0.5f;
-            FocusOnUIElement(timeToDecrease, CloseWonCard);
-            InputManager.InputCollectRemapRaise.I.SlowDownInput(timeToDecrease + 0.1f);
+            float focusDelay = 0.5f;
+            FocusOnUIElement(focusDelay, CloseWonCard);
+            InputManager.InputCollectRemapRaise.I.SlowDownInput(focusDelay + 0.1f);
         }
 
         public void FocusOnCaptainHint()
