@@ -465,16 +465,16 @@ public class MatchReportInput : InputScene
             var focus = InputManager.InputCollectRemapRaise.I.GetFocused();
             if (focus)
             {
-                Transform cardName = focus.parent.parent.parent;
-                Transform explanation = cardName.Find("Explain");
+                Transform card = focus.parent.parent.parent;
+                Transform explanation = card.Find("Explain");
 
                 if (explanation != null && explanation.gameObject.activeInHierarchy)
                 {
-                    string cardExplanationToClose = cardName.name.Replace("DECK_CARD_", "");
+                    string cardExplanationToClose = card.name.Replace("DECK_CARD_", "");
                     PlayCard.I.CloseExplanation(cardExplanationToClose, false);
                     return;
                 }
-                Transform top = cardName.Find("Top");
+                Transform top = card.Find("Top");
                 if (top)
                 {
                     UIButtonDefault topBtn = top.GetComponentInChildren<UIButtonDefault>();
@@ -601,9 +601,9 @@ public class MatchReportInput : InputScene
 
         public void FocusOnCloseWonCard()
         {
-            float timeToDecrease = 0.5f;
-            FocusOnUIElement(timeToDecrease, CloseWonCard);
-            InputManager.InputCollectRemapRaise.I.SlowDownInput(timeToDecrease + 0.1f);
+            float focusDelay = 0.5f;
+            FocusOnUIElement(focusDelay, CloseWonCard);
+            InputManager.InputCollectRemapRaise.I.SlowDownInput(focusDelay + 0.1f);
         }
 
         public void FocusOnCaptainHint()
