@@ -2,7 +2,7 @@ namespace FootballDrama
 {
     using Boomlagoon.JSON;
     using DG.DeInspektor.Attributes;
-    using Outspoken.Core;
+    using DG.Outspoken.Core;
     using OL;
     using System.Collections.Generic;
     using UnityEngine;
@@ -13,7 +13,7 @@ namespace FootballDrama
     using static Boomlagoon.JSON.JSONValue;
     using TMPro;
     using DG.Outspoken;
-    using Debugging;
+    using DG.Debugging;
     using DG.Tweening;
     using DG.DeAudio;
     using DG.DeAudio.Utils;

@@ -12,31 +12,3 @@ namespace OL.Einherjar.Runtime
     {
     }
 }
-
-namespace UI
-{
-    internal static class UINamespace
-    {
-    }
-}
-
-namespace UI.LocExtensions
-{
-    internal static class LocExtensionsNamespace
-    {
-    }
-}
-
-namespace Debugging
-{
-    internal static class DebuggingNamespace
-    {
-    }
-}
-
-namespace Outspoken.Core
-{
-    internal static class OutspokenCoreNamespace
-    {
-    }
-}

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Debugging;
 using System;
-using Debugging;
 using FootballDrama;
 
 public class DialogueInput : InputScene

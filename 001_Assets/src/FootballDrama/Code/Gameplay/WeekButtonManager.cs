@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using UI;
-using UI.LocExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 
