@@ -170,7 +170,7 @@ namespace FootballDrama
 
         
 
-        private void ShowZoomLayout(Actor top, bool isFirstLeft, Actor bottom, bool isSecondLeft, bool useSecondImageForSecondActor,
+        private void ShowZoomLayout(Actor top, bool isFirstLeft, Actor bottom, bool isSecondLeft, bool useSecondaryImage,
             string firstText, string secondText)
         {
             if (FVManager.I().IsHDVersion)
@@ -203,7 +203,7 @@ namespace FootballDrama
             else{
                 ZoomText = ZoomTextRight;
                 
-                if (useSecondImageForSecondActor)
+                if (useSecondaryImage)
                 {
                     if(top.portraits.Count>1&&FVManager.I().IsHDVersion&& top.GetPortraitByMood (MoodType.SERIOUS)!=null)
                     {
@@ -252,7 +252,7 @@ namespace FootballDrama
             else
             {
                 
-                if (useSecondImageForSecondActor)
+                if (useSecondaryImage)
                 {
                     if(bottom.portraits.Count>1&&FVManager.I().IsHDVersion&& bottom.GetPortraitByMood (MoodType.SERIOUS)!=null)
                     {
@@ -317,7 +317,7 @@ namespace FootballDrama
             });
         }
 
-        private void ShowChoiceLayout(Actor first, bool isFirstLeft, bool useSecondImageForSecondActor,
+        private void ShowChoiceLayout(Actor first, bool isFirstLeft, bool useSecondaryImage,
             string firstText, List<NodeContentInfo> latestNodeParsedTexts)
         {
             GlobalUISettings UI = FVManager.I().UISettings;
@@ -353,7 +353,7 @@ namespace FootballDrama
             {
                 ChoiceQuestionRightActor.overrideSprite = first.portraitSprite;
 
-                if (useSecondImageForSecondActor)
+                if (useSecondaryImage)
                 {
                     if(first.portraits.Count>1&&FVManager.I().IsHDVersion&& first.GetPortraitByMood (MoodType.SERIOUS)!=null)
                     {

@@ -274,10 +274,10 @@ namespace FootballDrama
 		{
 			if (FVManager.I().IsHDVersion)
 			{
-				var matchEventInput = FindObjectOfType<MatchReportInput>();
-				if (matchEventInput)
+				var matchReportInput = FindObjectOfType<MatchReportInput>();
+				if (matchReportInput)
 				{
-					matchEventInput.FocusOnUIElement(timeToWait, target);
+					matchReportInput.FocusOnUIElement(timeToWait, target);
 				}
 			}
 		}
@@ -286,10 +286,10 @@ namespace FootballDrama
 		{
 			if (FVManager.I().IsHDVersion)
 			{
-				var matchEventInput = FindObjectOfType<MatchReportInput>();
-				if (matchEventInput)
+				var matchReportInput = FindObjectOfType<MatchReportInput>();
+				if (matchReportInput)
 				{
-					matchEventInput.CardsBtn.Add(btn);
+					matchReportInput.CardsBtn.Add(btn);
 				}
 			}
 		}
@@ -298,10 +298,10 @@ namespace FootballDrama
 		{
 			if (FVManager.I().IsHDVersion)
 			{
-				var matchEventInput = FindObjectOfType<MatchReportInput>();
-				if (matchEventInput)
+				var matchReportInput = FindObjectOfType<MatchReportInput>();
+				if (matchReportInput)
 				{
-					matchEventInput.FocusOnCloseCardEffect();
+					matchReportInput.FocusOnCloseCardEffect();
 				}
 			}
 		}

@@ -9,8 +9,8 @@ namespace FootballDrama
 
         public Sprite GetSpriteForTag(string tag)
         {
-            foreach (var aPair in Images) {
-                if (aPair.Name == tag) return aPair.Image;
+            foreach (var anImage in Images) {
+                if (anImage.Name == tag) return anImage.Image;
             }
             return null;
         }

@@ -211,9 +211,9 @@ namespace FootballDrama
 				//2D array to list hack
 				dataField.PlayedMatches.Clear();
 				int numTeams = 10;
-				int numOfMatchesAtDay = (numTeams - 1) * 2;
+				int numOfMatchDays = (numTeams - 1) * 2;
 				int numOfMatchPerDay = numTeams / 2;
-				for (int i = 0; i < numOfMatchesAtDay; i++)
+				for (int i = 0; i < numOfMatchDays; i++)
 				{
 
 					DataManager.MatchDay tempMatchDay = new DataManager.MatchDay();
@@ -415,12 +415,12 @@ namespace FootballDrama
 
                 //HACK 2d array list
                 int numTeams = 10;
-                int numOfMatchesAtDay = (numTeams - 1) * 2;
+                int numOfMatchDays = (numTeams - 1) * 2;
                 int numOfMatchPerDay = numTeams / 2;
 
-                dl.PlayedMatches = new Match[numOfMatchesAtDay, numOfMatchPerDay];
+                dl.PlayedMatches = new Match[numOfMatchDays, numOfMatchPerDay];
 
-                for (int i = 0; i < numOfMatchesAtDay; i++)
+                for (int i = 0; i < numOfMatchDays; i++)
                 {
                     for (int j = 0; j < numOfMatchPerDay; j++)
                     {

@@ -209,10 +209,10 @@ namespace FootballDrama
                     if(match == null) { Delogger.Log("STANDING", "not played"); continue; }
                     Standing home = null;
                     Standing visitors = null;
-                    foreach (var pair in result)
+                    foreach (var standing in result)
                     {
-                        if (pair.Name == match.HomeID) home = pair;
-                        if (pair.Name == match.VisitorsID) visitors = pair;
+                        if (standing.Name == match.HomeID) home = standing;
+                        if (standing.Name == match.VisitorsID) visitors = standing;
                     }
                     if (home == null)
                     {
@@ -239,7 +239,7 @@ namespace FootballDrama
                         home.Points += 3;
                         if (home.GamesPlayed < 5)
                         {
-                            home.PointsInLast4Games += 3;
+                            home.PointsInFirst4Games += 3;
                         }
                     }
                     else if (match.HomeScore == match.VisitorsScore)
@@ -250,11 +250,11 @@ namespace FootballDrama
                         visitors.Points++;
                         if (home.GamesPlayed < 5)
                         {
-                            home.PointsInLast4Games++;
+                            home.PointsInFirst4Games++;
                         }
                         if (visitors.GamesPlayed < 5)
                         {
-                            visitors.PointsInLast4Games++;
+                            visitors.PointsInFirst4Games++;
                         }
                     }
                     else
@@ -264,7 +264,7 @@ namespace FootballDrama
                         visitors.Points += 3;
                         if (visitors.GamesPlayed < 5)
                         {
-                            visitors.PointsInLast4Games += 3;
+                            visitors.PointsInFirst4Games += 3;
                         }
                     }
                 }
@@ -281,26 +281,26 @@ namespace FootballDrama
                     standing.Draw = 0;
                     standing.Points = 0;
                     standing.GamesPlayed = 0;
-                    standing.PointsInLast4Games = 0;
+                    standing.PointsInFirst4Games = 0;
                     standing.GoalsScored = 0;
                     standing.GoalsConceded = 0;
                     result.Add(standing);
                 }
-                result.Sort(delegate(Standing pair1, Standing pair2)
+                result.Sort(delegate(Standing a, Standing b)
                 {
-                    return pair1.Name.ToString().CompareTo(pair2.Name.ToString());
+                    return a.Name.ToString().CompareTo(b.Name.ToString());
                 });
             } 
             else 
             {
                 result.Sort(
-                    delegate (Standing pair1, Standing pair2)
+                    delegate (Standing a, Standing b)
                     {
-                        if (pair1.Points != pair2.Points)
+                        if (a.Points != b.Points)
                         {
-                            return pair2.Points.CompareTo(pair1.Points);
+                            return b.Points.CompareTo(a.Points);
                         }
-                        return (pair2.GoalsScored - pair2.GoalsConceded).CompareTo(pair1.GoalsScored - pair1.GoalsConceded);
+                        return (b.GoalsScored - b.GoalsConceded).CompareTo(a.GoalsScored - a.GoalsConceded);
                     });
             }
             var posCounter = 1;
@@ -329,7 +329,7 @@ namespace FootballDrama
             public int Lost;
             public int Points;
             public int GamesPlayed;
-            public int PointsInLast4Games;
+            public int PointsInFirst4Games;
             public int GoalsScored;
             public int GoalsConceded;
             public int Position; // 1 based
