@@ -118,13 +118,13 @@ namespace FootballDrama
                     VarDebug = "";
                   foreach (var v in OutspokenManager.currVars.globalVars)
                   {
-                        var vs = v.id;
-                      if (vs.StartsWith("+"))
+                        var varId = v.id;
+                      if (varId.StartsWith("+"))
                         {
                             VarDebug += "\n-------------\n";
                       } else
                       {
-                            VarDebug += vs + " = " + OutspokenVars.GetString(v.id) + "\n";
+                            VarDebug += varId + " = " + OutspokenVars.GetString(v.id) + "\n";
                       }
                         
                   }

@@ -178,7 +178,7 @@ namespace FootballDrama
                 InputCollectRemapRaise.I.EnableInput(false);
             }
             GlobalUISettings UI = FVManager.I().UISettings;
-            DialogueUIElements rUIe = DialogueUIElements.I;
+            DialogueUIElements uiElements = DialogueUIElements.I;
             LayoutZoomIn.alpha = 0;
             TextMeshProUGUI ZoomText;
             LayoutZoomIn.gameObject.SetActive(false);
@@ -194,7 +194,7 @@ namespace FootballDrama
             if (isFirstLeft)
             {
                 ZoomText = ZoomTextLeft;
-                ZoomLeftActor.overrideSprite = rUIe.FirstActorImage.overrideSprite;
+                ZoomLeftActor.overrideSprite = uiElements.FirstActorImage.overrideSprite;
                 ZoomLeftActor.gameObject.SetActive(true);
                 ZoomRightActor.gameObject.SetActive(false);
                 
@@ -216,7 +216,7 @@ namespace FootballDrama
                 }
                 else
                 {
-                    ZoomRightActor.overrideSprite = rUIe.SecondActorImage.overrideSprite;
+                    ZoomRightActor.overrideSprite = uiElements.SecondActorImage.overrideSprite;
                 }
                 ZoomRightActor.gameObject.SetActive(true);
                 ZoomRigthTail.DOFillAmount(1, 0.5f).SetEase(Ease.InOutSine);

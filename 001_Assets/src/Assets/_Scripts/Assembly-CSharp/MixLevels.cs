@@ -8,12 +8,12 @@ namespace FootballDrama
         private AudioMixerSnapshot startingSnapshot;
         private AudioMixerSnapshot musicCutoffSnapshot;
         private AudioMixerSnapshot replayCutoffSnapshot;
-        public void SetSoundEffectsLevel(float setSoundEffectsLevel) {
-            masterMixer.SetFloat("Sound Effects Level", setSoundEffectsLevel);
+        public void SetSoundEffectsLevel(float level) {
+            masterMixer.SetFloat("Sound Effects Level", level);
         }
 
-        public void SetMusicLevel(float SetMusicLevel) {
-            masterMixer.SetFloat("Music Level", SetMusicLevel);
+        public void SetMusicLevel(float level) {
+            masterMixer.SetFloat("Music Level", level);
         }
         
         public void ClearVolume() {

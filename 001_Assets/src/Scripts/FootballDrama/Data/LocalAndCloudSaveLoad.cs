@@ -194,10 +194,10 @@ namespace FootballDrama
 
 					if (list != null)
 					{
-						foreach (ClubInstance.ClubName[] cleNames in list)
+						foreach (ClubInstance.ClubName[] clubNames in list)
 						{
 
-							DataManager.ClubsString tempClubsString = new DataManager.ClubsString(cleNames);
+							DataManager.ClubsString tempClubsString = new DataManager.ClubsString(clubNames);
 							tempFixtureField.Fixture.Add(tempClubsString);
 						}
 					}
@@ -358,34 +358,34 @@ namespace FootballDrama
 
                 I18n.CurrentLanguage = ES3.Load<string>("LANG", eS3Settings);
             }
-            SystemLanguage TEMP_LANG = SystemLanguage.English;
+            SystemLanguage systemLanguage = SystemLanguage.English;
 
             switch (I18n.CurrentLanguage)
             {
                 case "IT":
-                    TEMP_LANG = SystemLanguage.Italian;
+                    systemLanguage = SystemLanguage.Italian;
                     break;
                 case "FR":
-                    TEMP_LANG = SystemLanguage.French;
+                    systemLanguage = SystemLanguage.French;
                     break;
                 case "DE":
-                    TEMP_LANG = SystemLanguage.German;
+                    systemLanguage = SystemLanguage.German;
                     break;
                 case "ES":
-                    TEMP_LANG = SystemLanguage.Spanish;
+                    systemLanguage = SystemLanguage.Spanish;
                     break;
                 case "RU":
-                    TEMP_LANG = SystemLanguage.Russian;
+                    systemLanguage = SystemLanguage.Russian;
                     break;
                 case "PT":
-                    TEMP_LANG = SystemLanguage.Portuguese;
+                    systemLanguage = SystemLanguage.Portuguese;
                     break;
                 case "CH":
-                    TEMP_LANG = SystemLanguage.Chinese;
+                    systemLanguage = SystemLanguage.Chinese;
                     break;
             }
 
-            OutspokenManager.SwitchLanguage(TEMP_LANG);
+            OutspokenManager.SwitchLanguage(systemLanguage);
 
             if (Application.platform == RuntimePlatform.Switch || EmulateSwitch)
             {
@@ -466,10 +466,10 @@ namespace FootballDrama
                 DataManager.SavedDataSerializer.DeserializedIntoScriptableObject(dataField.Ted, FVManager.I().Ted);
                 DataManager.SavedDataSerializer.DeserializedIntoScriptableObject(dataField.Pasolini, FVManager.I().Pasolini);
 
-                StoryStepConfig.StepName TEMP_CurrentStep = dataField.Step;
-                Delogger.Log("STEP", "current step -> " + TEMP_CurrentStep);
+                StoryStepConfig.StepName restoredStep = dataField.Step;
+                Delogger.Log("STEP", "current step -> " + restoredStep);
 
-                dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(TEMP_CurrentStep);
+                dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(restoredStep);
                 dl.CurrentStoryStep.StoryStepState.Run();
 
                 return;
@@ -529,8 +529,8 @@ namespace FootballDrama
 			string TEMP__objectToSaveInJson1 = JsonUtility.ToJson(dl.LatestCompletedCalcMatch);
 			Delogger.Log("SAVE", "Load latest -- " + TEMP__objectToSaveInJson1);
 
-			StoryStepConfig.StepName TEMP_Step = ES3.Load<StoryStepConfig.StepName>("currentStoryStep.Step", eS3Settings);
-            dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(TEMP_Step);
+			StoryStepConfig.StepName savedStep = ES3.Load<StoryStepConfig.StepName>("currentStoryStep.Step", eS3Settings);
+            dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(savedStep);
             dl.CurrentStoryStep.StoryStepState.Run();
             ClubInstance.Calc = ES3.Load<ClubInstance>("ClubInstance.Calc", eS3Settings);
 

@@ -69,52 +69,52 @@ namespace FootballDrama
 
         public static void CreateClubs(string csv)
         {
-            var res = TT.ParseCSV(csv);
-            foreach (var line in res)
+            var rows = TT.ParseCSV(csv);
+            foreach (var line in rows)
             {
                 int counter = 0;
-                string ID = line[counter];
+                string id = line[counter];
                 string name = line[++counter];
                 string code = line[++counter];
-                string comment = line[++counter];
+                string commentaryName = line[++counter];
                 string town = line[++counter];
                 string stadium = line[++counter];
                 string nickname = line[++counter];
-                string superona_o_tifosi = line[++counter];
+                string supportersNick = line[++counter];
                 string trainer = line[++counter];
                 string trainerKind = line[++counter];
                 string president = line[++counter];
-                string pMin = line[++counter];
-                string pMax = line[++counter];
+                string minPower = line[++counter];
+                string maxPower = line[++counter];
                 string cardsHome = line[++counter];
                 string cardsAway = line[++counter];
 
-                if (!TT.IsNullOrWhitespace(ID)
+                if (!TT.IsNullOrWhitespace(id)
                     && !TT.IsNullOrWhitespace(name)
                     && !TT.IsNullOrWhitespace(town))
                 {
-                    ClubName ENUM_ID;
+                    ClubName clubName;
                     try
                     {
-                        ENUM_ID = (ClubName)Enum.Parse(typeof(ClubName), ID);
+                        clubName = (ClubName)Enum.Parse(typeof(ClubName), id);
                     }
                     catch (Exception)
                     {
                         continue;
                     }
-                    var club = new ClubInstance(ENUM_ID);
+                    var club = new ClubInstance(clubName);
                     club.DisplayName = name;
                     club.Code = code;
-                    club.CommentaryName = comment;
+                    club.CommentaryName = commentaryName;
                     club.Town = town;
                     club.Stadium = stadium;
                     club.Nickname = nickname;
-                    club.SupportersNick = superona_o_tifosi;
+                    club.SupportersNick = supportersNick;
                     club.Trainer = trainer;
                     club.TrainerCharacter = (TrainerKind)int.Parse(trainerKind);
                     club.President = president;
-                    club.MinPower = (TT.FinNum)int.Parse(pMin);
-                    club.MaxPower = (TT.FinNum)int.Parse(pMax);
+                    club.MinPower = (TT.FinNum)int.Parse(minPower);
+                    club.MaxPower = (TT.FinNum)int.Parse(maxPower);
                     if (!String.IsNullOrEmpty(cardsHome))
                     {
                         var split = cardsHome.Split(',');
@@ -169,7 +169,7 @@ namespace FootballDrama
                         cms.Aerial = TT.IncreaseFinNum(cms.Aerial);
                     }
 
-                    if (ENUM_ID == ClubName.Calchester_Assembled)
+                    if (clubName == ClubName.Calchester_Assembled)
                     {
                         cms.Karma = 2;
                         cms.Chaos = 2;
@@ -196,7 +196,7 @@ namespace FootballDrama
                     }
 
                     club.MatchStatePersistent = cms;
-                    ClubInstances[ENUM_ID] = club;
+                    ClubInstances[clubName] = club;
                 }
             }
         }

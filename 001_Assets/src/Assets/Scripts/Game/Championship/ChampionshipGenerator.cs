@@ -11,9 +11,9 @@ namespace FootballDrama
         public static void AddToChampionshipWeek(int add)
         {
             var fvm = FVManager.I();
-            var num = fvm.AtChampionshipWeek + add;
-            fvm.PlayedMatches = GeneratePlayedMatches(num, fvm.AllFixtures);
-            fvm.AtChampionshipWeek = num;
+            var newWeek = fvm.AtChampionshipWeek + add;
+            fvm.PlayedMatches = GeneratePlayedMatches(newWeek, fvm.AllFixtures);
+            fvm.AtChampionshipWeek = newWeek;
         }
 
         public static List<List<ClubInstance.ClubName[]>> SetupRandom()
@@ -108,40 +108,40 @@ namespace FootballDrama
                 int matchInWeek = 0;
                 foreach (var match in round)
                 {
-                    var do_res = new Match();
-                    do_res.HomeID = match[0];
-                    do_res.VisitorsID = match[1];
+                    var played = new Match();
+                    played.HomeID = match[0];
+                    played.VisitorsID = match[1];
                     bool result_forced = false;
                     var fvm = FVManager.I();
-                    if (do_res.HomeID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
+                    if (played.HomeID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
                     {
                         if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
                         {
-                            do_res.HomeScore = 2;
-                            do_res.VisitorsScore = 0;
+                            played.HomeScore = 2;
+                            played.VisitorsScore = 0;
                             result_forced = true;
                             fvm.Rocco.WalletFromNotLosses += 3;
                         }
                         else if(fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_LOSING)
                         {
-                            do_res.HomeScore = 0;
-                            do_res.VisitorsScore = 2;
+                            played.HomeScore = 0;
+                            played.VisitorsScore = 2;
                             result_forced = true;
                         }
                     }
-                    else if (do_res.VisitorsID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
+                    else if (played.VisitorsID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
                     {
                         if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
                         {
-                            do_res.HomeScore = 0;
-                            do_res.VisitorsScore = 2; 
+                            played.HomeScore = 0;
+                            played.VisitorsScore = 2; 
                             result_forced = true;
                             fvm.Rocco.WalletFromNotLosses += 3;
                         }
                         else if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_LOSING)
                         {
-                            do_res.HomeScore = 2;
-                            do_res.VisitorsScore = 0;
+                            played.HomeScore = 2;
+                            played.VisitorsScore = 0;
                             result_forced = true;
                         }
                     }
@@ -149,11 +149,11 @@ namespace FootballDrama
                     if (!result_forced)
                     {	
                         //Making all result possible in the same proportion
-                        do_res.HomeScore = UnityEngine.Random.Range(0, 4);
-                        do_res.VisitorsScore = UnityEngine.Random.Range(0, 4);
+                        played.HomeScore = UnityEngine.Random.Range(0, 4);
+                        played.VisitorsScore = UnityEngine.Random.Range(0, 4);
                     }
 
-                    playedMatches[week, matchInWeek] = do_res;
+                    playedMatches[week, matchInWeek] = played;
                     matchInWeek++;
                 }
                 week++;
@@ -185,12 +185,12 @@ namespace FootballDrama
                         continue;
                     }
                 }
-                var do_res = new Match();
-                do_res.HomeID = match[0];
-                do_res.VisitorsID = match[1];
-                do_res.HomeScore = UnityEngine.Random.Range(0, 4);
-                do_res.VisitorsScore = UnityEngine.Random.Range(0, 4);
-                FVManager.I().PlayedMatches[weekIdx, indMatchInWeek] = do_res;
+                var played = new Match();
+                played.HomeID = match[0];
+                played.VisitorsID = match[1];
+                played.HomeScore = UnityEngine.Random.Range(0, 4);
+                played.VisitorsScore = UnityEngine.Random.Range(0, 4);
+                FVManager.I().PlayedMatches[weekIdx, indMatchInWeek] = played;
                 indMatchInWeek++;
             }
         }
@@ -199,13 +199,13 @@ namespace FootballDrama
         {
             var result = new List<Standing>();
             var matches = FVManager.I().PlayedMatches;
-            int uI = matches.GetUpperBound(0);
-            int uD = matches.GetUpperBound(1);
-            for (int xI = matches.GetLowerBound(0); xI <= uI; xI++)
+            int lastWeek = matches.GetUpperBound(0);
+            int lastMatchInWeek = matches.GetUpperBound(1);
+            for (int week = matches.GetLowerBound(0); week <= lastWeek; week++)
             {
-                for (int xD = matches.GetLowerBound(1); xD <= uD; xD++)
+                for (int matchInWeek = matches.GetLowerBound(1); matchInWeek <= lastMatchInWeek; matchInWeek++)
                 {
-                    Match match = matches[xI, xD];
+                    Match match = matches[week, matchInWeek];
                     if(match == null) { Delogger.Log("STANDING", "not played"); continue; }
                     Standing home = null;
                     Standing visitors = null;
