@@ -64,10 +64,7 @@ namespace FootballDrama
         {
       
              var sundayBeforeChampStarts = new DateTime(this.YearChampionshipStarts, 1, 1).AddDays(this.SundayBeforeChampionshipStarts - 1);
-            var dayGameWorldStory = sundayBeforeChampStarts.AddDays(7 * (WeekOfChampionship - 1) + (int)CurrentDayOfWeek);
-     
-
-            return dayGameWorldStory;
+            return sundayBeforeChampStarts.AddDays(7 * (WeekOfChampionship - 1) + (int)CurrentDayOfWeek);
         }
 
         //Description of time emphasizing calendar elements
@@ -78,8 +75,7 @@ namespace FootballDrama
             var day = ComputeGameWorldStoryDate().ToString("dddd, d MMMM");
 
             var hour = (int)(MinuteOfDay / 60f);
-            string toBeCalled = day + ".\nHour " + hour.ToString() + " " + DayState;
-            return toBeCalled;
+            return day + ".\nHour " + hour.ToString() + " " + DayState;
         }
 
         //Helper function

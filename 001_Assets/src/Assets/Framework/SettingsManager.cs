@@ -506,13 +506,13 @@ namespace FootballDrama
                 var defaultSettingSelectedNav = DefaultSettingSelectable.navigation;
                 defaultSettingSelectedNav.selectOnUp = AudioSlider;
                 defaultSettingSelectedNav.selectOnLeft = AudioSlider;
-                defaultSettingSelectedNav.selectOnDown = inGame ? (Selectable)TutorialBtn : RestartBtn;
-                defaultSettingSelectedNav.selectOnRight = inGame ? (Selectable)TutorialBtn : RestartBtn;
+                defaultSettingSelectedNav.selectOnDown = inGame ? TutorialBtn : RestartBtn;
+                defaultSettingSelectedNav.selectOnRight = inGame ? TutorialBtn : RestartBtn;
                 DefaultSettingSelectable.navigation = defaultSettingSelectedNav;
 	            MoreGamesBtn.transform.parent.gameObject.SetActive(false);
 	            var restartBtnNav = RestartBtn.navigation;
-	            restartBtnNav.selectOnLeft = inGame ? (Selectable)TutorialBtn : DefaultSettingSelectable;
-	            restartBtnNav.selectOnUp = inGame ? (Selectable)TutorialBtn : DefaultSettingSelectable;
+	            restartBtnNav.selectOnLeft = inGame ? TutorialBtn : DefaultSettingSelectable;
+	            restartBtnNav.selectOnUp = inGame ? TutorialBtn : DefaultSettingSelectable;
 	            RestartBtn.navigation = restartBtnNav;
 	            if(inGame)
 	            {

@@ -88,7 +88,7 @@ public class SaveCanvasManager : MonoBehaviour
             DOTween.Kill("SaveIconTween", false);
             SaveIcon.transform.rotation = Quaternion.Euler(Vector3.zero);
             Vector3 End = new Vector3(0, 360, 0);
-            Tweener t = SaveIcon.DORotate(End, RotateTime, RotateMode.FastBeyond360).SetLoops(RoundNumber).OnComplete(() =>
+            SaveIcon.DORotate(End, RotateTime, RotateMode.FastBeyond360).SetLoops(RoundNumber).OnComplete(() =>
             {
                 EnableSaveIcon(false);
             }).SetId("SaveIconTween");

@@ -152,8 +152,8 @@ namespace FootballDrama
 				}
 
 				var but = go.GetComponentInChildren<Button>();
-				var txt = go.GetComponentInChildren<TextMeshProUGUI>().text = trainingType.Description();
-				var txtB = but.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("DO_THIS");
+				go.GetComponentInChildren<TextMeshProUGUI>().text = trainingType.Description();
+				but.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("DO_THIS");
 				cardTypeList.Add(trainingType.Type);
 				but.onClick.AddListener(
 					() =>

@@ -113,9 +113,8 @@ namespace FootballDrama
             var smallImg = FindGameObjectChildWithTag(CardImage.gameObject, TT.SecondImage).GetComponent<Image>();
             if (useSmall) {
                 CardImage.SetAlpha(0);
-                var smallImage = image;
-                if (smallImage != null) {
-                    smallImg.overrideSprite = smallImage;
+                if (image != null) {
+                    smallImg.overrideSprite = image;
                 }
                 smallImg.gameObject.SetActive(true);
             } else {
@@ -126,9 +125,8 @@ namespace FootballDrama
                     CardImage.DOFade(1f, 0.2f);
                     CardImage.transform.DOScale(OriginalScale, 0.3f).SetEase(Ease.OutBounce);
                 });
-                var bigImage = image;
-                if (bigImage != null) {
-                    CardImage.overrideSprite = bigImage;
+                if (image != null) {
+                    CardImage.overrideSprite = image;
                 }
             }
             CardTitle.text = content;
@@ -140,7 +138,6 @@ namespace FootballDrama
 
         public void CloseCard()
         {
-            var UI = FVManager.I().UISettings;
             if (!closeCardEnabled) return;
             PlatformHapticManager.I.TriggerImpactMedium();
             if (focusedCard != null) {

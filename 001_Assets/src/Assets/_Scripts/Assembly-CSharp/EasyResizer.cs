@@ -45,7 +45,7 @@ namespace FootballDrama
 
         void Start()
         {
-            ScreenRatio = (float)Screen.width / (float)Screen.height;
+            ScreenRatio = (float)Screen.width / Screen.height;
             BackgroundCanvasesEnabled = ScreenRatio > 1.249;
             ThinnerThanHd = ScreenRatio < HD;
         }

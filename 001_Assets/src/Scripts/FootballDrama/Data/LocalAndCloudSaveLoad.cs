@@ -295,8 +295,7 @@ namespace FootballDrama
 				}
 				else
 				{
-					var outspokenString = OutspokenDataString();
-					PlayerPrefs.SetString(OUTSPOKEN_SAVE_KEY, outspokenString);
+					PlayerPrefs.SetString(OUTSPOKEN_SAVE_KEY, OutspokenDataString());
 				}
 
 				ES3.Save("ReferenceMasterAudioVolume", dl.ReferenceMasterAudioVolume, eS3Settings);
@@ -522,12 +521,10 @@ namespace FootballDrama
 
             dl.AtChampionshipWeek = ES3.Load<int>("AtChampionshipWeek", eS3Settings);
             dl.PlayedMatches = ES3.Load<Match[,]>("PlayedMatches", eS3Settings);
-            string TEMP__objectToSaveInJson = JsonUtility.ToJson(dl.PlayedMatches);
-            Delogger.Log("SAVE", "Load played -- "+ TEMP__objectToSaveInJson);
+            Delogger.Log("SAVE", "Load played -- " + JsonUtility.ToJson(dl.PlayedMatches));
 
 			dl.LatestCompletedCalcMatch = ES3.Load<Match>("LatestCompletedCalcMatch", eS3Settings);
-			string TEMP__objectToSaveInJson1 = JsonUtility.ToJson(dl.LatestCompletedCalcMatch);
-			Delogger.Log("SAVE", "Load latest -- " + TEMP__objectToSaveInJson1);
+			Delogger.Log("SAVE", "Load latest -- " + JsonUtility.ToJson(dl.LatestCompletedCalcMatch));
 
 			StoryStepConfig.StepName savedStep = ES3.Load<StoryStepConfig.StepName>("currentStoryStep.Step", eS3Settings);
             dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(savedStep);
