@@ -57,31 +57,31 @@ namespace FootballDrama
             var listGiornate = new List<List<ClubInstance.ClubName[]>>();
             int totalOpponents = listTeamConfigShuffled.Count - 1;
             int midPoint = listTeamConfigShuffled.Count / 2;
-            var listMest = new List<ClubInstance.ClubName>();
-            listMest.AddRange(listTeamConfigShuffled.Skip(midPoint).Take(midPoint));
-            listMest.AddRange(listTeamConfigShuffled.Skip(1).Take(midPoint - 1).ToArray().Reverse());
-            int mestSize = listMest.Count;
+            var ring = new List<ClubInstance.ClubName>();
+            ring.AddRange(listTeamConfigShuffled.Skip(midPoint).Take(midPoint));
+            ring.AddRange(listTeamConfigShuffled.Skip(1).Take(midPoint - 1).ToArray().Reverse());
+            int ringSize = ring.Count;
             for (int round = 0; round < totalOpponents; round++)
             {
                 var giornata = new List<ClubInstance.ClubName[]>();
-                int teamIdx = round % mestSize;
+                int teamIdx = round % ringSize;
                 if (!TT.IsEven(round))
                 {
-                    giornata.Add(new []{listMest[teamIdx], listTeamConfigShuffled[0]});
+                    giornata.Add(new []{ring[teamIdx], listTeamConfigShuffled[0]});
                 }else
                 {
-                    giornata.Add(new[] { listTeamConfigShuffled[0], listMest[teamIdx] });
+                    giornata.Add(new[] { listTeamConfigShuffled[0], ring[teamIdx] });
                 }
                     for (int idx = 1; idx < midPoint; idx++)
                 {
-                    int firstTeamIdx = (round + idx) % mestSize;
-                    int secondTeamIdx = (round + mestSize - idx) % mestSize;
+                    int firstTeamIdx = (round + idx) % ringSize;
+                    int secondTeamIdx = (round + ringSize - idx) % ringSize;
                     if (TT.IsEven(round))
                     {
-                        secondTeamIdx = (round + idx) % mestSize;
-                        firstTeamIdx = (round + mestSize - idx) % mestSize;
+                        secondTeamIdx = (round + idx) % ringSize;
+                        firstTeamIdx = (round + ringSize - idx) % ringSize;
                     }
-                    giornata.Add(new[] { listMest[firstTeamIdx], listMest[secondTeamIdx] });
+                    giornata.Add(new[] { ring[firstTeamIdx], ring[secondTeamIdx] });
                 }
                 TT.Shuffle(giornata);
                 listGiornate.Add(giornata);
