@@ -152,8 +152,8 @@ namespace FootballDrama
 				}
 
 				var but = go.GetComponentInChildren<Button>();
-				var txt = go.GetComponentInChildren<TextMeshProUGUI>().text = trainingType.Description();
-				var txtB = but.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("DO_THIS");
+				go.GetComponentInChildren<TextMeshProUGUI>().text = trainingType.Description();
+				but.GetComponentInChildren<TextMeshProUGUI>().text = I18n.T("DO_THIS");
 				cardTypeList.Add(trainingType.Type);
 				but.onClick.AddListener(
 					() =>
@@ -274,10 +274,10 @@ namespace FootballDrama
 		{
 			if (FVManager.I().IsHDVersion)
 			{
-				var matchEventInput = FindObjectOfType<MatchReportInput>();
-				if (matchEventInput)
+				var matchReportInput = FindObjectOfType<MatchReportInput>();
+				if (matchReportInput)
 				{
-					matchEventInput.FocusOnUIElement(timeToWait, target);
+					matchReportInput.FocusOnUIElement(timeToWait, target);
 				}
 			}
 		}
@@ -286,10 +286,10 @@ namespace FootballDrama
 		{
 			if (FVManager.I().IsHDVersion)
 			{
-				var matchEventInput = FindObjectOfType<MatchReportInput>();
-				if (matchEventInput)
+				var matchReportInput = FindObjectOfType<MatchReportInput>();
+				if (matchReportInput)
 				{
-					matchEventInput.CardsBtn.Add(btn);
+					matchReportInput.CardsBtn.Add(btn);
 				}
 			}
 		}
@@ -298,10 +298,10 @@ namespace FootballDrama
 		{
 			if (FVManager.I().IsHDVersion)
 			{
-				var matchEventInput = FindObjectOfType<MatchReportInput>();
-				if (matchEventInput)
+				var matchReportInput = FindObjectOfType<MatchReportInput>();
+				if (matchReportInput)
 				{
-					matchEventInput.FocusOnCloseCardEffect();
+					matchReportInput.FocusOnCloseCardEffect();
 				}
 			}
 		}

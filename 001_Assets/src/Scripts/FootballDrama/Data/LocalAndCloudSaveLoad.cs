@@ -194,10 +194,10 @@ namespace FootballDrama
 
 					if (list != null)
 					{
-						foreach (ClubInstance.ClubName[] cleNames in list)
+						foreach (ClubInstance.ClubName[] clubNames in list)
 						{
 
-							DataManager.ClubsString tempClubsString = new DataManager.ClubsString(cleNames);
+							DataManager.ClubsString tempClubsString = new DataManager.ClubsString(clubNames);
 							tempFixtureField.Fixture.Add(tempClubsString);
 						}
 					}
@@ -211,9 +211,9 @@ namespace FootballDrama
 				//2D array to list hack
 				dataField.PlayedMatches.Clear();
 				int numTeams = 10;
-				int numOfMatchesAtDay = (numTeams - 1) * 2;
+				int numOfMatchDays = (numTeams - 1) * 2;
 				int numOfMatchPerDay = numTeams / 2;
-				for (int i = 0; i < numOfMatchesAtDay; i++)
+				for (int i = 0; i < numOfMatchDays; i++)
 				{
 
 					DataManager.MatchDay tempMatchDay = new DataManager.MatchDay();
@@ -295,8 +295,7 @@ namespace FootballDrama
 				}
 				else
 				{
-					var outspokenString = OutspokenDataString();
-					PlayerPrefs.SetString(OUTSPOKEN_SAVE_KEY, outspokenString);
+					PlayerPrefs.SetString(OUTSPOKEN_SAVE_KEY, OutspokenDataString());
 				}
 
 				ES3.Save("ReferenceMasterAudioVolume", dl.ReferenceMasterAudioVolume, eS3Settings);
@@ -358,34 +357,34 @@ namespace FootballDrama
 
                 I18n.CurrentLanguage = ES3.Load<string>("LANG", eS3Settings);
             }
-            SystemLanguage TEMP_LANG = SystemLanguage.English;
+            SystemLanguage systemLanguage = SystemLanguage.English;
 
             switch (I18n.CurrentLanguage)
             {
                 case "IT":
-                    TEMP_LANG = SystemLanguage.Italian;
+                    systemLanguage = SystemLanguage.Italian;
                     break;
                 case "FR":
-                    TEMP_LANG = SystemLanguage.French;
+                    systemLanguage = SystemLanguage.French;
                     break;
                 case "DE":
-                    TEMP_LANG = SystemLanguage.German;
+                    systemLanguage = SystemLanguage.German;
                     break;
                 case "ES":
-                    TEMP_LANG = SystemLanguage.Spanish;
+                    systemLanguage = SystemLanguage.Spanish;
                     break;
                 case "RU":
-                    TEMP_LANG = SystemLanguage.Russian;
+                    systemLanguage = SystemLanguage.Russian;
                     break;
                 case "PT":
-                    TEMP_LANG = SystemLanguage.Portuguese;
+                    systemLanguage = SystemLanguage.Portuguese;
                     break;
                 case "CH":
-                    TEMP_LANG = SystemLanguage.Chinese;
+                    systemLanguage = SystemLanguage.Chinese;
                     break;
             }
 
-            OutspokenManager.SwitchLanguage(TEMP_LANG);
+            OutspokenManager.SwitchLanguage(systemLanguage);
 
             if (Application.platform == RuntimePlatform.Switch || EmulateSwitch)
             {
@@ -415,12 +414,12 @@ namespace FootballDrama
 
                 //HACK 2d array list
                 int numTeams = 10;
-                int numOfMatchesAtDay = (numTeams - 1) * 2;
+                int numOfMatchDays = (numTeams - 1) * 2;
                 int numOfMatchPerDay = numTeams / 2;
 
-                dl.PlayedMatches = new Match[numOfMatchesAtDay, numOfMatchPerDay];
+                dl.PlayedMatches = new Match[numOfMatchDays, numOfMatchPerDay];
 
-                for (int i = 0; i < numOfMatchesAtDay; i++)
+                for (int i = 0; i < numOfMatchDays; i++)
                 {
                     for (int j = 0; j < numOfMatchPerDay; j++)
                     {
@@ -466,10 +465,10 @@ namespace FootballDrama
                 DataManager.SavedDataSerializer.DeserializedIntoScriptableObject(dataField.Ted, FVManager.I().Ted);
                 DataManager.SavedDataSerializer.DeserializedIntoScriptableObject(dataField.Pasolini, FVManager.I().Pasolini);
 
-                StoryStepConfig.StepName TEMP_CurrentStep = dataField.Step;
-                Delogger.Log("STEP", "current step -> " + TEMP_CurrentStep);
+                StoryStepConfig.StepName restoredStep = dataField.Step;
+                Delogger.Log("STEP", "current step -> " + restoredStep);
 
-                dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(TEMP_CurrentStep);
+                dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(restoredStep);
                 dl.CurrentStoryStep.StoryStepState.Run();
 
                 return;
@@ -522,15 +521,13 @@ namespace FootballDrama
 
             dl.AtChampionshipWeek = ES3.Load<int>("AtChampionshipWeek", eS3Settings);
             dl.PlayedMatches = ES3.Load<Match[,]>("PlayedMatches", eS3Settings);
-            string TEMP__objectToSaveInJson = JsonUtility.ToJson(dl.PlayedMatches);
-            Delogger.Log("SAVE", "Load played -- "+ TEMP__objectToSaveInJson);
+            Delogger.Log("SAVE", "Load played -- " + JsonUtility.ToJson(dl.PlayedMatches));
 
 			dl.LatestCompletedCalcMatch = ES3.Load<Match>("LatestCompletedCalcMatch", eS3Settings);
-			string TEMP__objectToSaveInJson1 = JsonUtility.ToJson(dl.LatestCompletedCalcMatch);
-			Delogger.Log("SAVE", "Load latest -- " + TEMP__objectToSaveInJson1);
+			Delogger.Log("SAVE", "Load latest -- " + JsonUtility.ToJson(dl.LatestCompletedCalcMatch));
 
-			StoryStepConfig.StepName TEMP_Step = ES3.Load<StoryStepConfig.StepName>("currentStoryStep.Step", eS3Settings);
-            dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(TEMP_Step);
+			StoryStepConfig.StepName savedStep = ES3.Load<StoryStepConfig.StepName>("currentStoryStep.Step", eS3Settings);
+            dl.CurrentStoryStep = StoryStepConfig.StoryStep.Get(savedStep);
             dl.CurrentStoryStep.StoryStepState.Run();
             ClubInstance.Calc = ES3.Load<ClubInstance>("ClubInstance.Calc", eS3Settings);
 

@@ -11,9 +11,9 @@ namespace FootballDrama
         public static void AddToChampionshipWeek(int add)
         {
             var fvm = FVManager.I();
-            var num = fvm.AtChampionshipWeek + add;
-            fvm.PlayedMatches = GeneratePlayedMatches(num, fvm.AllFixtures);
-            fvm.AtChampionshipWeek = num;
+            var newWeek = fvm.AtChampionshipWeek + add;
+            fvm.PlayedMatches = GeneratePlayedMatches(newWeek, fvm.AllFixtures);
+            fvm.AtChampionshipWeek = newWeek;
         }
 
         public static List<List<ClubInstance.ClubName[]>> SetupRandom()
@@ -57,31 +57,31 @@ namespace FootballDrama
             var listGiornate = new List<List<ClubInstance.ClubName[]>>();
             int totalOpponents = listTeamConfigShuffled.Count - 1;
             int midPoint = listTeamConfigShuffled.Count / 2;
-            var listMest = new List<ClubInstance.ClubName>();
-            listMest.AddRange(listTeamConfigShuffled.Skip(midPoint).Take(midPoint));
-            listMest.AddRange(listTeamConfigShuffled.Skip(1).Take(midPoint - 1).ToArray().Reverse());
-            int mestSize = listMest.Count;
+            var ring = new List<ClubInstance.ClubName>();
+            ring.AddRange(listTeamConfigShuffled.Skip(midPoint).Take(midPoint));
+            ring.AddRange(listTeamConfigShuffled.Skip(1).Take(midPoint - 1).ToArray().Reverse());
+            int ringSize = ring.Count;
             for (int round = 0; round < totalOpponents; round++)
             {
                 var giornata = new List<ClubInstance.ClubName[]>();
-                int teamIdx = round % mestSize;
+                int teamIdx = round % ringSize;
                 if (!TT.IsEven(round))
                 {
-                    giornata.Add(new []{listMest[teamIdx], listTeamConfigShuffled[0]});
+                    giornata.Add(new []{ring[teamIdx], listTeamConfigShuffled[0]});
                 }else
                 {
-                    giornata.Add(new[] { listTeamConfigShuffled[0], listMest[teamIdx] });
+                    giornata.Add(new[] { listTeamConfigShuffled[0], ring[teamIdx] });
                 }
                     for (int idx = 1; idx < midPoint; idx++)
                 {
-                    int firstTeamIdx = (round + idx) % mestSize;
-                    int secondTeamIdx = (round + mestSize - idx) % mestSize;
+                    int firstTeamIdx = (round + idx) % ringSize;
+                    int secondTeamIdx = (round + ringSize - idx) % ringSize;
                     if (TT.IsEven(round))
                     {
-                        secondTeamIdx = (round + idx) % mestSize;
-                        firstTeamIdx = (round + mestSize - idx) % mestSize;
+                        secondTeamIdx = (round + idx) % ringSize;
+                        firstTeamIdx = (round + ringSize - idx) % ringSize;
                     }
-                    giornata.Add(new[] { listMest[firstTeamIdx], listMest[secondTeamIdx] });
+                    giornata.Add(new[] { ring[firstTeamIdx], ring[secondTeamIdx] });
                 }
                 TT.Shuffle(giornata);
                 listGiornate.Add(giornata);
@@ -108,40 +108,40 @@ namespace FootballDrama
                 int matchInWeek = 0;
                 foreach (var match in round)
                 {
-                    var do_res = new Match();
-                    do_res.HomeID = match[0];
-                    do_res.VisitorsID = match[1];
+                    var played = new Match();
+                    played.HomeID = match[0];
+                    played.VisitorsID = match[1];
                     bool result_forced = false;
                     var fvm = FVManager.I();
-                    if (do_res.HomeID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
+                    if (played.HomeID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
                     {
                         if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
                         {
-                            do_res.HomeScore = 2;
-                            do_res.VisitorsScore = 0;
+                            played.HomeScore = 2;
+                            played.VisitorsScore = 0;
                             result_forced = true;
                             fvm.Rocco.WalletFromNotLosses += 3;
                         }
                         else if(fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_LOSING)
                         {
-                            do_res.HomeScore = 0;
-                            do_res.VisitorsScore = 2;
+                            played.HomeScore = 0;
+                            played.VisitorsScore = 2;
                             result_forced = true;
                         }
                     }
-                    else if (do_res.VisitorsID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
+                    else if (played.VisitorsID == ClubInstance.ClubName.Calchester_Assembled && week == upToWeek - 1)
                     {
                         if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
                         {
-                            do_res.HomeScore = 0;
-                            do_res.VisitorsScore = 2; 
+                            played.HomeScore = 0;
+                            played.VisitorsScore = 2; 
                             result_forced = true;
                             fvm.Rocco.WalletFromNotLosses += 3;
                         }
                         else if (fvm.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_LOSING)
                         {
-                            do_res.HomeScore = 2;
-                            do_res.VisitorsScore = 0;
+                            played.HomeScore = 2;
+                            played.VisitorsScore = 0;
                             result_forced = true;
                         }
                     }
@@ -149,11 +149,11 @@ namespace FootballDrama
                     if (!result_forced)
                     {	
                         //Making all result possible in the same proportion
-                        do_res.HomeScore = UnityEngine.Random.Range(0, 4);
-                        do_res.VisitorsScore = UnityEngine.Random.Range(0, 4);
+                        played.HomeScore = UnityEngine.Random.Range(0, 4);
+                        played.VisitorsScore = UnityEngine.Random.Range(0, 4);
                     }
 
-                    playedMatches[week, matchInWeek] = do_res;
+                    playedMatches[week, matchInWeek] = played;
                     matchInWeek++;
                 }
                 week++;
@@ -185,12 +185,12 @@ namespace FootballDrama
                         continue;
                     }
                 }
-                var do_res = new Match();
-                do_res.HomeID = match[0];
-                do_res.VisitorsID = match[1];
-                do_res.HomeScore = UnityEngine.Random.Range(0, 4);
-                do_res.VisitorsScore = UnityEngine.Random.Range(0, 4);
-                FVManager.I().PlayedMatches[weekIdx, indMatchInWeek] = do_res;
+                var played = new Match();
+                played.HomeID = match[0];
+                played.VisitorsID = match[1];
+                played.HomeScore = UnityEngine.Random.Range(0, 4);
+                played.VisitorsScore = UnityEngine.Random.Range(0, 4);
+                FVManager.I().PlayedMatches[weekIdx, indMatchInWeek] = played;
                 indMatchInWeek++;
             }
         }
@@ -199,20 +199,20 @@ namespace FootballDrama
         {
             var result = new List<Standing>();
             var matches = FVManager.I().PlayedMatches;
-            int uI = matches.GetUpperBound(0);
-            int uD = matches.GetUpperBound(1);
-            for (int xI = matches.GetLowerBound(0); xI <= uI; xI++)
+            int lastWeek = matches.GetUpperBound(0);
+            int lastMatchInWeek = matches.GetUpperBound(1);
+            for (int week = matches.GetLowerBound(0); week <= lastWeek; week++)
             {
-                for (int xD = matches.GetLowerBound(1); xD <= uD; xD++)
+                for (int matchInWeek = matches.GetLowerBound(1); matchInWeek <= lastMatchInWeek; matchInWeek++)
                 {
-                    Match match = matches[xI, xD];
+                    Match match = matches[week, matchInWeek];
                     if(match == null) { Delogger.Log("STANDING", "not played"); continue; }
                     Standing home = null;
                     Standing visitors = null;
-                    foreach (var pair in result)
+                    foreach (var standing in result)
                     {
-                        if (pair.Name == match.HomeID) home = pair;
-                        if (pair.Name == match.VisitorsID) visitors = pair;
+                        if (standing.Name == match.HomeID) home = standing;
+                        if (standing.Name == match.VisitorsID) visitors = standing;
                     }
                     if (home == null)
                     {
@@ -239,7 +239,7 @@ namespace FootballDrama
                         home.Points += 3;
                         if (home.GamesPlayed < 5)
                         {
-                            home.PointsInLast4Games += 3;
+                            home.PointsInFirst4Games += 3;
                         }
                     }
                     else if (match.HomeScore == match.VisitorsScore)
@@ -250,11 +250,11 @@ namespace FootballDrama
                         visitors.Points++;
                         if (home.GamesPlayed < 5)
                         {
-                            home.PointsInLast4Games++;
+                            home.PointsInFirst4Games++;
                         }
                         if (visitors.GamesPlayed < 5)
                         {
-                            visitors.PointsInLast4Games++;
+                            visitors.PointsInFirst4Games++;
                         }
                     }
                     else
@@ -264,7 +264,7 @@ namespace FootballDrama
                         visitors.Points += 3;
                         if (visitors.GamesPlayed < 5)
                         {
-                            visitors.PointsInLast4Games += 3;
+                            visitors.PointsInFirst4Games += 3;
                         }
                     }
                 }
@@ -281,26 +281,26 @@ namespace FootballDrama
                     standing.Draw = 0;
                     standing.Points = 0;
                     standing.GamesPlayed = 0;
-                    standing.PointsInLast4Games = 0;
+                    standing.PointsInFirst4Games = 0;
                     standing.GoalsScored = 0;
                     standing.GoalsConceded = 0;
                     result.Add(standing);
                 }
-                result.Sort(delegate(Standing pair1, Standing pair2)
+                result.Sort(delegate(Standing a, Standing b)
                 {
-                    return pair1.Name.ToString().CompareTo(pair2.Name.ToString());
+                    return a.Name.ToString().CompareTo(b.Name.ToString());
                 });
             } 
             else 
             {
                 result.Sort(
-                    delegate (Standing pair1, Standing pair2)
+                    delegate (Standing a, Standing b)
                     {
-                        if (pair1.Points != pair2.Points)
+                        if (a.Points != b.Points)
                         {
-                            return pair2.Points.CompareTo(pair1.Points);
+                            return b.Points.CompareTo(a.Points);
                         }
-                        return (pair2.GoalsScored - pair2.GoalsConceded).CompareTo(pair1.GoalsScored - pair1.GoalsConceded);
+                        return (b.GoalsScored - b.GoalsConceded).CompareTo(a.GoalsScored - a.GoalsConceded);
                     });
             }
             var posCounter = 1;
@@ -329,7 +329,7 @@ namespace FootballDrama
             public int Lost;
             public int Points;
             public int GamesPlayed;
-            public int PointsInLast4Games;
+            public int PointsInFirst4Games;
             public int GoalsScored;
             public int GoalsConceded;
             public int Position; // 1 based
