@@ -28,11 +28,11 @@ namespace FootballDrama
             return null;
         }
 
-        public Sprite GetSpriteForTrainingCard(string cardTypeType)
+        public Sprite GetSpriteForTrainingCard(string cardType)
         {
             foreach (IdImage mid in TrainingPreview)
             {
-                if (mid.Name == cardTypeType)
+                if (mid.Name == cardType)
                     return mid.Image;
             }
 
