@@ -41,25 +41,25 @@ internal abstract class HidDevice : JoystickElement, IDisposable {
     /// <summary>Product name.</summary>
     public string CSvweQxHQPFWzBxoxQrXSBKSLXjE { get { return device.DisplayName; } }
     /// <summary>Manufacturer.</summary>
-    public string RGMhkfkaKMzzGqLkyoezsvHvZcL { get { return device.DevicePath; } }
+    public string RGMhkfkaKMzzGqLkyoezsvHvZcL { get { return device.Manufacturer; } }
     /// <summary>Serial number.</summary>
-    public string LcxiRwdOkfScdaitLPshjHyRAHXH { get { return device.ManufacturerName; } }
+    public string LcxiRwdOkfScdaitLPshjHyRAHXH { get { return device.SerialNumber; } }
     /// <summary>Hardware identifier: the vendor/product guid.</summary>
-    public string JvtWlWHooZjZvbrRxlsDsmmyQIo { get { return device.InstanceGuid.ToString(); } }
+    public string JvtWlWHooZjZvbrRxlsDsmmyQIo { get { return device.ProductGuid.ToString(); } }
     /// <summary>Vendor id.</summary>
     public int JUAqVOqyARhYNLoyKGORBcFAxfb { get { return device.VendorId; } }
     /// <summary>Product id.</summary>
     public int DnqFkukAdqHIQALhoRdLOABxkKUp { get { return device.ProductId; } }
     /// <summary>Version number.</summary>
-    public long fEqdPSuxuuCoQAgcbwoLyeqzDQC { get { return device.Timestamp; } }
+    public long fEqdPSuxuuCoQAgcbwoLyeqzDQC { get { return device.VersionNumber; } }
     /// <summary>Location id.</summary>
-    public long PaAXSzWpuTiOsQvlqjMLaXjyTSd { get { return device.CreationTime; } }
+    public long PaAXSzWpuTiOsQvlqjMLaXjyTSd { get { return device.LocationId; } }
     /// <summary>Match version: the logical device within its HID device.</summary>
     public int tIfbYvlHpVsUEQCLCvgqqujZnni { get { return device.LogicalDeviceIndex; } }
     /// <summary>System id: the IOService.</summary>
     public int rGifkpvXnuwqLJisRYLQgExHUjr { get { return (int)device.InstanceId; } }
     /// <summary>Instance guid.</summary>
-    public Guid ifEzhMfJPoqYZMwkYICIcxLnGNA { get { return device.ProductGuid; } }
+    public Guid ifEzhMfJPoqYZMwkYICIcxLnGNA { get { return device.InstanceGuid; } }
     /// <summary>Controller extension of the driver.</summary>
     public Controller.Extension ypNADDciDLsxEGMisldNsLcEwod { get { return device.Extension; } }
     /// <summary>Input manager source.</summary>
@@ -67,7 +67,7 @@ internal abstract class HidDevice : JoystickElement, IDisposable {
     /// <summary>Active (not disposed).</summary>
     public bool brIjElJURKVHLDWMFBVLUqClGvs { get { return !disposed; } }
 
-    public Guid ProductGuid { get { return device.ProductGuid; } }
+    public Guid ProductGuid { get { return device.InstanceGuid; } }
 
     #endregion
 

@@ -26,7 +26,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
     // CFTypes
     private IntPtr _runLoop;
 
-    private HidUsage _multiUsage;
+    private HidUsage _primaryUsage;
     private List<HidElement> _inputElements;
     private Dictionary<uint, HidElement> _uniqueIdToElementLookup;
     private bool _isAvailable;
@@ -41,7 +41,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
     private bool _isListening;
     private DeviceConnectionType _connectionType;
     private readonly Guid _hidProductGuid;
-    private readonly Guid _guid;
+    private readonly Guid _instanceGuid;
     private HIDDeviceDriver _driver;
     private Controller.Extension _extension;
     private HidInputReader _inputReader;
@@ -82,7 +82,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         _pendingReadCount = 0;
 
         // check for Steam Controller
-        if (CreationTime == 0L && VendorId == 1118 && ProductId == 0x028E && string.Equals(DevicePath, "Microsoft", StringComparison.OrdinalIgnoreCase))
+        if (LocationId == 0L && VendorId == 1118 && ProductId == 0x028E && string.Equals(Manufacturer, "Microsoft", StringComparison.OrdinalIgnoreCase))
         {
             HidStateKind platform = HidStateKind.Centered;
             if (DisplayName.StartsWith("GamePad-", StringComparison.OrdinalIgnoreCase)) platform = HidStateKind.Increasing;
@@ -111,7 +111,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
 
         _hidProductGuid = MiscTools.CreateHIDProductGuid(VendorId, ProductId);
-        _guid = MiscTools.CreateGuidHashSHA1(string.Concat(DevicePath ?? string.Empty, DisplayName ?? string.Empty, VendorId, ProductId, ManufacturerName ?? string.Empty, Timestamp.ToString(), SerialNumber ?? string.Empty, logicalDeviceIndex));
+        _instanceGuid = MiscTools.CreateGuidHashSHA1(string.Concat(Manufacturer ?? string.Empty, DisplayName ?? string.Empty, VendorId, ProductId, SerialNumber ?? string.Empty, VersionNumber.ToString(), Transport ?? string.Empty, logicalDeviceIndex));
     }
 
     public OperationMode Mode
@@ -179,7 +179,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         return CollectionTools.GetDictionaryValueSafe<uint, HidElement>(_uniqueIdToElementLookup, uniqueId);
     }
 
-    public HidUsage Usage2 { get { return _multiUsage; } }
+    public HidUsage PrimaryUsage { get { return _primaryUsage; } }
 
     public HidValueQueue ValueQueue { get { return _valueQueue; } }
 
@@ -307,8 +307,8 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
     public string DescribeDevice()
     {
         string s = "";
-        s += "Device Primary Usage Page = " + Usage2.UsagePage + " (0x" + Usage2.UsagePage.ToString("x") + ")\n";
-        s += "Device Primary Usage = " + Usage2.Usage + " (0x" + Usage2.Usage.ToString("x") + ")\n";
+        s += "Device Primary Usage Page = " + PrimaryUsage.UsagePage + " (0x" + PrimaryUsage.UsagePage.ToString("x") + ")\n";
+        s += "Device Primary Usage = " + PrimaryUsage.Usage + " (0x" + PrimaryUsage.Usage.ToString("x") + ")\n";
         s += "Device Ref = " + _hidDeviceRef + "\n";
         s += "Device Service = " + _serviceRef + "\n";
         s += "Logical Device Number = " + _logicalDeviceIndex + "\n";
@@ -340,7 +340,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
     }
 
-    public string DevicePath
+    public string Manufacturer
     {
         get
         {
@@ -364,7 +364,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
     }
 
-    public Guid InstanceGuid
+    public Guid ProductGuid
     {
         get
         {
@@ -372,11 +372,11 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
     }
 
-    public Guid ProductGuid
+    public Guid InstanceGuid
     {
         get
         {
-            return _guid;
+            return _instanceGuid;
         }
     }
 
@@ -404,7 +404,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
     }
 
-    public long CreationTime
+    public long LocationId
     {
         get
         {
@@ -412,7 +412,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
     }
 
-    public string ManufacturerName
+    public string SerialNumber
     {
         get
         {
@@ -420,7 +420,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
     }
 
-    public string SerialNumber
+    public string Transport
     {
         get
         {
@@ -428,7 +428,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
         }
     }
 
-    public long Timestamp
+    public long VersionNumber
     {
         get
         {
@@ -572,7 +572,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
 
         var pageId = (ushort)(long)_properties["PrimaryUsagePage"];
         var usageId = (ushort)(long)_properties["PrimaryUsage"];
-        _multiUsage = new HidUsage(pageId, usageId);
+        _primaryUsage = new HidUsage(pageId, usageId);
 
         _uniqueIdToElementLookup = new Dictionary<uint, HidElement>();
         ConstructUniqueIdToElementLookup(_inputElements);
@@ -594,7 +594,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
 
     private void SetConnectionType()
     {
-        string transport = SerialNumber;
+        string transport = Transport;
         if (transport.Equals("USB", StringComparison.OrdinalIgnoreCase))
         {
             _connectionType = DeviceConnectionType.Wired;
@@ -846,11 +846,11 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
     public static int CompareDevices(HidDevice2 x, HidDevice2 y)
     {
         // Compare by location id
-        if (x.CreationTime > y.CreationTime)
+        if (x.LocationId > y.LocationId)
         {
             return 1;
         }
-        else if (x.CreationTime < y.CreationTime)
+        else if (x.LocationId < y.LocationId)
         {
             return -1;
         }

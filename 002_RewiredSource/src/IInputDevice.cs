@@ -14,7 +14,7 @@ internal interface IInputDevice {
     string DisplayName {
         get;
     }
-    string DevicePath {
+    string Manufacturer {
         get;
     }
     int VendorId {
@@ -23,10 +23,10 @@ internal interface IInputDevice {
     int ProductId {
         get;
     }
-    Guid InstanceGuid {
+    Guid ProductGuid {
         get;
     }
-    Guid ProductGuid {
+    Guid InstanceGuid {
         get;
     }
     HIDDeviceDriver HidDriver {
@@ -35,13 +35,13 @@ internal interface IInputDevice {
     Extension Extension {
         get;
     }
-    string ManufacturerName {
-        get;
-    }
     string SerialNumber {
         get;
     }
-    long Timestamp {
+    string Transport {
+        get;
+    }
+    long VersionNumber {
         get;
     }
     ushort UsagePage {
@@ -50,7 +50,7 @@ internal interface IInputDevice {
     ushort Usage {
         get;
     }
-    long CreationTime {
+    long LocationId {
         get;
     }
 

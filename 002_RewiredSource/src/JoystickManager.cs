@@ -194,7 +194,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
             HidDevice2 device = connected[i];
             if (device == null) continue;
 
-            int j = FindJoystickIndex(_DeviceRecords, device.ProductGuid, device.InstanceId);
+            int j = FindJoystickIndex(_DeviceRecords, device.InstanceGuid, device.InstanceId);
             if (j >= 0)
             {
                 device.Dispose();
@@ -326,7 +326,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         {
             if (match.DeviceKind == 0)
             {
-                if (ignoreUsage && match.CreationTime == 0L) return;
+                if (ignoreUsage && match.LocationId == 0L) return;
                 if (ControllerDeviceFilter.IsDeviceIgnored((ushort)match.VendorId, (ushort)match.ProductId)) return;
             }
 
