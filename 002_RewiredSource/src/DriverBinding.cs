@@ -19,28 +19,28 @@ internal sealed class DriverBinding : HidDevice {
 
     #region Elements
 
-    public override JoystickKind zPVlFmrKDYsgbTewpOMJFLYiySv { get { return JoystickKind.CMrPTHIirpBkiiqGzfBgUgDoiNBI; } }
-    public override int yKCCuUVxXdAIQanuymUYsfqJuMG { get { return driver.axisCount; } }
-    public override int bRVLUHGKmrCGYUXjKgsaDolahJr { get { return driver.buttonCount; } }
-    public override int VDFRxyheppIqTPgjOeerIhGNsVs { get { return driver.hatCount; } }
+    public override JoystickKind Kind { get { return JoystickKind.CustomDriver; } }
+    public override int AxisCount { get { return driver.axisCount; } }
+    public override int ButtonCount { get { return driver.buttonCount; } }
+    public override int HatCount { get { return driver.hatCount; } }
 
     /// <summary>Axis value in [-1, 1].</summary>
-    public float WHoeLdbHQMzAySiPWlahJfoYcKo(int index) {
+    public float GetAxis(int index) {
         return Rewired.Utils.MathTools.Clamp(driver.GetAxis(index) / 65535f, -1f, 1f);
     }
 
     /// <summary>Raw axis value.</summary>
-    public int PnLDeceuNNGAHCZbfvrQbwtfYKZA(int index) {
+    public int GetAxisRaw(int index) {
         return driver.GetAxis(index);
     }
 
     /// <summary>Hat value in hundredths of a degree, -1 when centered.</summary>
-    public int TZUoeeeYAjpSpWOWCusPFwwPJjc(int index) {
+    public int GetHat(int index) {
         return driver.GetHat(index);
     }
 
     /// <summary>Button pressed.</summary>
-    public bool cvnXOMVQBxFpyOejgXJskjqySkx(int index) {
+    public bool GetButton(int index) {
         return driver.GetButton(index);
     }
 
@@ -48,8 +48,8 @@ internal sealed class DriverBinding : HidDevice {
 
     #region Vibration
 
-    public override bool qVJtHopCuSqGzYgncgGxOXnkvcp { get { return driver.motorCount > 0; } }
-    public override int EUSFerFwMBQvftGhIRFYLNKPfzsf { get { return driver.motorCount; } }
+    public override bool SupportsVibration { get { return driver.motorCount > 0; } }
+    public override int VibrationMotorCount { get { return driver.motorCount; } }
 
     public override void SetVibration(int motorIndex, float motorLevel, bool stopPrevious) {
         if (stopPrevious) driver.StopVibration();

@@ -67,17 +67,16 @@ internal sealed class FallbackDriverFactory : HidDevice {
 
     #region Sticks
 
-    /// <summary>Stick count.</summary>
-    public int IOSBjeAUNuHaKEjYgFPOHuFTkOKt { get { return sticks.Count; } }
+    public int StickCount { get { return sticks.Count; } }
 
     /// <summary>The elements of a stick.</summary>
-    public ElementCollection VapAwrqahzNfFgjaTTgTEdaHidLH(int index) {
+    public ElementCollection GetStick(int index) {
         return sticks[index];
     }
 
-    public override JoystickKind zPVlFmrKDYsgbTewpOMJFLYiySv { get { return JoystickKind.Fallback; } }
+    public override JoystickKind Kind { get { return JoystickKind.Fallback; } }
 
-    public override int yKCCuUVxXdAIQanuymUYsfqJuMG {
+    public override int AxisCount {
         get {
             int count = 0;
             foreach (ElementCollection stick in sticks) count += stick.ElementCount;
@@ -85,9 +84,9 @@ internal sealed class FallbackDriverFactory : HidDevice {
         }
     }
 
-    public override int bRVLUHGKmrCGYUXjKgsaDolahJr { get { return buttons.Count; } }
+    public override int ButtonCount { get { return buttons.Count; } }
 
-    public override int VDFRxyheppIqTPgjOeerIhGNsVs {
+    public override int HatCount {
         get {
             int count = 0;
             foreach (ElementCollection stick in sticks) count += stick.SecondaryCount;
@@ -154,9 +153,9 @@ internal sealed class FallbackDriverFactory : HidDevice {
 
     #region Vibration
 
-    public override bool qVJtHopCuSqGzYgncgGxOXnkvcp { get { return forceFeedback != null && forceFeedback.MotorCount > 0; } }
+    public override bool SupportsVibration { get { return forceFeedback != null && forceFeedback.MotorCount > 0; } }
 
-    public override int EUSFerFwMBQvftGhIRFYLNKPfzsf { get { return forceFeedback != null ? forceFeedback.MotorCount : 0; } }
+    public override int VibrationMotorCount { get { return forceFeedback != null ? forceFeedback.MotorCount : 0; } }
 
     public override void SetVibration(int motorIndex, float motorLevel, bool stopPrevious) {
         if (forceFeedback != null) forceFeedback.SetVibration(motorIndex, motorLevel, stopPrevious);

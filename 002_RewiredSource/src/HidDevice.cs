@@ -18,8 +18,7 @@ internal delegate void DetachCallback();
 
 internal enum JoystickKind {
     Fallback = 0,
-    CzVCJpgpwgnJAIWBQiEIlZJGZQt = Fallback,
-    CMrPTHIirpBkiiqGzfBgUgDoiNBI = 1
+    CustomDriver = 1
 }
 
 #endregion
@@ -38,53 +37,36 @@ internal abstract class HidDevice : JoystickElement, IDisposable {
 
     #region Identity
 
-    /// <summary>Product name.</summary>
-    public string CSvweQxHQPFWzBxoxQrXSBKSLXjE { get { return device.DisplayName; } }
-    /// <summary>Manufacturer.</summary>
-    public string RGMhkfkaKMzzGqLkyoezsvHvZcL { get { return device.Manufacturer; } }
-    /// <summary>Serial number.</summary>
-    public string LcxiRwdOkfScdaitLPshjHyRAHXH { get { return device.SerialNumber; } }
+    public string ProductName { get { return device.DisplayName; } }
+    public string Manufacturer { get { return device.Manufacturer; } }
+    public string SerialNumber { get { return device.SerialNumber; } }
     /// <summary>Hardware identifier: the vendor/product guid.</summary>
-    public string JvtWlWHooZjZvbrRxlsDsmmyQIo { get { return device.ProductGuid.ToString(); } }
-    /// <summary>Vendor id.</summary>
-    public int JUAqVOqyARhYNLoyKGORBcFAxfb { get { return device.VendorId; } }
-    /// <summary>Product id.</summary>
-    public int DnqFkukAdqHIQALhoRdLOABxkKUp { get { return device.ProductId; } }
-    /// <summary>Version number.</summary>
-    public long fEqdPSuxuuCoQAgcbwoLyeqzDQC { get { return device.VersionNumber; } }
-    /// <summary>Location id.</summary>
-    public long PaAXSzWpuTiOsQvlqjMLaXjyTSd { get { return device.LocationId; } }
-    /// <summary>Match version: the logical device within its HID device.</summary>
-    public int tIfbYvlHpVsUEQCLCvgqqujZnni { get { return device.LogicalDeviceIndex; } }
-    /// <summary>System id: the IOService.</summary>
-    public int rGifkpvXnuwqLJisRYLQgExHUjr { get { return (int)device.InstanceId; } }
-    /// <summary>Instance guid.</summary>
-    public Guid ifEzhMfJPoqYZMwkYICIcxLnGNA { get { return device.InstanceGuid; } }
+    public string HardwareIdentifier { get { return device.ProductGuid.ToString(); } }
+    public int VendorId { get { return device.VendorId; } }
+    public int ProductId { get { return device.ProductId; } }
+    public long Version { get { return device.VersionNumber; } }
+    public long LocationId { get { return device.LocationId; } }
+    /// <summary>The logical device within its HID device (a joystick record's match version).</summary>
+    public int LogicalDeviceIndex { get { return device.LogicalDeviceIndex; } }
+    /// <summary>The IOService.</summary>
+    public int SystemId { get { return (int)device.InstanceId; } }
+    public Guid InstanceGuid { get { return device.InstanceGuid; } }
     /// <summary>Controller extension of the driver.</summary>
-    public Controller.Extension ypNADDciDLsxEGMisldNsLcEwod { get { return device.Extension; } }
-    /// <summary>Input manager source.</summary>
-    public InputSource uVKKWCKiHlWOaFtCGAIgpfAdvTf { get { return InputSource.Native; } }
+    public Controller.Extension Extension { get { return device.Extension; } }
+    public InputSource InputManagerSource { get { return InputSource.Native; } }
     /// <summary>Active (not disposed).</summary>
-    public bool brIjElJURKVHLDWMFBVLUqClGvs { get { return !disposed; } }
-
-    public Guid ProductGuid { get { return device.InstanceGuid; } }
+    public bool IsActive { get { return !disposed; } }
 
     #endregion
 
     #region Elements
 
-    /// <summary>Kind.</summary>
-    public abstract JoystickKind zPVlFmrKDYsgbTewpOMJFLYiySv { get; }
-    /// <summary>Axis count.</summary>
-    public abstract int yKCCuUVxXdAIQanuymUYsfqJuMG { get; }
-    /// <summary>Button count.</summary>
-    public abstract int bRVLUHGKmrCGYUXjKgsaDolahJr { get; }
-    /// <summary>Hat count.</summary>
-    public abstract int VDFRxyheppIqTPgjOeerIhGNsVs { get; }
-    /// <summary>Supports vibration.</summary>
-    public abstract bool qVJtHopCuSqGzYgncgGxOXnkvcp { get; }
-    /// <summary>Vibration motor count.</summary>
-    public abstract int EUSFerFwMBQvftGhIRFYLNKPfzsf { get; }
+    public abstract JoystickKind Kind { get; }
+    public abstract int AxisCount { get; }
+    public abstract int ButtonCount { get; }
+    public abstract int HatCount { get; }
+    public abstract bool SupportsVibration { get; }
+    public abstract int VibrationMotorCount { get; }
 
     public virtual bool IsButtonPressureSensitive(int index) {
         return false;
@@ -126,12 +108,12 @@ internal abstract class HidDevice : JoystickElement, IDisposable {
     /// <summary>Strict: the same device instance. Relaxed: the same vendor, product, name and logical device.</summary>
     public bool Matches(HidDevice other, bool strict) {
         if (other == null) return false;
-        if (ReferenceEquals(other, this) || (other.ProductGuid == ProductGuid && other.rGifkpvXnuwqLJisRYLQgExHUjr == rGifkpvXnuwqLJisRYLQgExHUjr)) return true;
+        if (ReferenceEquals(other, this) || (other.InstanceGuid == InstanceGuid && other.SystemId == SystemId)) return true;
         if (strict) return false;
-        return other.JUAqVOqyARhYNLoyKGORBcFAxfb == JUAqVOqyARhYNLoyKGORBcFAxfb
-            && other.DnqFkukAdqHIQALhoRdLOABxkKUp == DnqFkukAdqHIQALhoRdLOABxkKUp
-            && other.CSvweQxHQPFWzBxoxQrXSBKSLXjE == CSvweQxHQPFWzBxoxQrXSBKSLXjE
-            && other.tIfbYvlHpVsUEQCLCvgqqujZnni == tIfbYvlHpVsUEQCLCvgqqujZnni;
+        return other.VendorId == VendorId
+            && other.ProductId == ProductId
+            && other.ProductName == ProductName
+            && other.LogicalDeviceIndex == LogicalDeviceIndex;
     }
 
     public static int CompareDevices(HidDevice x, HidDevice y) {

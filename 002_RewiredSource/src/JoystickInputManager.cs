@@ -780,7 +780,7 @@ class JoystickInputManager : PlatformInputManager {
         [CustomObfuscation(rename = false)]
         public string name {
             get {
-                if(controllerName == "Unknown Controller") return joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE; // product name
+                if(controllerName == "Unknown Controller") return joystick.ProductName;
 
                 return controllerName;
             }
@@ -800,7 +800,7 @@ class JoystickInputManager : PlatformInputManager {
         public System.Guid instanceGuid {
             get {
                 if(!IsActive) return System.Guid.Empty;
-                return joystick.ifEzhMfJPoqYZMwkYICIcxLnGNA;
+                return joystick.InstanceGuid;
             }
         }
 
@@ -813,7 +813,7 @@ class JoystickInputManager : PlatformInputManager {
         public Rewired.Controller.Extension extension {
             get {
                 if(!IsActive) return null;
-                return joystick.ypNADDciDLsxEGMisldNsLcEwod;
+                return joystick.Extension;
             }
         }
 
@@ -851,19 +851,19 @@ class JoystickInputManager : PlatformInputManager {
             getHardwareJoystickMap = getHardwareJoystickMap_InputManager;
             this.wakeSystemDelegate = wakeSystemDelegate;
 
-            stickCount = joystick.zPVlFmrKDYsgbTewpOMJFLYiySv == JoystickKind.CzVCJpgpwgnJAIWBQiEIlZJGZQt ? ((FallbackDriverFactory)joystick).IOSBjeAUNuHaKEjYgFPOHuFTkOKt : 0;
+            stickCount = joystick.Kind == JoystickKind.Fallback ? ((FallbackDriverFactory)joystick).StickCount : 0;
 
-            axisCount = joystick.yKCCuUVxXdAIQanuymUYsfqJuMG;
-            buttonCount = joystick.bRVLUHGKmrCGYUXjKgsaDolahJr;
+            axisCount = joystick.AxisCount;
+            buttonCount = joystick.ButtonCount;
             hardwareAxisCount = axisCount;
             hardwareButtonCount = buttonCount;
-            hardwareHatCount = joystick.VDFRxyheppIqTPgjOeerIhGNsVs;
+            hardwareHatCount = joystick.HatCount;
 
             // "null" Ids
             inputManagerIdValue = -1;
             rewiredIdValue = -1;
 
-            systemIdValue = joystick.rGifkpvXnuwqLJisRYLQgExHUjr;
+            systemIdValue = joystick.SystemId;
 
             HardwareIndex = hardwareIndex;
 
@@ -874,16 +874,16 @@ class JoystickInputManager : PlatformInputManager {
             isUnknownController = HardwareGuid == Guid.Empty; // unknown controller
 
             sticks = new StickState[stickCount];
-            switch (joystick.zPVlFmrKDYsgbTewpOMJFLYiySv) {
-                case JoystickKind.CzVCJpgpwgnJAIWBQiEIlZJGZQt:
+            switch (joystick.Kind) {
+                case JoystickKind.Fallback:
                     for(int i = 0; i < stickCount; i++) {
-                        sticks[i] = new StickState(((FallbackDriverFactory)joystick).VapAwrqahzNfFgjaTTgTEdaHidLH(i));
+                        sticks[i] = new StickState(((FallbackDriverFactory)joystick).GetStick(i));
                     }
                     axisPositions = new float[0]; // prevent exceptions
                     hatValues = new int[0];
                     ArrayTools.Fill(axisPositions, -1.0f);
                     break;
-                case JoystickKind.CMrPTHIirpBkiiqGzfBgUgDoiNBI:
+                case JoystickKind.CustomDriver:
                     axisPositions = new float[hardwareAxisCount];
                     hatValues = new int[hardwareHatCount];
                     break;
@@ -908,7 +908,7 @@ class JoystickInputManager : PlatformInputManager {
             get {
                 if(disposed) return false;
                 if(joystick == null) return false;
-                return joystick.brIjElJURKVHLDWMFBVLUqClGvs;
+                return joystick.IsActive;
             }
         }
 
@@ -916,7 +916,7 @@ class JoystickInputManager : PlatformInputManager {
         public void SetVibration(float amount, int motorIndex) {
             if(!IsActive) return;
             if(joystick == null) return;
-            if(!joystick.qVJtHopCuSqGzYgncgGxOXnkvcp) return; // supports vibration
+            if(!joystick.SupportsVibration) return;
 
             joystick.SetVibration(motorIndex, amount, false);
         }
@@ -925,7 +925,7 @@ class JoystickInputManager : PlatformInputManager {
         public void StopVibration() {
             if(!IsActive) return;
             if(joystick == null) return;
-            if(!joystick.qVJtHopCuSqGzYgncgGxOXnkvcp) return; // supports vibration
+            if(!joystick.SupportsVibration) return;
 
             joystick.StopVibration();
         }
@@ -1066,7 +1066,7 @@ class JoystickInputManager : PlatformInputManager {
             if(!IsActive) return;
 
             joystick.Update();
-            if(joystick.zPVlFmrKDYsgbTewpOMJFLYiySv == JoystickKind.CMrPTHIirpBkiiqGzfBgUgDoiNBI) {
+            if(joystick.Kind == JoystickKind.CustomDriver) {
                 ReadDriverValues();
             }
 
@@ -1604,21 +1604,21 @@ class JoystickInputManager : PlatformInputManager {
 
         */
         void FillInfo(BridgedControllerHWInfo a) {
-            a.inputManagerSource = joystick.uVKKWCKiHlWOaFtCGAIgpfAdvTf; // source
+            a.inputManagerSource = joystick.InputManagerSource;
             a.inputSource = a.inputManagerSource;
             a.deviceType = joystickDeviceType;
-            a.hardwareIdentifier = joystick.JvtWlWHooZjZvbrRxlsDsmmyQIo;
+            a.hardwareIdentifier = joystick.HardwareIdentifier;
             a.hardwareAxisCount = hardwareAxisCount;
             a.hardwareButtonCount = hardwareButtonCount;
             a.hardwareHatCount = hardwareHatCount;
-            a.hw_productName = joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE;
-            a.hw_productId = joystick.DnqFkukAdqHIQALhoRdLOABxkKUp;
-            a.hw_manufacturer = joystick.RGMhkfkaKMzzGqLkyoezsvHvZcL;
-            a.hw_serialNumber = joystick.LcxiRwdOkfScdaitLPshjHyRAHXH;
-            a.hw_vendorId = joystick.JUAqVOqyARhYNLoyKGORBcFAxfb;
-            a.hw_version = (int)joystick.fEqdPSuxuuCoQAgcbwoLyeqzDQC;
-            a.hw_supportsVibration = joystick.qVJtHopCuSqGzYgncgGxOXnkvcp;
-            a.hw_localVibrationMotorCount = joystick != null ? joystick.EUSFerFwMBQvftGhIRFYLNKPfzsf : 0;
+            a.hw_productName = joystick.ProductName;
+            a.hw_productId = joystick.ProductId;
+            a.hw_manufacturer = joystick.Manufacturer;
+            a.hw_serialNumber = joystick.SerialNumber;
+            a.hw_vendorId = joystick.VendorId;
+            a.hw_version = (int)joystick.Version;
+            a.hw_supportsVibration = joystick.SupportsVibration;
+            a.hw_localVibrationMotorCount = joystick != null ? joystick.VibrationMotorCount : 0;
         }
 
         /**
@@ -1631,8 +1631,8 @@ class JoystickInputManager : PlatformInputManager {
             a.sourceJoystick = this;
 
             a.gameHardwareMap = hardwareMap.ToGameHardwareControllerMap();
-            a.instanceName = joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE;
-            a.productName = joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE; // productName
+            a.instanceName = joystick.ProductName;
+            a.productName = joystick.ProductName;
             a.isXInputDevice = false;
 
             a.axisCount = axisCount;
@@ -1675,17 +1675,17 @@ class JoystickInputManager : PlatformInputManager {
 
             // load native data
             for(int i = 0; i < hardwareAxisCount; i++) {
-                axisPositions[i] = osxDevice.WHoeLdbHQMzAySiPWlahJfoYcKo(i);
+                axisPositions[i] = osxDevice.GetAxis(i);
             }
 
             // convert buttons
             for(int i = 0; i < hardwareButtonCount; i++) {
-                buttons[i].SetValue(osxDevice.cvnXOMVQBxFpyOejgXJskjqySkx(i) ? 1 : 0, 0.0, false);
+                buttons[i].SetValue(osxDevice.GetButton(i) ? 1 : 0, 0.0, false);
             }
 
             // convert hats
             for(int i = 0; i < hatValues.Length; i++) {
-                hatValues[i] = osxDevice.TZUoeeeYAjpSpWOWCusPFwwPJjc(i);
+                hatValues[i] = osxDevice.GetHat(i);
             }
         }
 
@@ -2159,14 +2159,14 @@ class JoystickInputManager : PlatformInputManager {
                 records[i].hardwareAxisCount = sourceJoystick.hardwareAxisCount;
                 records[i].hardwareButtonCount = sourceJoystick.hardwareButtonCount;
                 records[i].hardwareHatCount = sourceJoystick.hardwareHatCount;
-                records[i].productName = sourceJoystick.joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE;
-                records[i].manufacturer = sourceJoystick.joystick.RGMhkfkaKMzzGqLkyoezsvHvZcL;
-                records[i].serialNumber = sourceJoystick.joystick.LcxiRwdOkfScdaitLPshjHyRAHXH;
-                records[i].vendorId = sourceJoystick.joystick.JUAqVOqyARhYNLoyKGORBcFAxfb;
-                records[i].productId = sourceJoystick.joystick.DnqFkukAdqHIQALhoRdLOABxkKUp;
-                records[i].version = sourceJoystick.joystick.fEqdPSuxuuCoQAgcbwoLyeqzDQC;
-                records[i].locationId = sourceJoystick.joystick.PaAXSzWpuTiOsQvlqjMLaXjyTSd;
-                records[i].matchVersion = sourceJoystick.joystick.tIfbYvlHpVsUEQCLCvgqqujZnni;
+                records[i].productName = sourceJoystick.joystick.ProductName;
+                records[i].manufacturer = sourceJoystick.joystick.Manufacturer;
+                records[i].serialNumber = sourceJoystick.joystick.SerialNumber;
+                records[i].vendorId = sourceJoystick.joystick.VendorId;
+                records[i].productId = sourceJoystick.joystick.ProductId;
+                records[i].version = sourceJoystick.joystick.Version;
+                records[i].locationId = sourceJoystick.joystick.LocationId;
+                records[i].matchVersion = sourceJoystick.joystick.LogicalDeviceIndex;
                 RemoveDuplicates(sourceJoystick.rewiredId, i);
                 return; // only need to process one
             }
@@ -2185,14 +2185,14 @@ class JoystickInputManager : PlatformInputManager {
             element.hardwareAxisCount = joystick.hardwareAxisCount;
             element.hardwareButtonCount = joystick.hardwareButtonCount;
             element.hardwareHatCount = joystick.hardwareHatCount;
-            element.productName = joystick.joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE;
-            element.manufacturer = joystick.joystick.RGMhkfkaKMzzGqLkyoezsvHvZcL;
-            element.serialNumber = joystick.joystick.LcxiRwdOkfScdaitLPshjHyRAHXH;
-            element.vendorId = joystick.joystick.JUAqVOqyARhYNLoyKGORBcFAxfb;
-            element.productId = joystick.joystick.DnqFkukAdqHIQALhoRdLOABxkKUp;
-            element.version = joystick.joystick.fEqdPSuxuuCoQAgcbwoLyeqzDQC;
-            element.locationId = joystick.joystick.PaAXSzWpuTiOsQvlqjMLaXjyTSd;
-            element.matchVersion = joystick.joystick.tIfbYvlHpVsUEQCLCvgqqujZnni;
+            element.productName = joystick.joystick.ProductName;
+            element.manufacturer = joystick.joystick.Manufacturer;
+            element.serialNumber = joystick.joystick.SerialNumber;
+            element.vendorId = joystick.joystick.VendorId;
+            element.productId = joystick.joystick.ProductId;
+            element.version = joystick.joystick.Version;
+            element.locationId = joystick.joystick.LocationId;
+            element.matchVersion = joystick.joystick.LogicalDeviceIndex;
             l.Add(element);
             RemoveDuplicates(joystick.rewiredId, records.Count - 1);
         }
@@ -2268,24 +2268,24 @@ class JoystickInputManager : PlatformInputManager {
                 if(hardwareButtonCount != a.hardwareButtonCount) return false;
                 if(hardwareAxisCount != a.hardwareAxisCount) return false;
                 if(hardwareHatCount != a.hardwareHatCount) return false;
-                if(matchVersion != a.joystick.tIfbYvlHpVsUEQCLCvgqqujZnni) return false;
+                if(matchVersion != a.joystick.LogicalDeviceIndex) return false;
 
                 if(matchMode == MatchMode.Strict) {
-                    if(vendorId != a.joystick.JUAqVOqyARhYNLoyKGORBcFAxfb) return false; // vendorId
-                    if(productId != a.joystick.DnqFkukAdqHIQALhoRdLOABxkKUp) return false; // productId
-                    if(version != a.joystick.fEqdPSuxuuCoQAgcbwoLyeqzDQC) return false; // version
-                    if(serialNumber != a.joystick.LcxiRwdOkfScdaitLPshjHyRAHXH) return false; // serialNumber
-                    if(productName != a.joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE) return false; // productName
-                    if(manufacturer != a.joystick.RGMhkfkaKMzzGqLkyoezsvHvZcL) return false; // manufacturer
+                    if(vendorId != a.joystick.VendorId) return false;
+                    if(productId != a.joystick.ProductId) return false;
+                    if(version != a.joystick.Version) return false;
+                    if(serialNumber != a.joystick.SerialNumber) return false;
+                    if(productName != a.joystick.ProductName) return false;
+                    if(manufacturer != a.joystick.Manufacturer) return false;
                     return true;
                 }
 
                 if(matchMode == MatchMode.Relaxed) {
-                    if(vendorId != a.joystick.JUAqVOqyARhYNLoyKGORBcFAxfb) return false; // vendorId
-                    if(productId != a.joystick.DnqFkukAdqHIQALhoRdLOABxkKUp) return false; // productId
-                    if(version != a.joystick.fEqdPSuxuuCoQAgcbwoLyeqzDQC) return false; // version
-                    if(productName != a.joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE) return false; // productName
-                    if(manufacturer != a.joystick.RGMhkfkaKMzzGqLkyoezsvHvZcL) return false; // manufacturer
+                    if(vendorId != a.joystick.VendorId) return false;
+                    if(productId != a.joystick.ProductId) return false;
+                    if(version != a.joystick.Version) return false;
+                    if(productName != a.joystick.ProductName) return false;
+                    if(manufacturer != a.joystick.Manufacturer) return false;
                     return true;
                 }
 

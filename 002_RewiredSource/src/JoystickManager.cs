@@ -441,14 +441,14 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         return -1;
     }
 
-    private int FindJoystickIndex(HidDevice[] devices, Guid productGuid, uint service)
+    private int FindJoystickIndex(HidDevice[] devices, Guid instanceGuid, uint service)
     {
         if (devices == null) return -1;
 
         for (int i = 0; i < devices.Length; i++)
         {
             if (devices[i] == null) continue;
-            if (devices[i].ProductGuid == productGuid && devices[i].rGifkpvXnuwqLJisRYLQgExHUjr == (int)service) return i;
+            if (devices[i].InstanceGuid == instanceGuid && devices[i].SystemId == (int)service) return i;
         }
 
         return -1;

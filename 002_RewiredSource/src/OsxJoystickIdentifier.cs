@@ -54,31 +54,31 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 			_tempString += "" + monitoredJoysticksQuantity + " connected devices:\n";
 
 			for(var i = 0; i < monitoredJoysticksQuantity; i++)
-				_tempString += _monitoredJoysticks[i].Joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE + "\n";
+				_tempString += _monitoredJoysticks[i].Joystick.ProductName + "\n";
 
 			_tempString += "\n";
 		}
 
 		var currentJoystick = _monitoredJoysticks[_selectedDeviceIndex];
-		_tempString += "Current OSX device " + _selectedDeviceIndex + ": " + currentJoystick.Joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE + "\n";
+		_tempString += "Current OSX device " + _selectedDeviceIndex + ": " + currentJoystick.Joystick.ProductName + "\n";
 		_tempString += "(Press + or - to change monitored device id.)\n\n";
 
-		AddToGui("Product Name", currentJoystick.Joystick.CSvweQxHQPFWzBxoxQrXSBKSLXjE );
-		AddToGui("Manufacturer", currentJoystick.Joystick.RGMhkfkaKMzzGqLkyoezsvHvZcL );
-		AddToGui("Vendor Id", currentJoystick.Joystick.JUAqVOqyARhYNLoyKGORBcFAxfb );
-		AddToGui("Product Id", currentJoystick.Joystick.DnqFkukAdqHIQALhoRdLOABxkKUp );
-		AddToGui("Serial Number", currentJoystick.Joystick.LcxiRwdOkfScdaitLPshjHyRAHXH );
+		AddToGui("Product Name", currentJoystick.Joystick.ProductName );
+		AddToGui("Manufacturer", currentJoystick.Joystick.Manufacturer );
+		AddToGui("Vendor Id", currentJoystick.Joystick.VendorId );
+		AddToGui("Product Id", currentJoystick.Joystick.ProductId );
+		AddToGui("Serial Number", currentJoystick.Joystick.SerialNumber );
 		_tempString += "\n";
-		if(currentJoystick.Joystick.zPVlFmrKDYsgbTewpOMJFLYiySv == JoystickKind.Fallback) {
-			AddToGui("Stick Count", ((FallbackDriverFactory)currentJoystick.Joystick).IOSBjeAUNuHaKEjYgFPOHuFTkOKt );
+		if(currentJoystick.Joystick.Kind == JoystickKind.Fallback) {
+			AddToGui("Stick Count", ((FallbackDriverFactory)currentJoystick.Joystick).StickCount );
 		}
-		AddToGui("Axis Count", currentJoystick.Joystick.yKCCuUVxXdAIQanuymUYsfqJuMG );
-		AddToGui("Button Count", currentJoystick.Joystick.bRVLUHGKmrCGYUXjKgsaDolahJr );
-		AddToGui("Hat Count", currentJoystick.Joystick.VDFRxyheppIqTPgjOeerIhGNsVs );
+		AddToGui("Axis Count", currentJoystick.Joystick.AxisCount );
+		AddToGui("Button Count", currentJoystick.Joystick.ButtonCount );
+		AddToGui("Hat Count", currentJoystick.Joystick.HatCount );
 		_tempString += "\n";
 
-		if(currentJoystick.Joystick.zPVlFmrKDYsgbTewpOMJFLYiySv == JoystickKind.Fallback) {
-			var stickCount = ((FallbackDriverFactory)currentJoystick.Joystick).IOSBjeAUNuHaKEjYgFPOHuFTkOKt;
+		if(currentJoystick.Joystick.Kind == JoystickKind.Fallback) {
+			var stickCount = ((FallbackDriverFactory)currentJoystick.Joystick).StickCount;
 			for(int i = 0; i < stickCount; i++)
 			{
 				var stick = currentJoystick.sticks[i];
@@ -95,15 +95,15 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 					AddToGui(stickHatPrefix + j, stick.buttonValues[j] );
 			}
 		}
-		else if(currentJoystick.Joystick.zPVlFmrKDYsgbTewpOMJFLYiySv == JoystickKind.CMrPTHIirpBkiiqGzfBgUgDoiNBI) {
-			for(int i = 0; i < currentJoystick.Joystick.yKCCuUVxXdAIQanuymUYsfqJuMG; i++)
+		else if(currentJoystick.Joystick.Kind == JoystickKind.CustomDriver) {
+			for(int i = 0; i < currentJoystick.Joystick.AxisCount; i++)
 			{
-				AddToGui(" Axis " + i + ":", ((DriverBinding)currentJoystick.Joystick).WHoeLdbHQMzAySiPWlahJfoYcKo(i) + " ("
-				                                + ((DriverBinding)currentJoystick.Joystick).PnLDeceuNNGAHCZbfvrQbwtfYKZA(i) + ")" );
+				AddToGui(" Axis " + i + ":", ((DriverBinding)currentJoystick.Joystick).GetAxis(i) + " ("
+				                                + ((DriverBinding)currentJoystick.Joystick).GetAxisRaw(i) + ")" );
 			}
 
-			for(int i = 0; i < currentJoystick.Joystick.VDFRxyheppIqTPgjOeerIhGNsVs; i++) {
-				AddToGui(" Hat " + i + ":", ((DriverBinding)currentJoystick.Joystick).TZUoeeeYAjpSpWOWCusPFwwPJjc(i) ); 
+			for(int i = 0; i < currentJoystick.Joystick.HatCount; i++) {
+				AddToGui(" Hat " + i + ":", ((DriverBinding)currentJoystick.Joystick).GetHat(i) ); 
 			}
 		}
 
@@ -151,8 +151,8 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 			_monitoredJoysticks.Add(new JoystickEntry(joysticks[i]));
 			Logger.Log(
 				"Found joystick! :\n" +
-				"ProductName: \"" + joysticks[i].CSvweQxHQPFWzBxoxQrXSBKSLXjE + "\"\n" +
-				"Manufacturer: \"" + joysticks[i].RGMhkfkaKMzzGqLkyoezsvHvZcL + "\"");
+				"ProductName: \"" + joysticks[i].ProductName + "\"\n" +
+				"Manufacturer: \"" + joysticks[i].Manufacturer + "\"");
 		}
 	}
 	List<HidDevice> GetConnectedDevices() {
@@ -207,20 +207,20 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 		
 		public JoystickEntry(HidDevice joy) {
 			Joystick = joy;
-			this.stickCount = joy.zPVlFmrKDYsgbTewpOMJFLYiySv == JoystickKind.Fallback ? ((FallbackDriverFactory)joy).IOSBjeAUNuHaKEjYgFPOHuFTkOKt : 0;
-			this.initialAxisCount = joy.yKCCuUVxXdAIQanuymUYsfqJuMG;
-			this.initialHatCount = joy.VDFRxyheppIqTPgjOeerIhGNsVs;
-			this.initialButtonCount = joy.bRVLUHGKmrCGYUXjKgsaDolahJr;
+			this.stickCount = joy.Kind == JoystickKind.Fallback ? ((FallbackDriverFactory)joy).StickCount : 0;
+			this.initialAxisCount = joy.AxisCount;
+			this.initialHatCount = joy.HatCount;
+			this.initialButtonCount = joy.ButtonCount;
 			this.axisCount = this.initialAxisCount;
 			this.buttonCount = this.initialButtonCount;
 			this.hatCount = this.initialHatCount;
 			this.lastButtonIndex = -1;
 			this.lastHatIndex = -1;
 			this.totalElementCount = this.initialButtonCount + this.initialHatCount * 8;
-			if(stickCount > 0 && joy.zPVlFmrKDYsgbTewpOMJFLYiySv == JoystickKind.Fallback) {
+			if(stickCount > 0 && joy.Kind == JoystickKind.Fallback) {
 				this.sticks = new StickState[this.stickCount];
 				for(int o = 0; o < this.stickCount; o++) {
-					this.sticks[o] = new StickState(((FallbackDriverFactory) joy).VapAwrqahzNfFgjaTTgTEdaHidLH(o));
+					this.sticks[o] = new StickState(((FallbackDriverFactory) joy).GetStick(o));
 				}
 			}
 
