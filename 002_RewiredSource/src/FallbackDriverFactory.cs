@@ -111,7 +111,7 @@ internal sealed class FallbackDriverFactory : HidDevice {
     private void OnValueQueueChanged(HidValueQueue queue) {
         NativeHidValue value = default(NativeHidValue);
         while (queue.TryReadValue(ref value)) {
-            uint cookie = value.Length;
+            uint cookie = value.ElementCookie;
             int rawValue = value.IntegerValue;
             value.Release();
             Binding binding;

@@ -8,18 +8,18 @@ internal static class HidDeviceInfo
         if (device == IntPtr.Zero) throw new System.ArgumentNullException();
         if (properties == null) throw new System.ArgumentNullException();
 
-        AddStringProperty(device, properties, "Product", HidPropertyKeys.hTCJgMqnVefmpseQXlnaJsTdJDX, true);
-        AddStringProperty(device, properties, "Manufacturer", HidPropertyKeys.uUlCaIvOVFGpZcCKitkAlIWbdGZ, true);
-        AddStringProperty(device, properties, "SerialNumber", HidPropertyKeys.TWJDuuPGuJgAzJDBFfuTAQKBJsXj, true);
-        AddStringProperty(device, properties, "Transport", HidPropertyKeys.klBcPyPkfLTmgqEigSpHIDUzWsr, true);
-        AddNumberProperty(device, properties, "VendorID", HidPropertyKeys.qFwCHiEeStbVYBIxdEpUhzzADMAo, true);
-        AddNumberProperty(device, properties, "ProductID", HidPropertyKeys.tTzJZzeMZZhQvbJybhcpwKVIaVG, true);
-        AddNumberProperty(device, properties, "VersionNumber", HidPropertyKeys.wsvxQnRTjQRhNkwGwURYAAGvnNY, true);
-        AddNumberProperty(device, properties, "LocationID", HidPropertyKeys.QqVCnGGICTUNWrbpybvcGGnBmfoO, true);
-        AddNumberProperty(device, properties, "PrimaryUsagePage", HidPropertyKeys.CVbklkIFnhiNywQUmajKBBZJQBi, true);
-        AddNumberProperty(device, properties, "PrimaryUsage", HidPropertyKeys.OWsQurihZPptDUNdfFzBWkXZScT, true);
-        AddNumberProperty(device, properties, "MaxInputReportSize", HidPropertyKeys.MxzSLXIIWEBLZnrVvsCIfQbJgRnH, true);
-        AddNumberProperty(device, properties, "MaxOutputReportSize", HidPropertyKeys.njTJCBNZEtREORCWyMdAhdGSGJj, true);
+        AddStringProperty(device, properties, "Product", HidPropertyKeys.kIOHIDProductKey, true);
+        AddStringProperty(device, properties, "Manufacturer", HidPropertyKeys.kIOHIDManufacturerKey, true);
+        AddStringProperty(device, properties, "SerialNumber", HidPropertyKeys.kIOHIDSerialNumberKey, true);
+        AddStringProperty(device, properties, "Transport", HidPropertyKeys.kIOHIDTransportKey, true);
+        AddNumberProperty(device, properties, "VendorID", HidPropertyKeys.kIOHIDVendorIDKey, true);
+        AddNumberProperty(device, properties, "ProductID", HidPropertyKeys.kIOHIDProductIDKey, true);
+        AddNumberProperty(device, properties, "VersionNumber", HidPropertyKeys.kIOHIDVersionNumberKey, true);
+        AddNumberProperty(device, properties, "LocationID", HidPropertyKeys.kIOHIDLocationIDKey, true);
+        AddNumberProperty(device, properties, "PrimaryUsagePage", HidPropertyKeys.kIOHIDPrimaryUsagePageKey, true);
+        AddNumberProperty(device, properties, "PrimaryUsage", HidPropertyKeys.kIOHIDPrimaryUsageKey, true);
+        AddNumberProperty(device, properties, "MaxInputReportSize", HidPropertyKeys.kIOHIDMaxInputReportSizeKey, true);
+        AddNumberProperty(device, properties, "MaxOutputReportSize", HidPropertyKeys.kIOHIDMaxOutputReportSizeKey, true);
     }
 
     /// <summary>
@@ -60,7 +60,7 @@ internal static class HidDeviceInfo
 
             elementInfo.Add("UsagePage", usagePage);
             elementInfo.Add("Usage", usage);
-            elementInfo.Add("ElementCookie", HidNativeApi.pvJMqcZYVIObTcXzImXKDtJMrLQ(element).HAFTlPVHftjqPESmhExlYUbAYGyQ);
+            elementInfo.Add("ElementCookie", HidNativeApi.IOHIDElementGetCookie(element).Value);
             elementInfo.Add("ElementRefPtr", element);
             elementInfo.Add("Name", CoreFoundationBridge.GetStringIfString(HidNativeApi.IOHIDElementGetName(element)));
             elementInfo.Add("HasNullState", HidNativeApi.IOHIDElementHasNullState(element));
@@ -72,7 +72,7 @@ internal static class HidDeviceInfo
             elementInfo.Add("Max", HidNativeApi.IOHIDElementGetLogicalMax(element).LongValue);
             elementInfo.Add("Min", HidNativeApi.IOHIDElementGetLogicalMin(element).LongValue);
 
-            if (HidNativeApi.IOHIDElementGetType(element) == HidPropertyKeys.iBdKpkSvlixmeawIldEfxRaGbVZ.ZXSoKkxutEIbMJtOSxoWkTuJQKO)
+            if (HidNativeApi.IOHIDElementGetType(element) == HidPropertyKeys.IOHIDElementType.kIOHIDElementTypeCollection)
             {
                 IntPtr[] children = CoreFoundationBridge.ToIntPtrArray(HidNativeApi.IOHIDElementGetChildren(element));
 

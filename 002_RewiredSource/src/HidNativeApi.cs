@@ -12,10 +12,10 @@ internal static class HidNativeApi {
     /// <summary>IOHIDElementCookie.</summary>
     [StructLayout(LayoutKind.Sequential)]
     public struct HidElementCookie {
-        public uint HAFTlPVHftjqPESmhExlYUbAYGyQ;
+        public uint Value;
 
         public static explicit operator uint(HidElementCookie cookie) {
-            return cookie.HAFTlPVHftjqPESmhExlYUbAYGyQ;
+            return cookie.Value;
         }
     }
 
@@ -109,8 +109,8 @@ internal static class HidNativeApi {
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
     public static extern uint IOHIDElementGetUsage(IntPtr element);
 
-    [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl, EntryPoint = "IOHIDElementGetCookie")]
-    public static extern HidElementCookie pvJMqcZYVIObTcXzImXKDtJMrLQ(IntPtr element);
+    [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
+    public static extern HidElementCookie IOHIDElementGetCookie(IntPtr element);
 
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
     public static extern IntPtr IOHIDElementGetName(IntPtr element);
@@ -145,7 +145,7 @@ internal static class HidNativeApi {
     public static extern NativeHandleValue IOHIDElementGetLogicalMin(IntPtr element);
 
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern HidPropertyKeys.iBdKpkSvlixmeawIldEfxRaGbVZ IOHIDElementGetType(IntPtr element);
+    public static extern HidPropertyKeys.IOHIDElementType IOHIDElementGetType(IntPtr element);
 
     #endregion
 

@@ -11,26 +11,25 @@ internal static class HidPropertyKeys {
 
     #region Device Property Keys
 
-    public static readonly CFString hTCJgMqnVefmpseQXlnaJsTdJDX = new CFString("Product");
-    public static readonly CFString uUlCaIvOVFGpZcCKitkAlIWbdGZ = new CFString("Manufacturer");
-    public static readonly CFString TWJDuuPGuJgAzJDBFfuTAQKBJsXj = new CFString("SerialNumber");
-    public static readonly CFString klBcPyPkfLTmgqEigSpHIDUzWsr = new CFString("Transport");
-    public static readonly CFString qFwCHiEeStbVYBIxdEpUhzzADMAo = new CFString("VendorID");
-    public static readonly CFString tTzJZzeMZZhQvbJybhcpwKVIaVG = new CFString("ProductID");
-    public static readonly CFString wsvxQnRTjQRhNkwGwURYAAGvnNY = new CFString("VersionNumber");
-    public static readonly CFString QqVCnGGICTUNWrbpybvcGGnBmfoO = new CFString("LocationID");
-    public static readonly CFString CVbklkIFnhiNywQUmajKBBZJQBi = new CFString("PrimaryUsagePage");
-    public static readonly CFString OWsQurihZPptDUNdfFzBWkXZScT = new CFString("PrimaryUsage");
-    public static readonly CFString MxzSLXIIWEBLZnrVvsCIfQbJgRnH = new CFString("MaxInputReportSize");
-    public static readonly CFString njTJCBNZEtREORCWyMdAhdGSGJj = new CFString("MaxOutputReportSize");
+    public static readonly CFString kIOHIDProductKey = new CFString("Product");
+    public static readonly CFString kIOHIDManufacturerKey = new CFString("Manufacturer");
+    public static readonly CFString kIOHIDSerialNumberKey = new CFString("SerialNumber");
+    public static readonly CFString kIOHIDTransportKey = new CFString("Transport");
+    public static readonly CFString kIOHIDVendorIDKey = new CFString("VendorID");
+    public static readonly CFString kIOHIDProductIDKey = new CFString("ProductID");
+    public static readonly CFString kIOHIDVersionNumberKey = new CFString("VersionNumber");
+    public static readonly CFString kIOHIDLocationIDKey = new CFString("LocationID");
+    public static readonly CFString kIOHIDPrimaryUsagePageKey = new CFString("PrimaryUsagePage");
+    public static readonly CFString kIOHIDPrimaryUsageKey = new CFString("PrimaryUsage");
+    public static readonly CFString kIOHIDMaxInputReportSizeKey = new CFString("MaxInputReportSize");
+    public static readonly CFString kIOHIDMaxOutputReportSizeKey = new CFString("MaxOutputReportSize");
 
     #endregion
 
     #region Enums
 
-    /// <summary>IOHIDElementType.</summary>
-    public enum iBdKpkSvlixmeawIldEfxRaGbVZ {
-        ZXSoKkxutEIbMJtOSxoWkTuJQKO = 513
+    public enum IOHIDElementType {
+        kIOHIDElementTypeCollection = 513
     }
 
     /// <summary>IOHIDReportType, as written.</summary>

@@ -5,16 +5,16 @@ using OSXIOHIDValueRef = System.IntPtr;
 
 internal struct NativeHidValue {
     private OSXIOHIDValueRef _hidValuePtr;
-    private uint _hidValueLength;
+    private uint _elementCookie;
 
     public void Capture(OSXIOHIDValueRef val) {
         _hidValuePtr = val;
-        _hidValueLength = 0;
+        _elementCookie = 0;
         if (_hidValuePtr == System.IntPtr.Zero) return;
         OSXIOHIDElementRef element = Element;
         if (element != System.IntPtr.Zero) {
             try {
-                _hidValueLength = (uint)HidNativeApi.pvJMqcZYVIObTcXzImXKDtJMrLQ(element);
+                _elementCookie = (uint)HidNativeApi.IOHIDElementGetCookie(element);
             } catch { }
         }
     }
@@ -25,7 +25,7 @@ internal struct NativeHidValue {
         }
     }
 
-    public uint Length { get { return _hidValueLength; } }
+    public uint ElementCookie { get { return _elementCookie; } }
 
     public int IntegerValue { get { try { return (int)HidNativeApi.IOHIDValueGetIntegerValue(_hidValuePtr); } catch { return default(int); } } }
     public OSXIOHIDElementRef Element {
