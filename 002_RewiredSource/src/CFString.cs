@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// A CFStringRef made from a managed string; released when collected.
 /// </summary>
 internal sealed class CFString {
-    private const string CoreFoundationLibrary = CoreFoundationNative2.CoreFoundationLibrary;
+    private const string CoreFoundationLibrary = CoreFoundationNative.CoreFoundationLibrary;
 
     private IntPtr handle;
     public readonly string value;
@@ -16,7 +16,7 @@ internal sealed class CFString {
     }
 
     ~CFString() {
-        if (handle != IntPtr.Zero) CoreFoundationNative2.CFRelease(handle);
+        if (handle != IntPtr.Zero) CoreFoundationNative.CFRelease(handle);
     }
 
     public static explicit operator IntPtr(CFString s) {
@@ -24,10 +24,6 @@ internal sealed class CFString {
     }
 
     #region Static
-
-    public static int CFStringGetTypeID() {
-        return dfldkwJtiJrscHpBxoCJeILhaUhu();
-    }
 
     public static string GetStringFromCFString(IntPtr cfString) {
         if (cfString == IntPtr.Zero) return null;
@@ -37,12 +33,8 @@ internal sealed class CFString {
         return new string(chars);
     }
 
-    public static string PueZBKaxdLdlEPpKazLFzlEyGGa(IntPtr cfString) {
-        return GetStringFromCFString(cfString);
-    }
-
-    [DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFStringGetTypeID")]
-    public static extern NativeHandleValue dfldkwJtiJrscHpBxoCJeILhaUhu();
+    [DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+    public static extern NativeHandleValue CFStringGetTypeID();
 
     #endregion
 

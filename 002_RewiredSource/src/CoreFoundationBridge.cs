@@ -8,7 +8,7 @@ internal static class CoreFoundationBridge {
 		if(key == null || key == string.Empty || preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero) throw new ArgumentNullException();
 		
 		// not safe to throw if the dictionary doesn't contain the key ever
-		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+		if(!CoreFoundationNative.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
 			if(throwOnItemNotFound) dictionary.Add(key, string.Empty);
 			return;
 		}
@@ -20,7 +20,7 @@ internal static class CoreFoundationBridge {
 		if(preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero || key == null || key == string.Empty) throw new ArgumentNullException();
 		
 		// not safe to throw if the dictionary doesn't contain the key ever
-		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+		if(!CoreFoundationNative.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
 			if(throwOnItemNotFound) dictionary.Add(key, 0L);
 			return;
 		}
@@ -33,7 +33,7 @@ internal static class CoreFoundationBridge {
 		if(preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero || key == null || key == string.Empty) throw new ArgumentNullException();
 		
 		// not safe to throw if the dictionary doesn't contain the key ever
-		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+		if(!CoreFoundationNative.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
 			if(throwOnItemNotFound) dictionary.Add(key, 0u);
 			return;
 		}
@@ -46,7 +46,7 @@ internal static class CoreFoundationBridge {
 		if(preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero || key == null || key == string.Empty) throw new ArgumentNullException();
 		
 		// not safe to throw if the dictionary doesn't contain the key ever
-		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+		if(!CoreFoundationNative.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
 			if(throwOnItemNotFound) dictionary.Add(key, IntPtr.Zero);
 			return;
 		}
@@ -59,7 +59,7 @@ internal static class CoreFoundationBridge {
 		if(key == null || key == string.Empty || preferences == IntPtr.Zero || domain == null || (IntPtr)domain == IntPtr.Zero) throw new ArgumentNullException();
 		
 		// not safe to throw if the dictionary doesn't contain the key ever
-		if(!CoreFoundationNative2.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
+		if(!CoreFoundationNative.CFDictionaryContainsKey(preferences, (IntPtr)domain)) {
 			if(throwOnItemNotFound) dictionary.Add(key, false);
 			return;
 		}
@@ -71,29 +71,29 @@ internal static class CoreFoundationBridge {
 
 	public static uint GetUInt32IfNumber(IntPtr cfNumber) {
 		if(cfNumber == IntPtr.Zero) return 0;
-		if(CoreFoundationNative2.CFGetTypeID(cfNumber) != CoreFoundationNative2.CFNumberGetTypeID()) return 0;
+		if(CoreFoundationNative.CFGetTypeID(cfNumber) != CoreFoundationNative.CFNumberGetTypeID()) return 0;
 		
-		uint value = CoreFoundationNative2.CFNumberGetUInt32Value(cfNumber);
+		uint value = CoreFoundationNative.CFNumberGetUInt32Value(cfNumber);
 		return value;
 	}
 
 	public static long GetInt64IfNumber(IntPtr cfNumber) {
 		if(cfNumber == IntPtr.Zero) return 0;
-		if(CoreFoundationNative2.CFGetTypeID(cfNumber) != CoreFoundationNative2.CFNumberGetTypeID()) return 0;
+		if(CoreFoundationNative.CFGetTypeID(cfNumber) != CoreFoundationNative.CFNumberGetTypeID()) return 0;
 		
-		long value = CoreFoundationNative2.CFNumberGetLongValue(cfNumber);
+		long value = CoreFoundationNative.CFNumberGetLongValue(cfNumber);
 		return value;
 	}
 
 	public static bool GetBooleanIfBoolean(IntPtr cfBoolean) {
 		if(cfBoolean == IntPtr.Zero) return false;
-		if(CoreFoundationNative2.CFGetTypeID(cfBoolean) != CoreFoundationNative2.CFBooleanGetTypeID()) return false;
-		return CoreFoundationNative2.CFBooleanGetValue(cfBoolean);
+		if(CoreFoundationNative.CFGetTypeID(cfBoolean) != CoreFoundationNative.CFBooleanGetTypeID()) return false;
+		return CoreFoundationNative.CFBooleanGetValue(cfBoolean);
 	}
 
 	public static string GetStringIfString(IntPtr cfString) {
 		if(cfString == IntPtr.Zero) return string.Empty;
-		if((int)CoreFoundationNative2.CFGetTypeID(cfString) != CFString.CFStringGetTypeID()) return string.Empty;
+		if((int)CoreFoundationNative.CFGetTypeID(cfString) != CFString.CFStringGetTypeID()) return string.Empty;
 		
 		string value = CFString.GetStringFromCFString(cfString);
 		return value;
@@ -102,52 +102,52 @@ internal static class CoreFoundationBridge {
 	public static IntPtr[] ToIntPtrArray(IntPtr cfArray) {
 		if(cfArray == IntPtr.Zero) return null;
 		
-		IntPtr[] array = new IntPtr[(int)CoreFoundationNative2.CFArrayGetCount(cfArray)];
-		for(int i = 0; i < array.Length; i++) array[i] = CoreFoundationNative2.CFArrayGetValueAtIndex(cfArray, (CFIndex)i);
+		IntPtr[] array = new IntPtr[(int)CoreFoundationNative.CFArrayGetCount(cfArray)];
+		for(int i = 0; i < array.Length; i++) array[i] = CoreFoundationNative.CFArrayGetValueAtIndex(cfArray, (CFIndex)i);
 		return array;
 	}
 	
 
 	public static uint GetUInt32Value(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
 		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
-		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		IntPtr cfValue = CoreFoundationNative.CFDictionaryGetValue(dictionary, (IntPtr)key);
 		if(cfValue == IntPtr.Zero) {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		uint value = CoreFoundationNative2.CFNumberGetUInt32Value(cfValue);
+		uint value = CoreFoundationNative.CFNumberGetUInt32Value(cfValue);
 		return value;
 	}
 	
 	public static long GetInt64Value(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
 		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
-		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		IntPtr cfValue = CoreFoundationNative.CFDictionaryGetValue(dictionary, (IntPtr)key);
 		if(cfValue == IntPtr.Zero) {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		long size = (long)CoreFoundationNative2.CFNumberGetByteSize(cfValue);
-		if(size == 8) return CoreFoundationNative2.CFNumberGetLongValue(cfValue);
+		long size = (long)CoreFoundationNative.CFNumberGetByteSize(cfValue);
+		if(size == 8) return CoreFoundationNative.CFNumberGetLongValue(cfValue);
 		if(size == 4) {
-			return (long)CoreFoundationNative2.CFNumberGetIntValue(cfValue);
+			return (long)CoreFoundationNative.CFNumberGetIntValue(cfValue);
 		}
 		throw new Exception("Unexpected number of bytes in CFNumber: " + size);
 	}
 	
 	public static bool GetBooleanValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
 		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
-		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		IntPtr cfValue = CoreFoundationNative.CFDictionaryGetValue(dictionary, (IntPtr)key);
 		if(cfValue == IntPtr.Zero) {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		bool value = CoreFoundationNative2.CFBooleanGetValue(cfValue);
+		bool value = CoreFoundationNative.CFBooleanGetValue(cfValue);
 		return value;
 	}
 	
 	public static string GetStringValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
 		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
-		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		IntPtr cfValue = CoreFoundationNative.CFDictionaryGetValue(dictionary, (IntPtr)key);
 		if(cfValue == IntPtr.Zero) {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
@@ -158,7 +158,7 @@ internal static class CoreFoundationBridge {
 	
 	public static IntPtr GetIntPtrValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
 		if(dictionary == IntPtr.Zero || key == null || (IntPtr)key == IntPtr.Zero) throw new ArgumentNullException();
-		IntPtr cfValue = CoreFoundationNative2.CFDictionaryGetValue(dictionary, (IntPtr)key);
+		IntPtr cfValue = CoreFoundationNative.CFDictionaryGetValue(dictionary, (IntPtr)key);
 		if(cfValue == IntPtr.Zero) {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}

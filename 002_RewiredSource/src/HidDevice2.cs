@@ -63,7 +63,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
 
             _usingIOHIDDeviceInterface = true;
 
-            _hidDeviceRef = HidNativeApi.IOHIDDeviceCreate(CoreFoundationNative2.kCFAllocatorDefault, deviceSvc);
+            _hidDeviceRef = HidNativeApi.IOHIDDeviceCreate(CoreFoundationNative.kCFAllocatorDefault, deviceSvc);
             if (_hidDeviceRef == IntPtr.Zero) throw new Exception();
 
             if (!CreateProperties()) throw new Exception();
@@ -555,14 +555,14 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
     {
         IntPtr elementRefs = HidNativeApi.IOHIDDeviceCopyMatchingElements(_hidDeviceRef, IntPtr.Zero, 0u);
         if (elementRefs == IntPtr.Zero) throw new Exception("Error creating all device elements array!");
-        if ((int)CoreFoundationNative2.CFGetTypeID(elementRefs) != CfTypeIds.GetArrayTypeId()) throw new Exception("Error creating all device elements array!");
-        CFIndex count = CoreFoundationNative2.CFArrayGetCount(elementRefs);
+        if ((int)CoreFoundationNative.CFGetTypeID(elementRefs) != CfTypeIds.GetArrayTypeId()) throw new Exception("Error creating all device elements array!");
+        CFIndex count = CoreFoundationNative.CFArrayGetCount(elementRefs);
         IntPtr[] cfArray = new IntPtr[(int)count];
         for (int i = 0; i < (int)count; i++)
         {
-            cfArray[i] = CoreFoundationNative2.CFArrayGetValueAtIndex(elementRefs, (CFIndex)i);
+            cfArray[i] = CoreFoundationNative.CFArrayGetValueAtIndex(elementRefs, (CFIndex)i);
         }
-        CoreFoundationNative2.CFRelease(elementRefs);
+        CoreFoundationNative.CFRelease(elementRefs);
 
         List<object> elements = HidDeviceInfo.BuildElementList(cfArray, true);
         if (elements == null) throw new Exception("No elements found in device.");
@@ -736,7 +736,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
 
         try
         {
-            if (HidNativeApi.IOHIDDeviceGetTypeID() == CoreFoundationNative2.CFGetTypeID(_hidDeviceRef))
+            if (HidNativeApi.IOHIDDeviceGetTypeID() == CoreFoundationNative.CFGetTypeID(_hidDeviceRef))
             {
                 HidNativeApi.IOHIDDeviceClose(_hidDeviceRef, 0u);
             }
@@ -809,7 +809,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
 
             if (_hidDeviceRef != IntPtr.Zero)
             {
-                CoreFoundationNative2.CFRelease(_hidDeviceRef);
+                CoreFoundationNative.CFRelease(_hidDeviceRef);
                 _hidDeviceRef = IntPtr.Zero;
             }
 
@@ -821,7 +821,7 @@ internal sealed class HidDevice2 : IDisposable, IInputDevice
 
             if (_runLoop != IntPtr.Zero)
             {
-                CoreFoundationNative2.CFRelease(_runLoop);
+                CoreFoundationNative.CFRelease(_runLoop);
                 _runLoop = IntPtr.Zero;
             }
 

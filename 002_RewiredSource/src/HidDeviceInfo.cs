@@ -38,7 +38,7 @@ internal static class HidDeviceInfo
             IntPtr element = elements[index];
             if (element == IntPtr.Zero) continue;
 
-            NativeHandleValue typeId = CoreFoundationNative2.CFGetTypeID(element);
+            NativeHandleValue typeId = CoreFoundationNative.CFGetTypeID(element);
 
             if (typeId != HidNativeApi.IOHIDElementGetTypeID())
             {
@@ -106,9 +106,9 @@ internal static class HidDeviceInfo
         IntPtr property = HidNativeApi.IOHIDDeviceGetProperty(device, (IntPtr)propertyKey);
         if (property != IntPtr.Zero)
         {
-            if (CoreFoundationNative2.CFGetTypeID(property) == CFString.dfldkwJtiJrscHpBxoCJeILhaUhu())
+            if (CoreFoundationNative.CFGetTypeID(property) == CFString.CFStringGetTypeID())
             {
-                properties.Add(key, CFString.PueZBKaxdLdlEPpKazLFzlEyGGa(property));
+                properties.Add(key, CFString.GetStringFromCFString(property));
                 return;
             }
         }
@@ -137,17 +137,17 @@ internal static class HidDeviceInfo
         IntPtr property = HidNativeApi.IOHIDDeviceGetProperty(device, (IntPtr)propertyKey);
         if (property != IntPtr.Zero)
         {
-            if (CoreFoundationNative2.CFGetTypeID(property) == CoreFoundationNative2.CFNumberGetTypeID())
+            if (CoreFoundationNative.CFGetTypeID(property) == CoreFoundationNative.CFNumberGetTypeID())
             {
-                byteSize = (long)CoreFoundationNative2.CFNumberGetByteSize(property);
+                byteSize = (long)CoreFoundationNative.CFNumberGetByteSize(property);
 
                 if (byteSize == 4)
                 {
-                    value = CoreFoundationNative2.DsYgyaWvdblQaKVfYsEpWuxnnGU(property);
+                    value = CoreFoundationNative.CFNumberGetIntValue(property);
                 }
                 else if (byteSize == 8)
                 {
-                    value = CoreFoundationNative2.QlDdwREhDbymguWAmWZjlspfTJKw(property);
+                    value = CoreFoundationNative.CFNumberGetLongValue(property);
                 }
                 else
                 {

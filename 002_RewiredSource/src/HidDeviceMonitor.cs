@@ -81,26 +81,26 @@ internal sealed class HidDeviceMonitor : IDisposable {
         if (_initialized) return;
 
         // Create the USB HID device manager reference
-        _managerRef = HidNativeApi.IOHIDManagerCreate(CoreFoundationNative2.kCFAllocatorDefault, 0u);
+        _managerRef = HidNativeApi.IOHIDManagerCreate(CoreFoundationNative.kCFAllocatorDefault, 0u);
 
-        IntPtr matchesList = CoreFoundationNative2.CFArrayCreateMutable(CoreFoundationNative2.kCFAllocatorDefault, (CFIndex)0, CoreFoundationNative2.kCFTypeArrayCallBacks);
+        IntPtr matchesList = CoreFoundationNative.CFArrayCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CFIndex)0, CoreFoundationNative.kCFTypeArrayCallBacks);
         if (matchesList != IntPtr.Zero) {
             IntPtr joystickDevice = CreateDeviceMatchingCFType(1u, 4u);
             if (joystickDevice != IntPtr.Zero) {
-                CoreFoundationNative2.CFArrayAppendValue(matchesList, joystickDevice);
-                CoreFoundationNative2.CFRelease(joystickDevice);
+                CoreFoundationNative.CFArrayAppendValue(matchesList, joystickDevice);
+                CoreFoundationNative.CFRelease(joystickDevice);
             } else { Rewired.Logger.LogError("Failed to create joystick dictionary."); }
 
             IntPtr gamePadDevice = CreateDeviceMatchingCFType(1u, 5u);
             if (gamePadDevice != IntPtr.Zero) {
-                CoreFoundationNative2.CFArrayAppendValue(matchesList, gamePadDevice);
-                CoreFoundationNative2.CFRelease(gamePadDevice);
+                CoreFoundationNative.CFArrayAppendValue(matchesList, gamePadDevice);
+                CoreFoundationNative.CFRelease(gamePadDevice);
             } else { Rewired.Logger.LogError("Failed to create gamepad dictionary."); }
 
             IntPtr multiAxisDevice = CreateDeviceMatchingCFType(1u, 8u);
             if (multiAxisDevice != IntPtr.Zero) {
-                CoreFoundationNative2.CFArrayAppendValue(matchesList, multiAxisDevice);
-                CoreFoundationNative2.CFRelease(multiAxisDevice);
+                CoreFoundationNative.CFArrayAppendValue(matchesList, multiAxisDevice);
+                CoreFoundationNative.CFRelease(multiAxisDevice);
             } else { Rewired.Logger.LogError("Failed to create multi-axis controller dictionary."); }
             GC.KeepAlive(multiAxisDevice);
         } else {
@@ -109,7 +109,7 @@ internal sealed class HidDeviceMonitor : IDisposable {
 
         HidNativeApi.IOHIDManagerSetDeviceMatchingMultiple(_managerRef, matchesList);
         GC.KeepAlive(matchesList);
-        CoreFoundationNative2.CFRelease(matchesList);
+        CoreFoundationNative.CFRelease(matchesList);
 
         // Add a callback for when a device is connected or disconnected
         _deviceAddedCallback = OnDeviceAdded;
@@ -118,8 +118,8 @@ internal sealed class HidDeviceMonitor : IDisposable {
         HidNativeApi.IOHIDManagerRegisterDeviceRemovalCallback(_managerRef, Marshal.GetFunctionPointerForDelegate(_deviceRemovedCallback), new IntPtr((int)_instanceId));
 
         // Schedule the callback on a run loop
-        _runLoop = CoreFoundationNative2.CFRetain(CoreFoundationNative2.CFRunLoopGetCurrent());
-        HidNativeApi.IOHIDManagerScheduleWithRunLoop(_managerRef, _runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
+        _runLoop = CoreFoundationNative.CFRetain(CoreFoundationNative.CFRunLoopGetCurrent());
+        HidNativeApi.IOHIDManagerScheduleWithRunLoop(_managerRef, _runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
 
         // Open the manager
         HidNativeApi.IOHIDManagerOpen(_managerRef, 0u);
@@ -132,9 +132,9 @@ internal sealed class HidDeviceMonitor : IDisposable {
         HidNativeApi.IOHIDManagerClose(_managerRef, 0u);
         HidNativeApi.IOHIDManagerRegisterDeviceMatchingCallback(_managerRef, IntPtr.Zero, IntPtr.Zero);
         HidNativeApi.IOHIDManagerRegisterDeviceRemovalCallback(_managerRef, IntPtr.Zero, IntPtr.Zero);
-        HidNativeApi.IOHIDManagerUnscheduleFromRunLoop(_managerRef, _runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
-        CoreFoundationNative2.CFRelease(_runLoop);
-        CoreFoundationNative2.CFRelease(_managerRef);
+        HidNativeApi.IOHIDManagerUnscheduleFromRunLoop(_managerRef, _runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
+        CoreFoundationNative.CFRelease(_runLoop);
+        CoreFoundationNative.CFRelease(_managerRef);
         _managerRef = IntPtr.Zero;
         _initialized = false;
     }
@@ -153,7 +153,7 @@ internal sealed class HidDeviceMonitor : IDisposable {
 
     // Add a HID device usagePage and usage to a dictionary so it can be used for matching when device is connected
     private IntPtr CreateDeviceMatchingCFType(uint usagePage, uint usage) {
-        IntPtr dictionary = CoreFoundationNative2.CFDictionaryCreateMutable(CoreFoundationNative2.kCFAllocatorDefault, (CFIndex)0, CoreFoundationNative2.kCFTypeDictionaryKeyCallBacks, CoreFoundationNative2.kCFTypeDictionaryValueCallBacks);
+        IntPtr dictionary = CoreFoundationNative.CFDictionaryCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CFIndex)0, CoreFoundationNative.kCFTypeDictionaryKeyCallBacks, CoreFoundationNative.kCFTypeDictionaryValueCallBacks);
         GCHandle intPtrForUsagePage = GCHandle.Alloc(usagePage, GCHandleType.Pinned);
         GCHandle intPtrForUsage = GCHandle.Alloc(usage, GCHandleType.Pinned);
         IntPtr addrUsagePage = intPtrForUsagePage.AddrOfPinnedObject();
@@ -162,16 +162,16 @@ internal sealed class HidDeviceMonitor : IDisposable {
         if (dictionary == IntPtr.Zero) {
             Rewired.Logger.LogError("CFDictionaryCreateMutable failed.");
         } else if (usagePage > 0) {
-            IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, addrUsagePage);
+            IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, addrUsagePage);
             if (number != IntPtr.Zero) {
-                CoreFoundationNative2.CFDictionarySetValue(dictionary, (IntPtr)HidPropertyKeys.kIOHIDDeviceUsagePageKey, number);
-                CoreFoundationNative2.CFRelease(number);
+                CoreFoundationNative.CFDictionarySetValue(dictionary, (IntPtr)HidPropertyKeys.kIOHIDDeviceUsagePageKey, number);
+                CoreFoundationNative.CFRelease(number);
 
                 if (usage > 0) {
-                    IntPtr usageNumber = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, addrUsage);
+                    IntPtr usageNumber = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, addrUsage);
                     if (usageNumber != IntPtr.Zero) {
-                        CoreFoundationNative2.CFDictionarySetValue(dictionary, (IntPtr)HidPropertyKeys.kIOHIDDeviceUsageKey, usageNumber);
-                        CoreFoundationNative2.CFRelease(usageNumber);
+                        CoreFoundationNative.CFDictionarySetValue(dictionary, (IntPtr)HidPropertyKeys.kIOHIDDeviceUsageKey, usageNumber);
+                        CoreFoundationNative.CFRelease(usageNumber);
                     } else {
                         Rewired.Logger.LogError("CFNumberCreate(usage) failed.");
                     }

@@ -118,20 +118,20 @@ internal sealed class HidInputReader : IDisposable {
         if (this.deviceRef == IntPtr.Zero) return false;
         IntPtr currentRunLoop;
         try {
-            currentRunLoop = CoreFoundationNative2.CFRunLoopGetCurrent();
+            currentRunLoop = CoreFoundationNative.CFRunLoopGetCurrent();
         } catch {
             return false;
         }
         try {
-            this.runLoop = CoreFoundationNative2.CFRetain(currentRunLoop);
+            this.runLoop = CoreFoundationNative.CFRetain(currentRunLoop);
         } catch {
             return false;
         }
         try {
-            HidNativeApi.IOHIDDeviceScheduleWithRunLoop(this.deviceRef, this.runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
+            HidNativeApi.IOHIDDeviceScheduleWithRunLoop(this.deviceRef, this.runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
         } catch {
             if(this.runLoop != IntPtr.Zero) {
-                CoreFoundationNative2.CFRelease(this.runLoop);
+                CoreFoundationNative.CFRelease(this.runLoop);
             }
             return false;
         }
@@ -142,12 +142,12 @@ internal sealed class HidInputReader : IDisposable {
         if(this.deviceRef == IntPtr.Zero) return false;
         if(this.runLoop == IntPtr.Zero) return false;
         try {
-            HidNativeApi.IOHIDDeviceUnscheduleFromRunLoop(this.deviceRef, this.runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
+            HidNativeApi.IOHIDDeviceUnscheduleFromRunLoop(this.deviceRef, this.runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
         } catch {
             return false;
         }
         try {
-            CoreFoundationNative2.CFRelease(this.runLoop);
+            CoreFoundationNative.CFRelease(this.runLoop);
         } catch {
             return false;
         }

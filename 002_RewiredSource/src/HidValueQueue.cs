@@ -54,7 +54,7 @@ internal sealed class HidValueQueue : IDisposable {
             if(hidDeviceRef == IntPtr.Zero) {
                 throw new ArgumentNullException("hidDeviceRef");
             }
-            queueRef = HidNativeApi.IOHIDQueueCreate(CoreFoundationNative2.kCFAllocatorDefault, hidDeviceRef, (CFIndex)(int)size, 0);
+            queueRef = HidNativeApi.IOHIDQueueCreate(CoreFoundationNative.kCFAllocatorDefault, hidDeviceRef, (CFIndex)(int)size, 0);
             if(queueRef != IntPtr.Zero) {
                 HidNativeApi.IOHIDDeviceRegisterRemovalCallback(hidDeviceRef, IntPtr.Zero, queueRef);
             }
@@ -128,7 +128,7 @@ internal sealed class HidValueQueue : IDisposable {
     /// </summary>
     public void ScheduleOnCurrentRunLoop() {
         try {
-            ScheduleOnRunLoop(CoreFoundationNative2.CFRunLoopGetCurrent());
+            ScheduleOnRunLoop(CoreFoundationNative.CFRunLoopGetCurrent());
         }
         catch { // catch any native errors
         }
@@ -141,7 +141,7 @@ internal sealed class HidValueQueue : IDisposable {
     public void ScheduleOnRunLoop(IntPtr runLoop) {
         if(callbackScheduled) return;
         try {
-            runLoopRef = CoreFoundationNative2.CFRetain(runLoop);
+            runLoopRef = CoreFoundationNative.CFRetain(runLoop);
         }
         catch { // catch any native errors
             return;
@@ -149,12 +149,12 @@ internal sealed class HidValueQueue : IDisposable {
         if(__queueValueAvailableCallback == null) __queueValueAvailableCallback = OnQueueValueAvailable;
         try {
             HidNativeApi.IOHIDQueueRegisterValueAvailableCallback(queueRef, Marshal.GetFunctionPointerForDelegate(__queueValueAvailableCallback), new IntPtr((int)_id));
-            HidNativeApi.IOHIDQueueScheduleWithRunLoop(queueRef, runLoopRef, CoreFoundationNative2.kCFRunLoopDefaultMode);
+            HidNativeApi.IOHIDQueueScheduleWithRunLoop(queueRef, runLoopRef, CoreFoundationNative.kCFRunLoopDefaultMode);
             HidNativeApi.IOHIDQueueStart(queueRef);
         }
         catch { // catch any native errors
             if(runLoopRef != IntPtr.Zero)
-                CoreFoundationNative2.CFRelease(runLoopRef);
+                CoreFoundationNative.CFRelease(runLoopRef);
             return;
         }
         callbackScheduled = true;
@@ -166,9 +166,9 @@ internal sealed class HidValueQueue : IDisposable {
     public void UnscheduleFromRunLoop() {
         if(!callbackScheduled) return;
         try {
-            HidNativeApi.IOHIDQueueUnscheduleFromRunLoop(queueRef, runLoopRef, CoreFoundationNative2.kCFRunLoopDefaultMode);
+            HidNativeApi.IOHIDQueueUnscheduleFromRunLoop(queueRef, runLoopRef, CoreFoundationNative.kCFRunLoopDefaultMode);
             HidNativeApi.IOHIDQueueStop(queueRef);
-            CoreFoundationNative2.CFRelease(runLoopRef);
+            CoreFoundationNative.CFRelease(runLoopRef);
         }
         catch { // catch any native errors
         }
@@ -224,7 +224,7 @@ internal sealed class HidValueQueue : IDisposable {
         if(disposing) {
             UnscheduleFromRunLoop();
             if(queueRef != IntPtr.Zero) {
-                CoreFoundationNative2.CFRelease(queueRef);
+                CoreFoundationNative.CFRelease(queueRef);
                 queueRef = IntPtr.Zero;
             }
             // Free any other managed objects here.

@@ -20,7 +20,7 @@ internal struct NativeHidValue {
     }
     public void Release() {
         if (_hidValuePtr != System.IntPtr.Zero) {
-            try { CoreFoundationNative2.CFRelease(_hidValuePtr); } catch { }
+            try { CoreFoundationNative.CFRelease(_hidValuePtr); } catch { }
             _hidValuePtr = System.IntPtr.Zero;
         }
     }
