@@ -56,14 +56,14 @@ internal sealed class ElementCollection {
 
     public bool TryClassifyElement(HidElement element) {
         bool addedElement = false;
-        HidUsage commaLine = element.Usage;
-        ushort usage = commaLine.UsagePage;
-        if(!HidUsageRouter.IsPrimaryPage(usage)) {
+        HidUsage elementUsage = element.Usage;
+        ushort usagePage = elementUsage.UsagePage;
+        if(!HidUsageRouter.IsPrimaryPage(usagePage)) {
             return false;
         }
-        ushort axisUsageID = commaLine.Usage;
+        ushort axisUsageID = elementUsage.Usage;
         if(element.IsRangeResolvedValue) {
-            if(usage == GenericDesktopUsagePage) {
+            if(usagePage == GenericDesktopUsagePage) {
                 switch(axisUsageID) {
                     case UsageX:
                         if(xAxisElement == null) {
@@ -83,7 +83,7 @@ internal sealed class ElementCollection {
                 otherAxisElements.Add(element);
                 addedElement = true;
             }
-        } else if(HidUsageRouter.IsHatSwitchUsage(usage, axisUsageID)) { // HID_USAGE_DESKTOP_HAT_SWITCH
+        } else if(HidUsageRouter.IsHatSwitchUsage(usagePage, axisUsageID)) { // HID_USAGE_DESKTOP_HAT_SWITCH
             povElements.Add(element);
             addedElement = true;
         }
@@ -106,25 +106,25 @@ internal sealed class ElementCollection {
 
     #region Public Properties
 
-    public HidElement FirstElement { // xAxisElement
+    public HidElement XAxisElement {
         get {
             return xAxisElement;
         }
     }
 
-    public HidElement LastElement { // yAxisElement
+    public HidElement YAxisElement {
         get {
             return yAxisElement;
         }
     }
 
-    public int MiddleCount { // otherAxisElementCount
+    public int OtherAxisCount {
         get {
             return otherAxisElements.Count;
         }
     }
 
-    public HidElement GetMiddleElement(int index) { // GetOtherAxisElement
+    public HidElement GetOtherAxisElement(int index) {
         return otherAxisElements[index];
     }
 
@@ -134,13 +134,13 @@ internal sealed class ElementCollection {
         }
     }
 
-    public int SecondaryCount { // dPadCount
+    public int PovCount {
         get {
             return povElements.Count;
         }
     }
 
-    public HidElement GetSecondaryElement(int index) { // GetPovElement
+    public HidElement GetPovElement(int index) {
         return povElements[index];
     }
 

@@ -26,10 +26,10 @@ internal sealed class FallbackDriverFactory : HidDevice {
         for (int i = 0; i < buttons.Count; i++) Bind(buttons[i], Button, 0, i);
         for (int s = 0; s < sticks.Count; s++) {
             ElementCollection c = sticks[s];
-            Bind(c.FirstElement, XAxis, s, 0);
-            Bind(c.LastElement, YAxis, s, 0);
-            for (int i = 0; i < c.MiddleCount; i++) Bind(c.GetMiddleElement(i), OtherAxis, s, i);
-            for (int i = 0; i < c.SecondaryCount; i++) Bind(c.GetSecondaryElement(i), Hat, s, i);
+            Bind(c.XAxisElement, XAxis, s, 0);
+            Bind(c.YAxisElement, YAxis, s, 0);
+            for (int i = 0; i < c.OtherAxisCount; i++) Bind(c.GetOtherAxisElement(i), OtherAxis, s, i);
+            for (int i = 0; i < c.PovCount; i++) Bind(c.GetPovElement(i), Hat, s, i);
         }
     }
 
@@ -89,7 +89,7 @@ internal sealed class FallbackDriverFactory : HidDevice {
     public override int HatCount {
         get {
             int count = 0;
-            foreach (ElementCollection stick in sticks) count += stick.SecondaryCount;
+            foreach (ElementCollection stick in sticks) count += stick.PovCount;
             return count;
         }
     }

@@ -62,11 +62,11 @@ internal sealed class HidDeviceMonitor : IDisposable {
     }
 
     public int GetDeviceCount() {
-        return _listener == null ? 0 : _listener.ElementCount;
+        return _listener == null ? 0 : _listener.JoystickCount;
     }
 
     public HidDevice[] GetDevices() {
-        return _listener.Elements ?? (new HidDevice[0]);
+        return _listener.Joysticks ?? (new HidDevice[0]);
     }
 
     public void Update() {

@@ -184,7 +184,7 @@ class JoystickInputManager : PlatformInputManager {
         for(int i = 0; i < joystickCount; i++) {
             if(joysticks[i] == null) continue;
 
-            joysticks[i].ClearWasTrueThisFrame2();
+            joysticks[i].ClearWasTrueThisFrame();
         }
 
         // update system wake/sleep handler
@@ -1079,7 +1079,7 @@ class JoystickInputManager : PlatformInputManager {
         Finishes the device update and clears the wasTrueThisFrame flags on all buttons. 
 
         */
-        public void ClearWasTrueThisFrame2() {
+        public void ClearWasTrueThisFrame() {
             if(!IsActive) return;
 
             joystick.UpdateFinished();
@@ -1917,10 +1917,10 @@ class JoystickInputManager : PlatformInputManager {
 
             */
             public StickState(ElementCollection stick) {
-                hasXAxis = stick.FirstElement != null;
-                hasYAxis = stick.LastElement != null;
-                otherAxisCount = stick.MiddleCount;
-                hatCount = stick.SecondaryCount;
+                hasXAxis = stick.XAxisElement != null;
+                hasYAxis = stick.YAxisElement != null;
+                otherAxisCount = stick.OtherAxisCount;
+                hatCount = stick.PovCount;
 
                 if(otherAxisCount > 0) {
                     otherAxes = new TimedAxisSample[otherAxisCount];

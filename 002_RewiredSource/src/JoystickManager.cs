@@ -49,12 +49,12 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
 
     #region Properties
 
-    public HidDevice[] Elements
+    public HidDevice[] Joysticks
     {
         get { return _DeviceRecords; }
     }
 
-    public int ElementCount
+    public int JoystickCount
     {
         get { return _DeviceRecordsCount; }
     }
@@ -149,29 +149,29 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         }
     }
 
-    public void ElementValueChanged_XAxis(JoystickElement joystick, int newValue, int oldValue)
+    public void ElementValueChanged_XAxis(JoystickElement joystick, int stickIndex, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 0, newValue, 0, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 0, stickIndex, 0, value);
     }
 
-    public void ElementValueChanged_YAxis(JoystickElement joystick, int newValue, int oldValue)
+    public void ElementValueChanged_YAxis(JoystickElement joystick, int stickIndex, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 1, newValue, 0, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 1, stickIndex, 0, value);
     }
 
-    public void ElementValueChanged_OtherAxis(JoystickElement joystick, int index, int newValue, int oldValue)
+    public void ElementValueChanged_OtherAxis(JoystickElement joystick, int stickIndex, int index, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 2, index, newValue, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 2, stickIndex, index, value);
     }
 
-    public void ElementValueChanged_Pov(JoystickElement joystick, int index, int newValue, int oldValue)
+    public void ElementValueChanged_Pov(JoystickElement joystick, int stickIndex, int index, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 3, index, newValue, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 3, stickIndex, index, value);
     }
 
-    public void ElementValueChanged_Button(JoystickElement joystick, int index, int newValue)
+    public void ElementValueChanged_Button(JoystickElement joystick, int index, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 4, 0, index, newValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 4, 0, index, value);
     }
 
     public void Dispose()
@@ -426,7 +426,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         if (_DeviceRecords == devices) return;
 
         _DeviceRecords = devices;
-        _DeviceRecordsCount = Elements.Length;
+        _DeviceRecordsCount = Joysticks.Length;
     }
 
     private int IndexOfJoystick(JoystickElement joystick)

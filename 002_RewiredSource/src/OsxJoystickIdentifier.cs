@@ -91,8 +91,8 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 					AddToGui(stickAxisPrefix + "Other " + j, stick.axisValues[j] );
 
 				var stickHatPrefix = stickIdentifier + " Hat ";
-				for(int j = 0; j < stick.buttonCount; j++)
-					AddToGui(stickHatPrefix + j, stick.buttonValues[j] );
+				for(int j = 0; j < stick.hatCount; j++)
+					AddToGui(stickHatPrefix + j, stick.hatValues[j] );
 			}
 		}
 		else if(currentJoystick.Joystick.Kind == JoystickKind.CustomDriver) {
@@ -232,82 +232,82 @@ internal sealed class OsxJoystickIdentifier : IElementIdentifierTool {
 			}
 		}
 		
-		public void SetElementValue(ElementKind a, int b, int f, int g) {
-			if(a != ElementKind.Button && (b < 0 || b >= this.stickCount)) {
+		public void SetElementValue(ElementKind kind, int stickIndex, int index, int value) {
+			if(kind != ElementKind.Button && (stickIndex < 0 || stickIndex >= this.stickCount)) {
 				throw new ArgumentOutOfRangeException("stickIndex");
 			}
-			var stick = a == ElementKind.Button ? null : this.sticks[b];
+			var stick = kind == ElementKind.Button ? null : this.sticks[stickIndex];
 
-			switch(a) {
+			switch(kind) {
 				case ElementKind.XAxis:
 				if(!stick.hasXAxis)
-				throw new Exception("Stick " + b + " has no X-Axis but a value was assigned to it!");
-				stick.xAxisValue = g;
+				throw new Exception("Stick " + stickIndex + " has no X-Axis but a value was assigned to it!");
+				stick.xAxisValue = value;
 				break;
 				case ElementKind.YAxis:
 				if(!stick.hasYAxis)
-				throw new Exception("Stick " + b + " has no Y-Axis but a value was assigned to it!");
-				stick.yAxisValue = g;
+				throw new Exception("Stick " + stickIndex + " has no Y-Axis but a value was assigned to it!");
+				stick.yAxisValue = value;
 				break;
 				case ElementKind.Axis:
-				stick.SetAxisValue(f, g);
+				stick.SetAxisValue(index, value);
 				break;
 				case ElementKind.Hat:
-				stick.SetButtonRaw(f, g);
+				stick.SetHatValue(index, value);
 				break;
 				case ElementKind.Button:
-				SetButtonValue(f, g);
+				SetButtonValue(index, value);
 				break;
 				default:
 				throw new ArgumentOutOfRangeException("type");
 			}
 		}
 
-		private void SetButtonValue(int a, int b) {
-			if(a < 0 || a >= this.initialButtonCount) {
+		private void SetButtonValue(int index, int value) {
+			if(index < 0 || index >= this.initialButtonCount) {
 				throw new ArgumentOutOfRangeException("index");
 			}
-			buttons[a].Value = b;
+			buttons[index].Value = value;
 		}
 
-		private StickState GetStick(int a) {
-			return (a < 0 || a >= this.stickCount) ? null : (a < 4) ? this.sticks[a] : null;
+		private StickState GetStick(int index) {
+			return (index < 0 || index >= this.stickCount) ? null : (index < 4) ? this.sticks[index] : null;
 		}
 
 		public class StickState {
 			public readonly bool hasXAxis;
 			public readonly bool hasYAxis;
 			public readonly int axisCount;
-			public readonly int buttonCount;
+			public readonly int hatCount;
 			public int xAxisValue;
 			public int yAxisValue;
 			public readonly int[] axisValues;
-			public readonly int[] buttonValues;
+			public readonly int[] hatValues;
 			
 			public StickState(ElementCollection stick) {
-				this.hasXAxis = stick.FirstElement != null;
-				this.hasYAxis = stick.LastElement != null;
-				this.axisCount = stick.MiddleCount;
-				this.buttonCount = stick.SecondaryCount;
+				this.hasXAxis = stick.XAxisElement != null;
+				this.hasYAxis = stick.YAxisElement != null;
+				this.axisCount = stick.OtherAxisCount;
+				this.hatCount = stick.PovCount;
 				if(axisCount > 0) this.axisValues = new int[axisCount];
-				if(buttonCount > 0) {
-					buttonValues = new int[buttonCount];
-					for(var i = 0; i < buttonCount; i++) buttonValues[i] = -1;
+				if(hatCount > 0) {
+					hatValues = new int[hatCount];
+					for(var i = 0; i < hatCount; i++) hatValues[i] = -1;
 				}
 			}
 			
-			public void SetAxisValue(int a, int b) {
-				if(a < 0 || a >= this.axisCount) {
+			public void SetAxisValue(int index, int value) {
+				if(index < 0 || index >= this.axisCount) {
 					throw new ArgumentOutOfRangeException("index");
 				}
-				axisValues[a] = b;
+				axisValues[index] = value;
 			}
 			
-			public void SetButtonRaw(int a, int b) {
-				if(a < 0 || a >= this.buttonCount) {
+			public void SetHatValue(int index, int value) {
+				if(index < 0 || index >= this.hatCount) {
 					throw new ArgumentOutOfRangeException("index");
 				}
-				buttonValues[a] = b;
+				hatValues[index] = value;
 			}
 		}
 		
