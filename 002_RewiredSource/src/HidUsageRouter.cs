@@ -3,23 +3,22 @@ using Rewired;
 internal class HidUsageRouter
 {
 	public const ushort GenericDesktopPage = 1;
-	public const ushort KeypadPage = 2;
-	public const ushort DigitizerPage = 5;
+	public const ushort SimulationControlsPage = 2;
+	public const ushort GameControlsPage = 5;
 	public const ushort ButtonPage = 9;
-	public const ushort KeyboardPage = 12;
+	public const ushort ConsumerPage = 12;
 
 	public static bool IsAxisUsage(ushort usagePage, ushort usage)
 	{
-		ushort usagePage2 = usagePage;
-		switch (usagePage2)
+		switch (usagePage)
 		{
-		case 1:
+		case GenericDesktopPage:
 			return global::HidUsageRouter.GenericDesktop.IsAxis(usage);
-		case 2:
+		case SimulationControlsPage:
 			return global::HidUsageRouter.KeypadUsagePage.IsKeypadPrimaryUsage(usage);
-		case 5:
+		case GameControlsPage:
 			return global::HidUsageRouter.DigitizerUsagePage.IsDigitizerFingerUsage(usage);
-		case 12:
+		case ConsumerPage:
 			return global::HidUsageRouter.KeyboardUsagePage.IsKeyboardAxisUsage(usage);
 		}
 		return false;
@@ -27,19 +26,18 @@ internal class HidUsageRouter
 
 	public static bool IsButtonUsage(ushort usagePage, ushort usage)
 	{
-		ushort usagePage2 = usagePage;
-		switch (usagePage2)
+		switch (usagePage)
 		{
-		case 1:
+		case GenericDesktopPage:
 			break;
-		case 2:
+		case SimulationControlsPage:
 			return global::HidUsageRouter.KeypadUsagePage.IsKeypadSecondaryUsage(usage);
 		default:
-			if (usagePage2 != 5)
+			if (usagePage != GameControlsPage)
 			{
-				if (usagePage2 != 9)
+				if (usagePage != ButtonPage)
 				{
-					if (usagePage2 != 12)
+					if (usagePage != ConsumerPage)
 					{
 						return false;
 					}
@@ -60,20 +58,18 @@ internal class HidUsageRouter
 
 	public static bool IsPrimaryPage(ushort usagePage)
 	{
-		ushort usagePage2 = usagePage;
-		return usagePage2 == 1 || usagePage2 == 2 || usagePage2 == 5;
+		return usagePage == GenericDesktopPage || usagePage == SimulationControlsPage || usagePage == GameControlsPage;
 	}
 
 	public static bool IsButtonPage(ushort usagePage)
 	{
-		ushort usagePage2 = usagePage;
-		switch (usagePage2)
+		switch (usagePage)
 		{
-		case 9:
-		case 12:
+		case ButtonPage:
+		case ConsumerPage:
 			return true;
 		default:
-			if (usagePage2 == 2 || usagePage2 == 5)
+			if (usagePage == SimulationControlsPage || usagePage == GameControlsPage)
 			{
 				return true;
 			}
@@ -84,7 +80,7 @@ internal class HidUsageRouter
 
 	public static bool IsHatSwitchUsage(ushort usagePage, ushort usage)
 	{
-		if (usagePage != 1)
+		if (usagePage != GenericDesktopPage)
 		{
 			return false;
 		}
@@ -97,8 +93,7 @@ internal class HidUsageRouter
 	{
 		public static bool IsJoystick(ushort usage)
 		{
-			ushort usage2 = usage;
-			switch (usage2)
+			switch (usage)
 			{
 			case 4:
 			case 5:
@@ -528,8 +523,7 @@ internal class HidUsageRouter
 	{
 		public static bool IsDigitizerFingerUsage(ushort usage)
 		{
-			ushort usage2 = usage;
-			switch (usage2)
+			switch (usage)
 			{
 			case 33:
 			case 34:
@@ -548,8 +542,7 @@ internal class HidUsageRouter
 
 		public static bool IsDigitizerPenUsage(ushort usage)
 		{
-			ushort usage2 = usage;
-			switch (usage2)
+			switch (usage)
 			{
 			case 42:
 			case 43:
