@@ -34,11 +34,11 @@ internal enum ResultCode : int {
 }
 
 /// <summary>FFCAPABILITIES.supportedEffects / emulatedEffects.</summary>
-internal enum wSgFnQKmtlAsoRGDgIltEBkovIGY : uint {
+internal enum EffectTypeFlags : uint {
 }
 
 /// <summary>FFCAPABILITIES.subType.</summary>
-internal enum TNRsUJNZWahLHhxkrqUUNdsRgZpi : uint {
+internal enum ForceFeedbackSubType : uint {
 }
 
 #endregion
@@ -60,7 +60,7 @@ internal abstract class ForceFeedbackDeviceBase : IDisposable {
 
     protected ForceFeedbackDeviceBase(IntPtr deviceRef, HidDeviceDescriptor capabilities) {
         deviceHandle = deviceRef;
-        axisCount = (int)capabilities.DeviceFlags;
+        axisCount = (int)capabilities.AxisCount;
         axisMagnitudes = new float[axisCount];
         isAcquired = api.FFDeviceSendForceFeedbackCommand(deviceRef, FFSFFC_RESET) == ResultCode.Success
             && api.FFDeviceSendForceFeedbackCommand(deviceRef, FFSFFC_SETACTUATORSON) == ResultCode.Success;

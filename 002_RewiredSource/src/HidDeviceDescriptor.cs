@@ -1,25 +1,25 @@
 internal struct HidDeviceDescriptor
 {
-	public NativeUuidDefs.Uuid4Bytes DeviceUuid;
+	public NativeUuidDefs.Uuid4Bytes SpecVersion;
 
-	public wSgFnQKmtlAsoRGDgIltEBkovIGY NextElement;
+	public EffectTypeFlags SupportedEffects;
 
-	public wSgFnQKmtlAsoRGDgIltEBkovIGY PreviousElement;
+	public EffectTypeFlags EmulatedEffects;
 
-	public TNRsUJNZWahLHhxkrqUUNdsRgZpi ParentCollection;
+	public ForceFeedbackSubType SubType;
 
-	public uint DeviceFlags;
+	public uint AxisCount;
 
 	[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 32, ArraySubType = System.Runtime.InteropServices.UnmanagedType.U1)]
-	public byte[] NameBytes;
+	public byte[] Axes;
 
-	public uint LocationId;
+	public uint StorageCapacity;
 
-	public uint VersionNumber;
+	public uint PlaybackCapacity;
 
-	public NativeUuidDefs.Uuid4Bytes FirstPayload;
+	public NativeUuidDefs.Uuid4Bytes FirmwareVersion;
 
-	public NativeUuidDefs.Uuid4Bytes SecondPayload;
+	public NativeUuidDefs.Uuid4Bytes HardwareVersion;
 
-	public NativeUuidDefs.Uuid4Bytes ThirdPayload;
+	public NativeUuidDefs.Uuid4Bytes DriverVersion;
 }

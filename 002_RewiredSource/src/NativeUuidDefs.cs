@@ -2,13 +2,13 @@ internal static class NativeUuidDefs
 {
 	internal struct Uuid4Bytes
 	{
-		private byte byte0;
+		private byte majorRevision;
 
-		private byte byte1;
+		private byte minorAndBugRevision;
 
-		private byte byte2;
+		private byte stage;
 
-		private byte byte3;
+		private byte nonReleaseRevision;
 	}
 
 	public const uint NoFlags = 0u;
