@@ -9,7 +9,7 @@ internal sealed class HidElement {
     private List<HidElement> _children;
     private IntPtr _hidElementRef;
     private readonly bool _isRangeResolvedValue;
-    private readonly bool _isVendorDefinedValue;
+    private readonly bool _isMultiBitButtonValue;
     private long _minValue;
     private long _maxValue;
     private bool _applySignAdjust;
@@ -33,12 +33,12 @@ internal sealed class HidElement {
     public bool IsArray { get { return (bool)__properties["IsArray"]; } }
     public bool IsRelative { get { return (bool)__properties["IsRelative"]; } }
     public bool IsWrapping { get { return (bool)__properties["IsWrapping"]; } }
-    public long MaxValue { get { return (_isRangeResolvedValue || _isVendorDefinedValue) ? _maxValue : (long)__properties["Max"]; } }
-    public long MinValue { get { return (_isRangeResolvedValue || _isVendorDefinedValue) ? _minValue : (long)__properties["Min"]; } }
+    public long MaxValue { get { return (_isRangeResolvedValue || _isMultiBitButtonValue) ? _maxValue : (long)__properties["Max"]; } }
+    public long MinValue { get { return (_isRangeResolvedValue || _isMultiBitButtonValue) ? _minValue : (long)__properties["Min"]; } }
     public UInt32 ReportSize { get { return (uint)__properties["ReportSize"]; } }
     public IntPtr ElementRef { get { return _hidElementRef; } }
     public bool IsRangeResolvedValue { get { return _isRangeResolvedValue; } }
-    public bool IsVendorDefinedValue { get { return _isVendorDefinedValue; } }
+    public bool IsMultiBitButtonValue { get { return _isMultiBitButtonValue; } }
 
     public Dictionary<string, object> Properties { get { return __properties; } }
 
@@ -57,9 +57,9 @@ internal sealed class HidElement {
         }
         _reportSize = ReportSize;
         if (_reportSize > 0 && _reportSize < 32) _unsignedMax = 1 << (int)_reportSize;
-        if (!ShouldResolveRange((ushort)usagePage, (ushort)usage, out _isVendorDefinedValue)) return;
+        if (!ShouldResolveRange((ushort)usagePage, (ushort)usage, out _isMultiBitButtonValue)) return;
         ResolveRange();
-        if (_isVendorDefinedValue) return;
+        if (_isMultiBitButtonValue) return;
         _isRangeResolvedValue = true;
     }
 
@@ -129,17 +129,17 @@ internal sealed class HidElement {
         return result;
     }
 
-    private bool ShouldResolveRange(ushort usagePage, ushort usage, out bool isVendorDefined) {
-        isVendorDefined = false;
+    private bool ShouldResolveRange(ushort usagePage, ushort usage, out bool isMultiBitButton) {
+        isMultiBitButton = false;
         if (HidUsageRouter.IsAxisUsage(usagePage, usage)) return true;
-        return IsMultiBitButton(usagePage, usage, out isVendorDefined);
+        return IsMultiBitButton(usagePage, usage, out isMultiBitButton);
     }
 
-    private bool IsMultiBitButton(ushort usagePage, ushort usage, out bool isVendorDefined) {
-        isVendorDefined = false;
+    private bool IsMultiBitButton(ushort usagePage, ushort usage, out bool isMultiBitButton) {
+        isMultiBitButton = false;
         if (_reportSize <= 1) return false;
-        isVendorDefined = HidUsageRouter.IsButtonUsage(Usage.UsagePage, Usage.Usage);
-        return isVendorDefined;
+        isMultiBitButton = HidUsageRouter.IsButtonUsage(Usage.UsagePage, Usage.Usage);
+        return isMultiBitButton;
     }
 
     private void ResolveRange() {
