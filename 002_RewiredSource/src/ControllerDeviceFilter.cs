@@ -38,37 +38,33 @@ internal static class ControllerDeviceFilter
 			int count = ignoredDevicesExcept.Count;
 			if (count > 0)
 			{
-				if ((int)vendorId == 10462)
+				if (vendorId == ValveVendorId)
 				{
 					return false;
 				}
-				int num = 0;
+				int index = 0;
 				while (true)
 				{
-					if (num >= count)
+					if (index >= count)
 					{
 						return true;
 					}
-					Rewired.PidVid pidVid = ignoredDevicesExcept[num];
-					if (pidVid.vendorId == vendorId)
+					if (ignoredDevicesExcept[index].vendorId == vendorId)
 					{
-						Rewired.PidVid pidVid2 = ignoredDevicesExcept[num];
-						if ((int)pidVid2.productId == (int)productId)
+						if (ignoredDevicesExcept[index].productId == productId)
 						{
 							return false;
 						}
 					}
-					num++;
+					index++;
 				}
 			}
 			count = ignoredDevices.Count;
 			for (int i = 0; i < count; i++)
 			{
-				Rewired.PidVid pidVid3 = ignoredDevices[i];
-				if ((int)pidVid3.vendorId == (int)vendorId)
+				if (ignoredDevices[i].vendorId == vendorId)
 				{
-					Rewired.PidVid pidVid4 = ignoredDevices[i];
-					if ((int)pidVid4.productId == (int)productId)
+					if (ignoredDevices[i].productId == productId)
 					{
 						return true;
 					}
@@ -98,18 +94,18 @@ internal static class ControllerDeviceFilter
 			{
 				return;
 			}
-			string[] array = value.Split(',');
+			string[] entries = value.Split(',');
 			int i = 0;
-			for (int num = array.Length; i < num; i++)
+			for (int count = entries.Length; i < count; i++)
 			{
-				string text = array[i];
-				text = System.Text.RegularExpressions.Regex.Replace(text, "0x", "");
-				text = System.Text.RegularExpressions.Regex.Replace(text, "[^a-fA-F0-9]", "");
-				if (!string.IsNullOrEmpty(text) && text.Length == 8)
+				string entry = entries[i];
+				entry = System.Text.RegularExpressions.Regex.Replace(entry, "0x", "");
+				entry = System.Text.RegularExpressions.Regex.Replace(entry, "[^a-fA-F0-9]", "");
+				if (!string.IsNullOrEmpty(entry) && entry.Length == 8)
 				{
 					try
 					{
-						Rewired.PidVid item = new Rewired.PidVid(System.UInt16.Parse(text.Substring(4, 4), System.Globalization.NumberStyles.AllowHexSpecifier), System.UInt16.Parse(text.Substring(0, 4), System.Globalization.NumberStyles.AllowHexSpecifier));
+						Rewired.PidVid item = new Rewired.PidVid(System.UInt16.Parse(entry.Substring(4, 4), System.Globalization.NumberStyles.AllowHexSpecifier), System.UInt16.Parse(entry.Substring(0, 4), System.Globalization.NumberStyles.AllowHexSpecifier));
 						list.Add(item);
 					}
 					catch (System.Exception)

@@ -73,16 +73,14 @@ internal static class CoreFoundationBridge {
 		if(cfNumber == IntPtr.Zero) return 0;
 		if(CoreFoundationNative.CFGetTypeID(cfNumber) != CoreFoundationNative.CFNumberGetTypeID()) return 0;
 		
-		uint value = CoreFoundationNative.CFNumberGetUInt32Value(cfNumber);
-		return value;
+		return CoreFoundationNative.CFNumberGetUInt32Value(cfNumber);
 	}
 
 	public static long GetInt64IfNumber(IntPtr cfNumber) {
 		if(cfNumber == IntPtr.Zero) return 0;
 		if(CoreFoundationNative.CFGetTypeID(cfNumber) != CoreFoundationNative.CFNumberGetTypeID()) return 0;
 		
-		long value = CoreFoundationNative.CFNumberGetLongValue(cfNumber);
-		return value;
+		return CoreFoundationNative.CFNumberGetLongValue(cfNumber);
 	}
 
 	public static bool GetBooleanIfBoolean(IntPtr cfBoolean) {
@@ -95,8 +93,7 @@ internal static class CoreFoundationBridge {
 		if(cfString == IntPtr.Zero) return string.Empty;
 		if((int)CoreFoundationNative.CFGetTypeID(cfString) != CFString.CFStringGetTypeID()) return string.Empty;
 		
-		string value = CFString.GetStringFromCFString(cfString);
-		return value;
+		return CFString.GetStringFromCFString(cfString);
 	}
 	
 	public static IntPtr[] ToIntPtrArray(IntPtr cfArray) {
@@ -115,8 +112,7 @@ internal static class CoreFoundationBridge {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		uint value = CoreFoundationNative.CFNumberGetUInt32Value(cfValue);
-		return value;
+		return CoreFoundationNative.CFNumberGetUInt32Value(cfValue);
 	}
 	
 	public static long GetInt64Value(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
@@ -126,7 +122,7 @@ internal static class CoreFoundationBridge {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		long size = (long)CoreFoundationNative.CFNumberGetByteSize(cfValue);
+		long size = CoreFoundationNative.CFNumberGetByteSize(cfValue);
 		if(size == 8) return CoreFoundationNative.CFNumberGetLongValue(cfValue);
 		if(size == 4) {
 			return (long)CoreFoundationNative.CFNumberGetIntValue(cfValue);
@@ -141,8 +137,7 @@ internal static class CoreFoundationBridge {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		bool value = CoreFoundationNative.CFBooleanGetValue(cfValue);
-		return value;
+		return CoreFoundationNative.CFBooleanGetValue(cfValue);
 	}
 	
 	public static string GetStringValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {
@@ -152,8 +147,7 @@ internal static class CoreFoundationBridge {
 			if(throwOnItemNotFound) throw new Exception("Dictionary key \"" + key.value + "\" not found!");
 		}
 		
-		string value = CFString.GetStringFromCFString(cfValue);
-		return value;
+		return CFString.GetStringFromCFString(cfValue);
 	}
 	
 	public static IntPtr GetIntPtrValue(IntPtr dictionary, CFString key, bool throwOnItemNotFound = true) {

@@ -139,7 +139,7 @@ internal static class HidDeviceInfo
         {
             if (CoreFoundationNative.CFGetTypeID(property) == CoreFoundationNative.CFNumberGetTypeID())
             {
-                byteSize = (long)CoreFoundationNative.CFNumberGetByteSize(property);
+                byteSize = CoreFoundationNative.CFNumberGetByteSize(property);
 
                 if (byteSize == 4)
                 {

@@ -85,19 +85,19 @@ internal sealed class HidDeviceMonitor : IDisposable {
 
         IntPtr matchesList = CoreFoundationNative.CFArrayCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CFIndex)0, CoreFoundationNative.kCFTypeArrayCallBacks);
         if (matchesList != IntPtr.Zero) {
-            IntPtr joystickDevice = CreateDeviceMatchingCFType(1u, 4u);
+            IntPtr joystickDevice = CreateDeviceMatchingCFType(HidUsageRouter.GenericDesktopPage, 4u);
             if (joystickDevice != IntPtr.Zero) {
                 CoreFoundationNative.CFArrayAppendValue(matchesList, joystickDevice);
                 CoreFoundationNative.CFRelease(joystickDevice);
             } else { Rewired.Logger.LogError("Failed to create joystick dictionary."); }
 
-            IntPtr gamePadDevice = CreateDeviceMatchingCFType(1u, 5u);
+            IntPtr gamePadDevice = CreateDeviceMatchingCFType(HidUsageRouter.GenericDesktopPage, 5u);
             if (gamePadDevice != IntPtr.Zero) {
                 CoreFoundationNative.CFArrayAppendValue(matchesList, gamePadDevice);
                 CoreFoundationNative.CFRelease(gamePadDevice);
             } else { Rewired.Logger.LogError("Failed to create gamepad dictionary."); }
 
-            IntPtr multiAxisDevice = CreateDeviceMatchingCFType(1u, 8u);
+            IntPtr multiAxisDevice = CreateDeviceMatchingCFType(HidUsageRouter.GenericDesktopPage, 8u);
             if (multiAxisDevice != IntPtr.Zero) {
                 CoreFoundationNative.CFArrayAppendValue(matchesList, multiAxisDevice);
                 CoreFoundationNative.CFRelease(multiAxisDevice);

@@ -413,7 +413,7 @@ class JoystickInputManager : PlatformInputManager {
 
                 // find the joystick that sent the event
                 for(int i = 0; i < joystickCount; i++) {
-                    if((object)joysticks[i].joystick != (object)eventData.Source) {
+                    if(joysticks[i].joystick != eventData.Source) {
                         continue;
                     }
 
@@ -1289,8 +1289,7 @@ class JoystickInputManager : PlatformInputManager {
                 var stick = GetStick(a.sourceStick);
                 if(stick == null) return 0.0f;
 
-                float result = GetStickAxisValue(stick, a.sourceAxis, a.sourceOtherAxis);
-                return result;
+                return GetStickAxisValue(stick, a.sourceAxis, a.sourceOtherAxis);
             }
 
             if(a.sourceType == buttonSource) {

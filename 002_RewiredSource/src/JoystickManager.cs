@@ -224,11 +224,11 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         ControllerDeviceFilter.EnsureInitialized();
 
         // Joystick
-        List<HidDevice2> joysticks = GetMatchingDeviceRecords(1u, 4u, false);
+        List<HidDevice2> joysticks = GetMatchingDeviceRecords(HidUsageRouter.GenericDesktopPage, 4u, false);
         // Game pad
-        List<HidDevice2> gamepads = GetMatchingDeviceRecords(1u, 5u, false);
+        List<HidDevice2> gamepads = GetMatchingDeviceRecords(HidUsageRouter.GenericDesktopPage, 5u, false);
         // Multi-axis controller
-        List<HidDevice2> multiAxisControllers = GetMatchingDeviceRecords(1u, 8u, false);
+        List<HidDevice2> multiAxisControllers = GetMatchingDeviceRecords(HidUsageRouter.GenericDesktopPage, 8u, false);
 
         List<DeviceEntry> entries = new List<DeviceEntry>();
         RemoveDuplicateDevices(joysticks, entries);
@@ -324,7 +324,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
 
         try
         {
-            if (match.DeviceKind == 0)
+            if (match.DeviceKind == HidStateKind.Centered)
             {
                 if (ignoreUsage && match.LocationId == 0L) return;
                 if (ControllerDeviceFilter.IsDeviceIgnored((ushort)match.VendorId, (ushort)match.ProductId)) return;
@@ -372,7 +372,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
     {
         if (device == null) return null;
 
-        bool isNotJoystick = device.UsagePage != 1 || !HidUsageRouter.GenericDesktop.IsJoystick(device.Usage);
+        bool isNotJoystick = device.UsagePage != HidUsageRouter.GenericDesktopPage || !HidUsageRouter.GenericDesktop.IsJoystick(device.Usage);
         if (isNotJoystick && !UseCustomDrivers) return null;
 
         try
