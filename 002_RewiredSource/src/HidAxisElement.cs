@@ -32,19 +32,19 @@ internal class HidAxisElement : HidReportElement
 	{
 		get
 		{
-			int num = (int)RawValue;
+			int rawValue = (int)RawValue;
 			if (HasNegativeRange)
 			{
-				if (useSignExtension && num > signExtendThreshold)
+				if (useSignExtension && rawValue > signExtendThreshold)
 				{
-					num += signExtendOffset;
+					rawValue += signExtendOffset;
 				}
 			}
-			if (num == CenterValue)
+			if (rawValue == CenterValue)
 			{
 				return NeutralValue;
 			}
-			return (int)MapRange((float)num, (float)LogicalMin, (float)LogicalMax, (float)ValueMin, (float)ValueMax);
+			return (int)MapRange((float)rawValue, (float)LogicalMin, (float)LogicalMax, (float)ValueMin, (float)ValueMax);
 		}
 	}
 
@@ -65,18 +65,18 @@ internal class HidAxisElement : HidReportElement
 			}
 			if (bitSize > 1 && bitSize < 32)
 			{
-				int num = 1 << bitSize;
+				int valueCount = 1 << bitSize;
 				if (!HasNegativeRange)
 				{
-					CenterValue = num >> 1;
+					CenterValue = valueCount >> 1;
 					LogicalMin = 0;
-					LogicalMax = num - 1;
+					LogicalMax = valueCount - 1;
 				}
 				else
 				{
 					CenterValue = 0;
-					LogicalMin = num * -1;
-					LogicalMax = num - 1;
+					LogicalMin = valueCount * -1;
+					LogicalMax = valueCount - 1;
 				}
 			}
 			else if (HasNegativeRange)
@@ -121,29 +121,29 @@ internal class HidAxisElement : HidReportElement
 	private static float MapRange(float value, float fromMin, float fromMax, float toMin, float toMax)
 	{
 		float result;
-		float num = fromMax - fromMin;
-		if (Rewired.Utils.MathTools.Approximately(num, 0f))
+		float fromRange = fromMax - fromMin;
+		if (Rewired.Utils.MathTools.Approximately(fromRange, 0f))
 		{
 			result = toMin;
 		}
 		else
 		{
-			float num2 = toMax - toMin;
-			result = (value - fromMin) * num2 / num + toMin;
+			float toRange = toMax - toMin;
+			result = (value - fromMin) * toRange / fromRange + toMin;
 		}
 		return result;
 	}
 
 	private static int MapRange(int value, int fromMin, int fromMax, int toMin, int toMax)
 	{
-		long num = toMin;
-		int num2 = fromMax - fromMin;
-		if (num2 != 0)
+		long result = toMin;
+		int fromRange = fromMax - fromMin;
+		if (fromRange != 0)
 		{
-			int num3 = toMax - toMin;
-			num = (long)(value - fromMin) * (long)num3 / num2 + toMin;
+			int toRange = toMax - toMin;
+			result = (long)(value - fromMin) * (long)toRange / fromRange + toMin;
 		}
-		return (int)num;
+		return (int)result;
 	}
 
 	private void SetupSignExtension()
@@ -152,10 +152,10 @@ internal class HidAxisElement : HidReportElement
 		{
 			if (BitSize < 32)
 			{
-				int num = 1 << BitSize;
-				int num2 = num >> 1;
-				signExtendThreshold = num2 - 1;
-				signExtendOffset = num * -1;
+				int valueCount = 1 << BitSize;
+				int halfCount = valueCount >> 1;
+				signExtendThreshold = halfCount - 1;
+				signExtendOffset = valueCount * -1;
 				useSignExtension = true;
 			}
 		}

@@ -30,12 +30,12 @@ internal class HidHatElement : HidReportElement
 			{
 				if ((long)RawValue <= LogicalMax)
 				{
-					int num = (int)((long)(RawValue - LogicalMin) / (long)stepSize * 4500L);
-					if (num >= 36000)
+					int centidegrees = (int)((long)(RawValue - LogicalMin) / (long)stepSize * 4500L);
+					if (centidegrees >= 36000)
 					{
-						num = 0;
+						centidegrees = 0;
 					}
-					return num;
+					return centidegrees;
 				}
 			}
 			return -1;
@@ -56,8 +56,8 @@ internal class HidHatElement : HidReportElement
 			NullValue = logicalMax + 1;
 		}
 		NeutralValue = -1;
-		int v = logicalMax - logicalMin + 1;
-		stepSize = Rewired.Utils.MathTools.Clamp(v / 8, 1, 2147483647);
+		int valueCount = logicalMax - logicalMin + 1;
+		stepSize = Rewired.Utils.MathTools.Clamp(valueCount / 8, 1, 2147483647);
 		Clear();
 	}
 
