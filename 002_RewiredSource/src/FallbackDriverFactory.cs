@@ -26,10 +26,10 @@ internal sealed class FallbackDriverFactory : HidDevice {
         for (int i = 0; i < buttons.Count; i++) Bind(buttons[i], Button, 0, i);
         for (int s = 0; s < sticks.Count; s++) {
             ElementCollection c = sticks[s];
-            Bind(c.FirstElement, XAxis, s, 0);
-            Bind(c.LastElement, YAxis, s, 0);
-            for (int i = 0; i < c.MiddleCount; i++) Bind(c.GetMiddleElement(i), OtherAxis, s, i);
-            for (int i = 0; i < c.SecondaryCount; i++) Bind(c.GetSecondaryElement(i), Hat, s, i);
+            Bind(c.XAxisElement, XAxis, s, 0);
+            Bind(c.YAxisElement, YAxis, s, 0);
+            for (int i = 0; i < c.OtherAxisCount; i++) Bind(c.GetOtherAxisElement(i), OtherAxis, s, i);
+            for (int i = 0; i < c.PovCount; i++) Bind(c.GetPovElement(i), Hat, s, i);
         }
     }
 
@@ -67,17 +67,16 @@ internal sealed class FallbackDriverFactory : HidDevice {
 
     #region Sticks
 
-    /// <summary>Stick count.</summary>
-    public int IOSBjeAUNuHaKEjYgFPOHuFTkOKt { get { return sticks.Count; } }
+    public int StickCount { get { return sticks.Count; } }
 
     /// <summary>The elements of a stick.</summary>
-    public ElementCollection VapAwrqahzNfFgjaTTgTEdaHidLH(int index) {
+    public ElementCollection GetStick(int index) {
         return sticks[index];
     }
 
-    public override JoystickKind zPVlFmrKDYsgbTewpOMJFLYiySv { get { return JoystickKind.Fallback; } }
+    public override JoystickKind Kind { get { return JoystickKind.Fallback; } }
 
-    public override int yKCCuUVxXdAIQanuymUYsfqJuMG {
+    public override int AxisCount {
         get {
             int count = 0;
             foreach (ElementCollection stick in sticks) count += stick.ElementCount;
@@ -85,12 +84,12 @@ internal sealed class FallbackDriverFactory : HidDevice {
         }
     }
 
-    public override int bRVLUHGKmrCGYUXjKgsaDolahJr { get { return buttons.Count; } }
+    public override int ButtonCount { get { return buttons.Count; } }
 
-    public override int VDFRxyheppIqTPgjOeerIhGNsVs {
+    public override int HatCount {
         get {
             int count = 0;
-            foreach (ElementCollection stick in sticks) count += stick.SecondaryCount;
+            foreach (ElementCollection stick in sticks) count += stick.PovCount;
             return count;
         }
     }
@@ -112,7 +111,7 @@ internal sealed class FallbackDriverFactory : HidDevice {
     private void OnValueQueueChanged(HidValueQueue queue) {
         NativeHidValue value = default(NativeHidValue);
         while (queue.TryReadValue(ref value)) {
-            uint cookie = value.Length;
+            uint cookie = value.ElementCookie;
             int rawValue = value.IntegerValue;
             value.Release();
             Binding binding;
@@ -154,9 +153,9 @@ internal sealed class FallbackDriverFactory : HidDevice {
 
     #region Vibration
 
-    public override bool qVJtHopCuSqGzYgncgGxOXnkvcp { get { return forceFeedback != null && forceFeedback.MotorCount > 0; } }
+    public override bool SupportsVibration { get { return forceFeedback != null && forceFeedback.MotorCount > 0; } }
 
-    public override int EUSFerFwMBQvftGhIRFYLNKPfzsf { get { return forceFeedback != null ? forceFeedback.MotorCount : 0; } }
+    public override int VibrationMotorCount { get { return forceFeedback != null ? forceFeedback.MotorCount : 0; } }
 
     public override void SetVibration(int motorIndex, float motorLevel, bool stopPrevious) {
         if (forceFeedback != null) forceFeedback.SetVibration(motorIndex, motorLevel, stopPrevious);

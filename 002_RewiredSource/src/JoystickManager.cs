@@ -49,12 +49,12 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
 
     #region Properties
 
-    public HidDevice[] Elements
+    public HidDevice[] Joysticks
     {
         get { return _DeviceRecords; }
     }
 
-    public int ElementCount
+    public int JoystickCount
     {
         get { return _DeviceRecordsCount; }
     }
@@ -149,29 +149,29 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         }
     }
 
-    public void ElementValueChanged_XAxis(JoystickElement joystick, int newValue, int oldValue)
+    public void ElementValueChanged_XAxis(JoystickElement joystick, int stickIndex, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 0, newValue, 0, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 0, stickIndex, 0, value);
     }
 
-    public void ElementValueChanged_YAxis(JoystickElement joystick, int newValue, int oldValue)
+    public void ElementValueChanged_YAxis(JoystickElement joystick, int stickIndex, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 1, newValue, 0, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 1, stickIndex, 0, value);
     }
 
-    public void ElementValueChanged_OtherAxis(JoystickElement joystick, int index, int newValue, int oldValue)
+    public void ElementValueChanged_OtherAxis(JoystickElement joystick, int stickIndex, int index, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 2, index, newValue, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 2, stickIndex, index, value);
     }
 
-    public void ElementValueChanged_Pov(JoystickElement joystick, int index, int newValue, int oldValue)
+    public void ElementValueChanged_Pov(JoystickElement joystick, int stickIndex, int index, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 3, index, newValue, oldValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 3, stickIndex, index, value);
     }
 
-    public void ElementValueChanged_Button(JoystickElement joystick, int index, int newValue)
+    public void ElementValueChanged_Button(JoystickElement joystick, int index, int value)
     {
-        _joystickElementChangedCallback?.Invoke(joystick, 4, 0, index, newValue);
+        _joystickElementChangedCallback?.Invoke(joystick, 4, 0, index, value);
     }
 
     public void Dispose()
@@ -194,7 +194,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
             HidDevice2 device = connected[i];
             if (device == null) continue;
 
-            int j = FindJoystickIndex(_DeviceRecords, device.ProductGuid, device.InstanceId);
+            int j = FindJoystickIndex(_DeviceRecords, device.InstanceGuid, device.InstanceId);
             if (j >= 0)
             {
                 device.Dispose();
@@ -224,11 +224,11 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         ControllerDeviceFilter.EnsureInitialized();
 
         // Joystick
-        List<HidDevice2> joysticks = GetMatchingDeviceRecords(1u, 4u, false);
+        List<HidDevice2> joysticks = GetMatchingDeviceRecords(HidUsageRouter.GenericDesktopPage, 4u, false);
         // Game pad
-        List<HidDevice2> gamepads = GetMatchingDeviceRecords(1u, 5u, false);
+        List<HidDevice2> gamepads = GetMatchingDeviceRecords(HidUsageRouter.GenericDesktopPage, 5u, false);
         // Multi-axis controller
-        List<HidDevice2> multiAxisControllers = GetMatchingDeviceRecords(1u, 8u, false);
+        List<HidDevice2> multiAxisControllers = GetMatchingDeviceRecords(HidUsageRouter.GenericDesktopPage, 8u, false);
 
         List<DeviceEntry> entries = new List<DeviceEntry>();
         RemoveDuplicateDevices(joysticks, entries);
@@ -324,9 +324,9 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
 
         try
         {
-            if (match.DeviceKind == 0)
+            if (match.DeviceKind == HidStateKind.Centered)
             {
-                if (ignoreUsage && match.CreationTime == 0L) return;
+                if (ignoreUsage && match.LocationId == 0L) return;
                 if (ControllerDeviceFilter.IsDeviceIgnored((ushort)match.VendorId, (ushort)match.ProductId)) return;
             }
 
@@ -372,7 +372,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
     {
         if (device == null) return null;
 
-        bool isNotJoystick = device.UsagePage != 1 || !HidUsageRouter.GenericDesktop.IsJoystick(device.Usage);
+        bool isNotJoystick = device.UsagePage != HidUsageRouter.GenericDesktopPage || !HidUsageRouter.GenericDesktop.IsJoystick(device.Usage);
         if (isNotJoystick && !UseCustomDrivers) return null;
 
         try
@@ -426,7 +426,7 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         if (_DeviceRecords == devices) return;
 
         _DeviceRecords = devices;
-        _DeviceRecordsCount = Elements.Length;
+        _DeviceRecordsCount = Joysticks.Length;
     }
 
     private int IndexOfJoystick(JoystickElement joystick)
@@ -441,14 +441,14 @@ internal sealed partial class JoystickManager : IDisposable, IHidElementValueLis
         return -1;
     }
 
-    private int FindJoystickIndex(HidDevice[] devices, Guid productGuid, uint service)
+    private int FindJoystickIndex(HidDevice[] devices, Guid instanceGuid, uint service)
     {
         if (devices == null) return -1;
 
         for (int i = 0; i < devices.Length; i++)
         {
             if (devices[i] == null) continue;
-            if (devices[i].ProductGuid == productGuid && devices[i].rGifkpvXnuwqLJisRYLQgExHUjr == (int)service) return i;
+            if (devices[i].InstanceGuid == instanceGuid && devices[i].SystemId == (int)service) return i;
         }
 
         return -1;
